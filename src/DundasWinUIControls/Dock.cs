@@ -163,7 +163,6 @@ internal class CoolBarDock : Panel
 /// Cool Bar Collection class
 /// </summary>
 [Description("Cool Bar Collection class")]
-[DefaultMember( "Item" )]
 internal sealed class CoolBarSlotCollection : System.Collections.CollectionBase
 {
 	/// <summary>
@@ -361,7 +360,6 @@ internal sealed class CoolBarSlotCollection : System.Collections.CollectionBase
 /// Cool Bar Dock Dictionary class
 /// </summary>
 [Description("Cool Bar Dock Dictionary class")]
-[DefaultMember( "Item" )]
 internal sealed class CoolBarDockDictionary : System.Collections.DictionaryBase
 {
 	/// <summary>

@@ -140,11 +140,11 @@ internal class BarGripper : Control
 					m_currentPosition = Control.MousePosition;
 					if (Owner.Owner.Bars.Count > 1)
 					{
-						int index = Owner.Owner.Dock.Slots.IndexOf(Owner.Owner);
+						int index = Owner.Owner.Dock.Slots.IndexOfSlot(Owner.Owner);
 						CoolBarSlot band = new CoolBarSlot();
-						Owner.Owner.Dock.Slots.Insert(index, band);
-						Owner.Owner.Bars.Remove(Owner);
-						band.Bars.Add(Owner);
+						Owner.Owner.Dock.Slots.InsertSlot(index, band);
+						Owner.Owner.Bars.RemoveBar(Owner);
+						band.Bars.AddBar(Owner);
 						Owner.Owner.MoveBarToEnd(Owner);
 
 						Owner.BringToFront();
@@ -152,13 +152,13 @@ internal class BarGripper : Control
 					else
 					{
 
-						int index = Owner.Owner.Dock.Slots.IndexOf(Owner.Owner);
+						int index = Owner.Owner.Dock.Slots.IndexOfSlot(Owner.Owner);
 						if (index > 0)
 						{
 							CoolBarSlot band = Owner.Owner.Dock.Slots[index - 1];
-							Owner.Owner.Dock.Slots.Remove(Owner.Owner);
-							Owner.Owner.Bars.Remove(Owner);
-							band.Bars.Add(Owner);
+							Owner.Owner.Dock.Slots.RemoveSlot(Owner.Owner);
+							Owner.Owner.Bars.RemoveBar(Owner);
+							band.Bars.AddBar(Owner);
 							Owner.Owner.MoveBarToEnd(Owner);
 
 							Owner.BringToFront();
@@ -172,11 +172,11 @@ internal class BarGripper : Control
 					m_currentPosition = Control.MousePosition;
 					if (Owner.Owner.Bars.Count > 1)
 					{
-						int index = Owner.Owner.Dock.Slots.IndexOf(Owner.Owner);
+						int index = Owner.Owner.Dock.Slots.IndexOfSlot(Owner.Owner);
 						CoolBarSlot band = new CoolBarSlot();
-						Owner.Owner.Dock.Slots.Insert(index + 1, band);
-						Owner.Owner.Bars.Remove(Owner);
-						band.Bars.Add(Owner);
+						Owner.Owner.Dock.Slots.InsertSlot(index + 1, band);
+						Owner.Owner.Bars.RemoveBar(Owner);
+						band.Bars.AddBar(Owner);
 						Owner.Owner.MoveBarToEnd(Owner);
 
 						Owner.BringToFront();
@@ -184,13 +184,13 @@ internal class BarGripper : Control
 					else
 					{
 
-						int index = Owner.Owner.Dock.Slots.IndexOf(Owner.Owner);
+						int index = Owner.Owner.Dock.Slots.IndexOfSlot(Owner.Owner);
 						if (index < Owner.Owner.Dock.Slots.Count - 1)
 						{
 							CoolBarSlot band = Owner.Owner.Dock.Slots[index + 1];
-							Owner.Owner.Dock.Slots.Remove(Owner.Owner);
-							Owner.Owner.Bars.Remove(Owner);
-							band.Bars.Add(Owner);
+							Owner.Owner.Dock.Slots.RemoveSlot(Owner.Owner);
+							Owner.Owner.Bars.RemoveBar(Owner);
+							band.Bars.AddBar(Owner);
 							Owner.Owner.MoveBarToEnd(Owner);
 
 							Owner.BringToFront();

@@ -60,9 +60,9 @@ internal class CoolBarTextBox : CoolBarItem
 	[Description("Recalculate the layout of the text box contents.")]
 	public override void RecalcLayout()
 	{
-		if (((CoolBarItem)this).Owner() != null)
+		if (((CoolBarItem)this).Owner != null)
 		{
-			((CoolBarItem)this).Owner().RecalcLayout();
+			((CoolBarItem)this).Owner.RecalcLayout();
 			return;
 		}
 		ResizeContent(RecalcSize());

@@ -38,7 +38,7 @@ internal class CoolBarTextBoxControl : TextBox
 	/// </summary>
 	public CoolBar GetBarItem()
 	{
-		return ((CoolBarItem)GetOwner()).Owner();
+		return ((CoolBarItem)GetOwner()).Owner;
 	}
 
 	/// <summary>

@@ -159,7 +159,7 @@ internal class CoolBarSlot : System.Windows.Forms.Control
 
 		// Resize all the item sizers now
 		foreach (CoolBarRectangle altItem in altItems) {
-			altItem.ItemSizer.ResizeContent(altItem.Bounds);
+			altItem.CoolBar.ResizeContent(altItem.Bounds);
 		}
 	}
 

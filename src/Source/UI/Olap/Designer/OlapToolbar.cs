@@ -115,8 +115,8 @@ namespace Dundas.Olap.WinUIControls
             this.coolBarDock = new CoolBarDock();
             this.coolBarSlot = new CoolBarSlot();
             this.coolBar1 = new CoolBar();
-            this.coolBarDock.Slots.Add(this.coolBarSlot);
-            this.coolBarSlot.Bars.Add(this.coolBar1);
+            this.coolBarDock.Slots.AddSlot(this.coolBarSlot);
+            this.coolBarSlot.Bars.AddBar(this.coolBar1);
 
             // Cool bar control
             this.coolBar1.BandVerticalMargins = false;
@@ -1059,7 +1059,7 @@ namespace Dundas.Olap.WinUIControls
         /// <param name="e"></param>
         void toolbarReports_RenameReport(object sender, EventArgs e)
         {
-            if (this.OlapManager != null && RenameReportDlg.AskToRename(this.OlapManager.CurrentOlapReport))
+            if (this.OlapManager != null && RenameReportDlg.RenameReport(this.OlapManager.CurrentOlapReport))
             {
                 this.OlapManager.OnOlapReportsChanged();
             }
@@ -1685,7 +1685,7 @@ namespace Dundas.Olap.WinUIControls
                 Rectangle borderRect = ClientRectangle;
                 borderRect.Inflate(-1, -1);
                 borderRect.Width -= 1;
-                graph.DrawHiddenBackground(pe.Graphics, borderRect, BackColor, GetBorderPageColor(),
+                graph.DrawBackground(pe.Graphics, borderRect, BackColor, GetBorderPageColor(),
                         BorderColor, false,
                          BorderWidth
                         );

@@ -58,7 +58,7 @@ internal class CoolBarItem
 	/// The tooltip text for this item
 	/// </summary>
 	[Description("The tooltip text for the underlying control")]
-	public string ToolTip
+	public string ToolTipText
 	{
 		get 
 		{ 
@@ -71,7 +71,7 @@ internal class CoolBarItem
 				_tooltip = value;
 
 				if (this.Owner != null)
-					this.Owner.ToolTip.SetToolTip(this.Control, this.ToolTip);
+					this.Owner.ToolTip.SetToolTip(this.Control, this.ToolTipText);
 			}
 		}
 	}
