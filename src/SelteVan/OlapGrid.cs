@@ -2004,8 +2004,8 @@ namespace Dundas.Olap.WinUIControls
             e.paintGraphics = graphics;
             e.headerTuple = label.GetTuple();
 			e.headerKind = direction != Direction.Horizontal ?
-				HeaderType.Column:
-				HeaderType.Row;
+				HeaderType.Columns:
+				HeaderType.Rows;
 			e.isTotalsHeader = label is HeaderCell;
 
 			Point clipLocation = new Point(label.GetLocation().X, label.GetLocation().Y);

@@ -370,7 +370,7 @@ namespace Dundas.Olap.WinUIControls
 			{
 				return;
 			}
-			this.Padding.Clone(this.Padding);
+			this.Padding.Clone(element.Padding);
 			m_alignment = element.m_alignment;
 			m_alignmentVertical = element.m_alignmentVertical;
 			m_wordWrap = element.m_wordWrap;

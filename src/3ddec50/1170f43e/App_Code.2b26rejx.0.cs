@@ -86,6 +86,7 @@ namespace Dundas.Olap.WinUIControls
 	internal enum Direction
 	{
 		Horisontal,
+		Horizontal = Horisontal,
 		Vertical,
 	}
 

@@ -436,7 +436,7 @@ namespace Dundas.Olap.WinUIControls
 			this.m_sortDropButton.Name = "m_sortDropButton";
 			this.m_sortDropButton.Size = new System.Drawing.Size(18, 18);
 			this.m_sortDropButton.TabIndex = 1;
-			this.m_sortDropButton.ToolTipTextLocalized = "SortingPropertiesLocalized";
+			this.m_sortDropButton.ToolTipText = "SortingPropertiesLocalized";
 			this.m_sortDropButton.Click += new System.EventHandler(this.OnSortOrderChanged);
 			// 
 			// m_filterDropButton
@@ -447,7 +447,7 @@ namespace Dundas.Olap.WinUIControls
 			this.m_filterDropButton.Name = "m_filterDropButton";
 			this.m_filterDropButton.Size = new System.Drawing.Size(18, 18);
 			this.m_filterDropButton.TabIndex = 0;
-			this.m_filterDropButton.ToolTipTextLocalized = "AdvancedFilteringLocalized";
+			this.m_filterDropButton.ToolTipText = "AdvancedFilteringLocalized";
 			this.m_filterDropButton.Click += new System.EventHandler(this.OnFilterButtonClick);
 			// 
 			// m_pager
@@ -825,7 +825,7 @@ namespace Dundas.Olap.WinUIControls
 			DimensionButton cat = new DimensionButton(m_olapManager, this.m_axisType, dimension);
 			if (m_axisType == DataAxisType.SlicerAxis)
 			{
-			    cat.Category = GetDimensionName(dimension);
+			    cat.SelectionInfo = GetDimensionName(dimension);
 			}
                         Controls.Add(cat);
                         Controls.SetChildIndex(cat, index++);
@@ -935,7 +935,7 @@ namespace Dundas.Olap.WinUIControls
 	    }
 	    else
 	    {
-		m_toolTip.SetToolTip(m_sortDropButton, m_sortDropButton.ToolTipTextLocalized);
+		m_toolTip.SetToolTip(m_sortDropButton, m_sortDropButton.ToolTipText);
 	    }
 
 	    string filteringText = m_olapManager.GetFilteringText(m_axisType);
@@ -956,7 +956,7 @@ namespace Dundas.Olap.WinUIControls
 	    }
 	    else
 	    {
-		m_toolTip.SetToolTip(m_filterDropButton, m_filterDropButton.ToolTipTextLocalized);
+		m_toolTip.SetToolTip(m_filterDropButton, m_filterDropButton.ToolTipText);
 	    }
 	}
 
@@ -1034,9 +1034,9 @@ namespace Dundas.Olap.WinUIControls
 
                     Graphics gr = CreateGraphics();
                     string text = dimension.Text;
-                    if (dimension.Category.Length > 0)
+                    if (dimension.SelectionInfo.Length > 0)
                     {
-                        text += " (" + dimension.Category + ")";
+                        text += " (" + dimension.SelectionInfo + ")";
                     }
                     SizeF size = gr.MeasureString(text, dimension.Font);
                     ctrlBounds[itemIndex].Width = (int)size.Width + 12;
@@ -1410,7 +1410,7 @@ namespace Dundas.Olap.WinUIControls
 	    ImageButton button = e.Control as ImageButton;
 	    if (button != null)
 	    {
-		m_toolTip.SetToolTip(button, button.ToolTipTextLocalized);
+		m_toolTip.SetToolTip(button, button.ToolTipText);
 	    }
 	}
 

@@ -103,6 +103,10 @@ namespace Dundas.Olap.WinUIControls
         }	
 		#endregion
 
+		public OlapGridElementStyle Style { get { return GetElementStyle(); } set { SetElementStyle(value); } }
+
+		public string Text { get { return GetLabel(); } set { SetLabel(value); } }
+
 		#endregion
 
         #endregion IDisposable member implementations

@@ -99,7 +99,7 @@ namespace Dundas.Olap.WinUIControls
 			this.transparentButtonSelectAll.Name = StringDecoder.Decode("ᓋᓞᓝᓝᓘᓗᒼᓎᓕᓎᓌᓝᒪᓕᓕ");
 			this.transparentButtonSelectAll.Size = new System.Drawing.Size(20, 20);
 			this.transparentButtonSelectAll.TabIndex = 3;
-			this.transparentButtonSelectAll.SetTooltip(StringDecoder.Decode("ᒼᓎᓕᓎᓌᓝᒉᒪᓕᓕᒉᒶᓎᓖᓋᓎᓛᓜ"));
+			this.transparentButtonSelectAll.ToolTipText = StringDecoder.Decode("ᒼᓎᓕᓎᓌᓝᒉᒪᓕᓕᒉᒶᓎᓖᓋᓎᓛᓜ");
 			this.transparentButtonSelectAll.Click += new System.EventHandler(this.btnSelectAll_Click);
 			// 
 			// imageList2
@@ -122,7 +122,7 @@ namespace Dundas.Olap.WinUIControls
 			this.transparentButtonUnselectAll.Name = StringDecoder.Decode("ᓋᓞᓝᓝᓘᓗᒾᓗᓜᓎᓕᓎᓌᓝᒪᓕᓕ");
 			this.transparentButtonUnselectAll.Size = new System.Drawing.Size(20, 20);
 			this.transparentButtonUnselectAll.TabIndex = 4;
-			this.transparentButtonUnselectAll.SetTooltip(StringDecoder.Decode("ᒭᓎᓜᓎᓕᓎᓌᓝᒉᒪᓕᓕᒉᒶᓎᓖᓋᓎᓛᓜ"));
+			this.transparentButtonUnselectAll.ToolTipText = StringDecoder.Decode("ᒭᓎᓜᓎᓕᓎᓌᓝᒉᒪᓕᓕᒉᒶᓎᓖᓋᓎᓛᓜ");
 			this.transparentButtonUnselectAll.Click += new System.EventHandler(this.btnUnSelectAll_Click);
 			// 
 			// buttonCancel
@@ -158,7 +158,7 @@ namespace Dundas.Olap.WinUIControls
 			this.transparentButtonCollapseLevel.Size = new System.Drawing.Size(20, 20);
 			this.transparentButtonCollapseLevel.TabIndex = 9;
 			this.transparentButtonCollapseLevel.Text = StringDecoder.Decode("ᒭ");
-			this.transparentButtonCollapseLevel.SetTooltip(StringDecoder.Decode("ᒵᓎᓟᓎᓕᒉᒭᓘᓠᓗ"));
+			this.transparentButtonCollapseLevel.ToolTipText = StringDecoder.Decode("ᒵᓎᓟᓎᓕᒉᒭᓘᓠᓗ");
 			this.transparentButtonCollapseLevel.Click += new System.EventHandler(this.btnDrillDown_Click);
 			// 
 			// transparentButtonExpandLevel
@@ -169,7 +169,7 @@ namespace Dundas.Olap.WinUIControls
 			this.transparentButtonExpandLevel.Name = StringDecoder.Decode("ᓋᓞᓝᓝᓘᓗᒵᓎᓟᓎᓕᒾᓙ");
 			this.transparentButtonExpandLevel.Size = new System.Drawing.Size(20, 20);
 			this.transparentButtonExpandLevel.TabIndex = 8;
-			this.transparentButtonExpandLevel.SetTooltip(StringDecoder.Decode("ᒵᓎᓟᓎᓕᒉᒾᓙ"));
+			this.transparentButtonExpandLevel.ToolTipText = StringDecoder.Decode("ᒵᓎᓟᓎᓕᒉᒾᓙ");
 			this.transparentButtonExpandLevel.Click += new System.EventHandler(this.btnDrillUp_Click);
 			// 
 			// transparentButtonSortMembers
@@ -180,7 +180,7 @@ namespace Dundas.Olap.WinUIControls
 			this.transparentButtonSortMembers.Name = StringDecoder.Decode("ᓒᓖᓊᓐᓎᒫᓞᓝᓝᓘᓗᒼᓘᓛᓝᒶᓎᓖᓋᓎᓛᓜ");
 			this.transparentButtonSortMembers.Size = new System.Drawing.Size(20, 20);
 			this.transparentButtonSortMembers.TabIndex = 10;
-			this.transparentButtonSortMembers.SetTooltip(StringDecoder.Decode("ᒼᓘᓛᓝᓒᓗᓐᒉᒭᓒᓜᓊᓋᓕᓎᓍ"));
+			this.transparentButtonSortMembers.ToolTipText = StringDecoder.Decode("ᒼᓘᓛᓝᓒᓗᓐᒉᒭᓒᓜᓊᓋᓕᓎᓍ");
 			this.transparentButtonSortMembers.Click += new System.EventHandler(this.btnExpandLevel_Click);
 			// 
 			// timer_closeForm
@@ -916,7 +916,7 @@ namespace Dundas.Olap.WinUIControls
 
 			if (tbutton != null)
 			{
-				this.toolTip.SetToolTip(tbutton, tbutton.GetTooltip());
+				this.toolTip.SetToolTip(tbutton, tbutton.ToolTipText);
 			}
 		}
 
