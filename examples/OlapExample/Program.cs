@@ -72,6 +72,7 @@ namespace OlapExample
 			cube.AddDimension("Date", "Year", "Quarter");
 			cube.AddMeasure("Sales");
 			cube.AddMeasure("Quantity");
+			cube.AddNamedSet("Big Cities", "[Geography].[North].[Chicago]", "[Geography].[South].[Dallas]");
 			Manager.DataProvider = new InMemoryDataProvider("Sales", InMemoryDataProvider.ReadCsv(dataFile), cube);
 
 			// The first report: years and the sales measure on the columns, product categories on the rows.

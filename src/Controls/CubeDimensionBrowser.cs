@@ -557,7 +557,7 @@ namespace Dundas.Olap.WinUIControls {
 
 				if(node.NodeFont != drawFieldFont)
 				{
-					node.NodeFont = drawFieldFont;
+					node.NodeFont = drawFieldFont ?? base.Font;
 					string text = node.Text;
 					node.Text = string.Empty;
 					node.Text = text;

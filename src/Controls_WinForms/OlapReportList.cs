@@ -39,11 +39,13 @@ namespace Dundas.Olap.WinUIControls
                     if (olapManager != null)
                     {
                         olapManager.OlapReportsChanged -= new OlapManager.OlapReportsChangedEventHandler(ManagerReportListChanged);
+                        olapManager.CurrentOlapReportChanged -= new OlapManager.CurrentOlapReportChangedEventHandler(ManagerCurrentReportChanged);
                     }
                     olapManager = value;
                     if (olapManager != null)
                     {
                         olapManager.OlapReportsChanged += new OlapManager.OlapReportsChangedEventHandler(ManagerReportListChanged);
+                        olapManager.CurrentOlapReportChanged += new OlapManager.CurrentOlapReportChangedEventHandler(ManagerCurrentReportChanged);
                         FillReportList();
                         olapManager.LocalizationManager.RegisterLocalizableControl(this);
                     }
@@ -288,6 +290,7 @@ namespace Dundas.Olap.WinUIControls
             if (olapManager != null)
             {
                 olapManager.OlapReportsChanged -= new OlapManager.OlapReportsChangedEventHandler(ManagerReportListChanged);
+                olapManager.CurrentOlapReportChanged -= new OlapManager.CurrentOlapReportChangedEventHandler(ManagerCurrentReportChanged);
                 olapManager = null;
             }
             base.Dispose(disposing);
@@ -537,6 +540,17 @@ namespace Dundas.Olap.WinUIControls
             }
         }
 
+        private void ManagerCurrentReportChanged(object sender, ReportEventArgs e)
+        {
+            foreach (ListViewItem item in this.listView.Items)
+            {
+                if (item.Tag == e.Report && !item.Selected)
+                {
+                    item.Selected = true;
+                }
+            }
+        }
+
         private void listView_SizeChanged(object sender, EventArgs e)
         {
             columnHeader.Width = listView.ClientSize.Width;
@@ -768,7 +782,7 @@ namespace Dundas.Olap.WinUIControls
             {
                 this.listView.BeginUpdate();
                 this.lastReportName = string.Empty;
-                string currentReportName = string.Empty;
+                string currentReportName = this.selectedIndex < 0 ? this.olapManager.CurrentOlapReport.Name : string.Empty;
                 this.listView.Items.Clear();
                 foreach (OlapReport report in this.olapManager.OlapReports)
                 {

@@ -462,6 +462,10 @@ namespace Dundas.Olap.WinUIControls
         private void mouseDown(object sender, MouseEventArgs e)
 		{
             dropPoint = new Point(e.X, e.Y);
+			// Mono's DataGridView raises no RowHeaderMouseClick
+			DataGridView.HitTestInfo hit = grid.HitTest(e.X, e.Y);
+			if (hit.Type == DataGridViewHitTestType.RowHeader && Type.GetType("Mono.Runtime") != null)
+				grid_RowHeaderMouseClick(grid, new DataGridViewCellMouseEventArgs(-1, hit.RowIndex, e.X, e.Y, e));
 		}
 
 		private void Model_Changed(object sender, EventArgs e)
@@ -609,6 +613,8 @@ namespace Dundas.Olap.WinUIControls
 
             grid.RowTemplate.DefaultCellStyle.ApplyStyle(cellStyle);
 
+			// Mono: a minimum height would otherwise replace the unset (font based) height
+			grid.RowTemplate.Height=grid.RowTemplate.Height;
 			grid.RowTemplate.MinimumHeight=(int)Math.Ceiling(sz.Height);
 			
 			DataTable workTable = ctrl.ExportTable();
@@ -645,7 +651,7 @@ namespace Dundas.Olap.WinUIControls
 
 			for (int i=0;i<grid.Columns.Count;i++)
 			{
-				grid.Columns[i].Width=0;
+				grid.Columns[i].Width=grid.Columns[i].MinimumWidth;
                 grid.Columns[i].AutoSizeMode=DataGridViewAutoSizeColumnMode.AllCellsExceptHeader;
 				grid.Columns[i].ValueType=typeof(object);
 				grid.Columns[i].HeaderText=string.Empty;
@@ -2232,6 +2238,8 @@ namespace Dundas.Olap.WinUIControls
 				Point offset = new Point(0, grid.ColumnHeadersHeight);
 				if (ctrl.GetRowHeaders().GetItems().Count > e.RowIndex)
 				{
+					// Mono clears each row's header before painting it: the parents are painted again
+					ctrl.GetRowHeaders().ResetPaintedFlags();
 					PaintHeaderChain(e.RowIndex, ctrl.GetRowHeaders(), e.Graphics, offset);
 				}
 				else
@@ -2690,6 +2698,7 @@ namespace Dundas.Olap.WinUIControls
 				if (desc2 != null)
 				{
 					desc2.ShowAllParentLevels=!desc2.ShowAllParentLevels;
+					ctrl.GetOlapManager().LoadData();
 				}
 			}
 		}
@@ -3086,6 +3095,8 @@ namespace Dundas.Olap.WinUIControls
             olapGrid.isAsync = false;
             olapGrid.ctrl.Refresh();
             olapGrid.RebuildGrid();
+            // the shared styles lay out this grid again, not the printing grid that is disposed after printing
+            ctrl.ApplyStyles(this);
             return olapGrid;
         }
 
@@ -3956,7 +3967,11 @@ namespace Dundas.Olap.WinUIControls
 		/// </summary>
 		public void OnLocalized(object sender, EventArgs e)
 		{
+			miDrillUp.Text = drillUpTextFormat;
+			miDrillDown.Text = drillDownTextFormat;
 			MenuOrganizer.LocalizeMenuItems(Items, contextMenu.MenuItems);
+			drillUpTextFormat = miDrillUp.Text;
+			drillDownTextFormat = miDrillDown.Text;
 		}
 
 		#endregion

@@ -70,6 +70,13 @@ internal class OlapGridStyleRegistry
 		m_styleList.Add(@"Global", m_globalStyle);
 		m_styleList.Add(@"CornerHeaderCell", m_cornerCell);
 		m_styleList.Add(@"CellSubtotals", m_subtotalCell);
+		// the names the grid gives its styles
+		m_styleList.Add(@"ColumnHeader", m_headerCell);
+		m_styleList.Add(@"RowHeader", m_headerCell);
+		m_styleList.Add(@"Regular", m_dataCell);
+		m_styleList.Add(@"Interlaced", m_dataCell);
+		m_styleList.Add(@"Total", m_cornerCell);
+		m_styleList.Add(@"Title", m_subtotalCell);
 	}
 
 	/// <summary>
@@ -91,7 +98,8 @@ internal class OlapGridStyleRegistry
 			bool rightValue = true;
 			try
 			{
-				PropertyInfo propInfo = es.GetType().GetProperty(propName);
+				// the callers prefix the property names with "Cell"
+				PropertyInfo propInfo = es.GetType().GetProperty(propName.Substring(4), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 				object checkValue = propInfo.GetValue(es, null);
 				rightValue = checkValue.Equals(value);
 			}

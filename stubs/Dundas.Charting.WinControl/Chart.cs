@@ -1,18 +1,16 @@
 // Stand-in for the outside charting library (Dundas.Charting.WinControl): the chart control.
-// Written from the callers only. It keeps the object model's state so that it can be read back; it does no real
-// rendering: it paints a plain sketch (columns, axis labels, titles, legend) in the simple layout that HitTest uses.
+// Written from the callers only. It keeps the object model's state so that it can be read back; it does no rendering.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.IO;
 using System.Windows.Forms;
 
 namespace Dundas.Charting.WinControl
 {
 	/// <summary>
-	/// Chart control. Layout (pixels): visible titles 16 high from y = 10; a legend 100 wide at the right when
+	/// Chart control. Layout assumed by HitTest (pixels): visible titles 16 high from y = 10; a legend 100 wide at the right when
 	/// Legend.Enabled (entries 16 high from y = 10: the series shown in the legend, then Legend.CustomItems); the plot
 	/// rectangle (GetPlotRectangle) from x = 40; below it one 20-high row per RowIndex of the custom labels of the first
 	/// area's X axis. Point i of the k-th of m series of the first area covers X values [i + 0.5 + k/m, i + 0.5 + (k+1)/m).
@@ -22,6 +20,7 @@ namespace Dundas.Charting.WinControl
 		public delegate void CommandFiringEventHandler(object sender, CommandFiringArgs e);
 
 		internal PolylineAnnotation placing;
+		private bool placingPressed;
 		private ToolTip toolTip;
 		private string toolTipText = string.Empty;
 		private Color[] paletteCustomColors = new Color[0];
@@ -38,8 +37,6 @@ namespace Dundas.Charting.WinControl
 			this.Serializer = new ChartSerializer(this);
 			this.BorderSkin = new BorderSkinAttributes();
 			this.Palette = ChartColorPalette.Dundas;
-			this.SetStyle(ControlStyles.OptimizedDoubleBuffer | ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint |
-				ControlStyles.ResizeRedraw | ControlStyles.SupportsTransparentBackColor, true);
 			this.BackColor = Color.White;
 		}
 
@@ -120,16 +117,16 @@ namespace Dundas.Charting.WinControl
 		{
 		}
 
+		/// <summary>Writes a blank Width x Height bitmap filled with BackColor (as BMP whatever the format).</summary>
 		public void SaveAsImage(Stream imageStream, ChartImageFormat format)
 		{
 			using (Bitmap bitmap = new Bitmap(Math.Max(1, this.Width), Math.Max(1, this.Height)))
 			{
 				using (Graphics g = Graphics.FromImage(bitmap))
 				{
-					this.Draw(g);
+					g.Clear(this.BackColor);
 				}
-				bitmap.Save(imageStream, format == ChartImageFormat.Png ? ImageFormat.Png
-					: format == ChartImageFormat.Jpeg ? ImageFormat.Jpeg : ImageFormat.Bmp);
+				bitmap.Save(imageStream, System.Drawing.Imaging.ImageFormat.Bmp);
 			}
 			imageStream.Position = 0;
 		}
@@ -267,20 +264,10 @@ namespace Dundas.Charting.WinControl
 			this.Invalidate();
 		}
 
-		protected override void OnPaint(PaintEventArgs e)
-		{
-			this.Draw(e.Graphics);
-			base.OnPaint(e);
-		}
-
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
 			base.OnMouseDown(e);
-			if (this.placing != null && e.Button == MouseButtons.Left)
-			{
-				this.placing.points.Clear();
-				this.placing.points.Add(e.Location);
-			}
+			this.placingPressed = this.placing != null && e.Button == MouseButtons.Left;
 			if (e.Button == MouseButtons.Right && this.UI.ContextMenu.Enabled)
 			{
 				HitTestResult hit = this.HitTest(e.X, e.Y);
@@ -301,12 +288,6 @@ namespace Dundas.Charting.WinControl
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
 			base.OnMouseMove(e);
-			if (this.placing != null && e.Button == MouseButtons.Left && this.placing.points.Count > 0)
-			{
-				this.placing.points.Add(e.Location);
-				this.Invalidate();
-				return;
-			}
 			HitTestResult hit = this.HitTest(e.X, e.Y);
 			DataPoint point = hit.Object as DataPoint;
 			ToolTipEventArgs args = new ToolTipEventArgs(hit, point != null && point.ToolTip != null ? point.ToolTip : string.Empty);
@@ -325,8 +306,9 @@ namespace Dundas.Charting.WinControl
 		protected override void OnMouseUp(MouseEventArgs e)
 		{
 			base.OnMouseUp(e);
-			if (this.placing != null && e.Button == MouseButtons.Left && this.placing.points.Count > 0)
+			if (this.placing != null && e.Button == MouseButtons.Left && this.placingPressed)
 			{
+				this.placingPressed = false;
 				this.placing.EndPlacement();
 			}
 		}
@@ -338,114 +320,6 @@ namespace Dundas.Charting.WinControl
 				this.toolTip.Dispose();
 			}
 			base.Dispose(disposing);
-		}
-
-		private static void DrawBorder(Graphics g, Rectangle r, Color color, ChartDashStyle style, int width)
-		{
-			if (style != ChartDashStyle.NotSet && width > 0)
-			{
-				using (Pen pen = new Pen(color, width))
-				{
-					g.DrawRectangle(pen, r.X + width / 2, r.Y + width / 2, r.Width - width, r.Height - width);
-				}
-			}
-		}
-
-		private static void Fill(Graphics g, Color color, RectangleF r)
-		{
-			using (Brush brush = new SolidBrush(color.IsEmpty ? Color.Gray : color))
-			{
-				g.FillRectangle(brush, r);
-			}
-		}
-
-		/// <summary>Paints the sketch of the chart in the layout of HitTest.</summary>
-		private void Draw(Graphics g)
-		{
-			Rectangle bounds = new Rectangle(0, 0, Math.Max(1, this.Width), Math.Max(1, this.Height));
-			Rectangle inner = Rectangle.Inflate(bounds, this.BorderSkin.SkinStyle == BorderSkinStyle.None ? 0 : -4, this.BorderSkin.SkinStyle == BorderSkinStyle.None ? 0 : -4);
-			g.Clear(this.BorderSkin.PageColor);
-			Fill(g, this.BackColor, inner);
-			DrawBorder(g, inner, this.BorderColor, this.BorderStyle, this.BorderWidth);
-			if (this.BorderSkin.SkinStyle != BorderSkinStyle.None)
-			{
-				DrawBorder(g, bounds, this.BorderSkin.FrameBorderColor, this.BorderSkin.FrameBorderStyle, this.BorderSkin.FrameBorderWidth);
-			}
-			if (this.ChartAreas.Count == 0)
-			{
-				return;
-			}
-			StringFormat center = new StringFormat();
-			center.Alignment = StringAlignment.Center;
-			center.LineAlignment = StringAlignment.Center;
-			center.Trimming = StringTrimming.EllipsisCharacter;
-			int top = 10;
-			foreach (Title t in this.Titles)
-			{
-				if (t.Visible)
-				{
-					g.DrawString(t.Text, this.Font, Brushes.Black, new RectangleF(0, top, this.Width, 16), center);
-					top += 16;
-				}
-			}
-			Rectangle plot = this.GetPlotRectangle();
-			Axis axisX = this.ChartAreas[0].AxisX, axisY = this.ChartAreas[0].AxisY;
-			List<Series> series = this.ChartAreas[0].GetSeries();
-			g.SetClip(plot);
-			for (int k = 0; k < series.Count; k++)
-			{
-				for (int i = 0; i < series[k].Points.Count; i++)
-				{
-					DataPoint p = series[k].Points[i];
-					float left = axisX.ValueToPixel(i + 0.6 + 0.8 * k / series.Count, plot);
-					float right = axisX.ValueToPixel(i + 0.6 + 0.8 * (k + 1) / series.Count, plot);
-					float y0 = axisY.ValueToPixel(Math.Max(0, p.YValues[0]), plot), y1 = axisY.ValueToPixel(Math.Min(0, p.YValues[0]), plot);
-					if (!p.Empty)
-					{
-						Fill(g, p.Color, new RectangleF(left, y0, right - left, y1 - y0));
-					}
-				}
-			}
-			g.ResetClip();
-			g.DrawRectangle(Pens.Gray, plot);
-			foreach (CustomLabel label in axisX.CustomLabels)
-			{
-				float left = Math.Max(plot.Left, axisX.ValueToPixel(label.From, plot)), right = Math.Min(plot.Right, axisX.ValueToPixel(label.To, plot));
-				if (right > left)
-				{
-					RectangleF r = new RectangleF(left, plot.Bottom + 20 * label.RowIndex, right - left, 20);
-					g.DrawRectangle(Pens.Gray, r.X, r.Y, r.Width, r.Height);
-					int index = this.Images.GetIndex(label.Image);
-					if (index >= 0 && this.Images[index].Image != null)
-					{
-						g.DrawImage(this.Images[index].Image, left + 2, r.Y + 4);
-						r = new RectangleF(left + 16, r.Y, r.Width - 16, r.Height);
-					}
-					g.DrawString(label.Text, this.Font, Brushes.Black, r, center);
-				}
-			}
-			if (this.Legend.Enabled)
-			{
-				List<object> entries = this.GetLegendEntries();
-				for (int i = 0; i < entries.Count; i++)
-				{
-					Series s = entries[i] as Series;
-					LegendItem item = entries[i] as LegendItem;
-					Fill(g, s != null ? s.Color : item.Color, new RectangleF(this.Width - 98, 13 + 16 * i, 10, 10));
-					g.DrawString(s != null ? s.LegendText ?? s.Name : item.Name, this.Font, Brushes.Black, this.Width - 85, 10 + 16 * i);
-				}
-			}
-			foreach (Annotation annotation in this.Annotations)
-			{
-				PolylineAnnotation line = annotation as PolylineAnnotation;
-				if (line != null && line.points.Count > 1)
-				{
-					using (Pen pen = new Pen(line.LineColor, line.LineWidth))
-					{
-						g.DrawLines(pen, line.points.ToArray());
-					}
-				}
-			}
 		}
 	}
 }

@@ -1,7 +1,6 @@
 // Stand-in for the outside charting library (Dundas.Charting.WinControl): titles, legends, annotations, images,
 // hit-test results and event arguments. Written from the callers only; it keeps state; no real rendering.
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Drawing;
 
@@ -126,8 +125,6 @@ namespace Dundas.Charting.WinControl
 	/// <summary>A line drawn with the mouse: between BeginPlacement and the next left-button release (or EndPlacement).</summary>
 	public class PolylineAnnotation : Annotation
 	{
-		internal List<Point> points = new List<Point>();
-
 		public Color LineColor { get; set; }
 		public int LineWidth { get; set; }
 		public int ShadowOffset { get; set; }

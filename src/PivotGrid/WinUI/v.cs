@@ -1573,6 +1573,8 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         currentOrdinal = 0;
         offsets.Clear();
         dimensionsByName = new Dictionary<string, DD>();
+        // a descriptor's level may have changed since the last refresh
+        filterDimensionDescriptorLevel.Clear();
         foreach (DataAxisType axisType in Enum.GetValues(typeof(DataAxisType)))
         {
             foreach (DD dimension in olapManager.GetAxisDescriptor(axisType).Dimensions)

@@ -364,13 +364,13 @@ namespace Dundas.Olap.WinUIControls
 			// m_drillUpMenuItem
 			// 
 			this.m_drillUpMenuItem.Index = 0;
-			this.m_drillUpMenuItem.Text = "Drill Up \"{0}\"";
+			this.m_drillUpMenuItem.Text = "Drill Up {0}";
 			this.m_drillUpMenuItem.Click += new System.EventHandler(this.OnDrillUp);
 			// 
 			// m_drillDownMenuItem
 			// 
 			this.m_drillDownMenuItem.Index = 1;
-			this.m_drillDownMenuItem.Text = "Drill Down \"{0}\"";
+			this.m_drillDownMenuItem.Text = "Drill Down {0}";
 			this.m_drillDownMenuItem.Click += new System.EventHandler(this.OnDrillDown);
 			// 
 			// m_m2

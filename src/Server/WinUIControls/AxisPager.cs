@@ -94,11 +94,11 @@ namespace Dundas.Olap.WinUIControls
         }
 
         /// <summary>
-        /// Returns the number of pages of the axis; 0 when paging is off.
+        /// Returns the number of pages of the axis; 0 when paging is off or on the slicer.
         /// </summary>
         internal int GetPageCount()
         {
-            if (this.olapManager == null || this.olapManager.CellSetPaging.PageSize <= 0)
+            if (this.olapManager == null || this.olapManager.CellSetPaging.PageSize <= 0 || this.axisType == DataAxisType.SlicerAxis)
             {
                 return 0;
             }

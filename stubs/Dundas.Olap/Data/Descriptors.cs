@@ -162,9 +162,11 @@ namespace Dundas.Olap.Data
 		public bool SortBreaksHierarchy { get; set; }
 		public string SortMeasure { get; set; }
 
+		// The editor shows FilterTopBottomValue in an up-down box that starts at 1, so an unset filter holds 10 (percent).
 		public MemberSortingAndFiltering()
 		{
 			FilterTopBottomMeasure = FilterMeasure = SortMeasure = string.Empty;
+			FilterTopBottomValue = 10;
 		}
 
 		public MemberSortingAndFiltering Clone() { return (MemberSortingAndFiltering)MemberwiseClone(); }

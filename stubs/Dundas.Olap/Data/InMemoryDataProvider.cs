@@ -175,7 +175,7 @@ namespace Dundas.Olap.Data
 			return Execute(nonEmptyOnly, axes, slicer, null);
 		}
 
-		// expandedTuples: Tuple.ToUniqueString() of drilled-down tuples; their children follow them on the axis.
+		// expandedTuples: Tuple.ToUniqueString() of drilled-down tuples; their children take their place on the axis.
 		public CellSet ExecuteCellSet(string cubeName, CubeDataSchema schema, bool nonEmptyOnly, AxisDescriptorCollection axes, AxisDescriptor slicer, bool flag, ICollection<string> expandedTuples)
 		{
 			CellSet cs = Execute(nonEmptyOnly, axes, slicer, expandedTuples);
@@ -388,13 +388,15 @@ namespace Dundas.Olap.Data
 				foreach (Member[] t in group)
 				{
 					Member m = t[pos];
-					if (pos == lists.Count - 1)
+					// a drilled-down member is replaced by its children
+					bool drilled = q.expanded != null && q.expanded.Contains(Key(t)) && m.children.Count > 0;
+					if (!drilled && pos == lists.Count - 1)
 						result.Add(t);
-					else
+					else if (!drilled)
 						emit(pos + 1, t, roots[pos + 1]);
 					List<Member> children;
 					children = kids[pos].TryGetValue(m, out children) ? new List<Member>(children) : new List<Member>();
-					if (q.expanded != null && q.expanded.Contains(Key(t)))
+					if (drilled)
 						children.AddRange(m.children.Where(c => !children.Contains(c)));
 					if (children.Count > 0)
 						emit(pos, prefix, children);
@@ -431,7 +433,25 @@ namespace Dundas.Olap.Data
 			}
 			if (sorting && sf.SortBreaksHierarchy)
 				CubeDataSchema.StableSort(result, order);
+
+			// Grand total after the members: the (All) member of each dimension, with each measure of the axis.
+			List<List<Member>> totals = lists.Select(l => measureValues.ContainsKey(l[0]) ? l.Distinct().ToList() : new List<Member> { Top(l[0]) }).ToList();
+			if (result.Count > 0 && lists.Any(l => !measureValues.ContainsKey(l[0])) && totals.All(l => l[0] != null) && !lists.Any(l => l.Any(m => m.IsTopLevelMember)))
+			{
+				IEnumerable<Member[]> cross = new[] { new Member[0] };
+				foreach (List<Member> l in totals)
+					cross = cross.SelectMany(t => l.Select(m => t.Concat(new[] { m }).ToArray())).ToList();
+				result.AddRange(cross);
+			}
 			return result;
+		}
+
+		// The (All) member above m, null if its hierarchy has none.
+		static Member Top(Member m)
+		{
+			while (m.ParentMember != null)
+				m = m.ParentMember;
+			return m.IsTopLevelMember ? m : null;
 		}
 
 		static bool Test(MemberSortingAndFiltering sf, double v)

@@ -2,8 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 
@@ -20,20 +18,21 @@ namespace Dundas.Olap.Manager
 	/// <summary>An original text (Value) and its localized text (Text).</summary>
 	public class LocalizationInfo
 	{
-		string value, text;
-
 		public LocalizationInfo(string value, string text)
 		{
-			this.value = value;
-			this.text = text;
+			Value = value;
+			Text = text;
 		}
 
-		public string Value { get { return value; } }
-		public string Text { get { return text; } }
-		public override string ToString() { return text; }
+		public string Value { get; private set; }
+		public string Text { get; private set; }
+		public override string ToString() { return Text; }
 	}
 
-	/// <summary>Which properties of which control types are localized (Type -> ArrayList of property names).</summary>
+	/// <summary>
+	/// Which texts of a control are saved: Text and ToolTipText of the control and its named children, plus
+	/// ClassPropertyHash[type], minus ExcludePropertyHash[type]; subtrees of ExcludeTypes are skipped.
+	/// </summary>
 	public class LocalizationParams
 	{
 		public Dictionary<Type, ArrayList> ClassPropertyHash = new Dictionary<Type, ArrayList>();
@@ -44,10 +43,11 @@ namespace Dundas.Olap.Manager
 	}
 
 	/// <summary>
-	/// Saves the texts of the registered controls to XML and applies texts loaded from XML. Format:
+	/// Saves the texts of the registered controls to XML and applies loaded texts. Format:
 	/// &lt;Localization&gt;&lt;Control Type="OlapGrid"&gt;&lt;Dialog Type="OlapGrid"&gt;
 	/// &lt;Text Path="child/grandchild" Property="Text"&gt;text&lt;/Text&gt; &lt;Item Value="original"&gt;text&lt;/Item&gt;
-	/// &lt;/Dialog&gt;...&lt;/Control&gt;...&lt;/Localization&gt;. Path "" is the control itself; Item entries are the control's Items list.
+	/// &lt;/Dialog&gt;...&lt;/Control&gt;...&lt;/Localization&gt;. Path "" is the control itself; Item entries are the
+	/// control's public Items list (List&lt;LocalizationInfo&gt;), which its OnLocalized applies to its menus.
 	/// </summary>
 	public class LocalizationManager
 	{
@@ -55,18 +55,23 @@ namespace Dundas.Olap.Manager
 		XmlDocument document;
 		ILocalizableControl saving;
 
-		/// <summary>When true and CultureXmlPath is set, texts are loaded from that file on first need.</summary>
+		/// <summary>When true, the texts are loaded from the file at CultureXmlPath on first need.</summary>
 		public bool Enabled;
 		public string CultureXmlPath = string.Empty;
 
+		/// <summary>Adds the control; when texts are loaded it gets them at once.</summary>
 		public void RegisterLocalizableControl(ILocalizableControl control)
 		{
-			controls.RemoveAll(IsDisposed);
 			if (!controls.Contains(control))
 			{
 				controls.Add(control);
 			}
-			if (GetDocument() != null)
+			if (Enabled && document == null)
+			{
+				document = new XmlDocument();
+				document.Load(CultureXmlPath);
+			}
+			if (document != null)
 			{
 				Apply(control);
 			}
@@ -76,55 +81,42 @@ namespace Dundas.Olap.Manager
 		public XmlDocument SaveLocalization()
 		{
 			XmlDocument doc = new XmlDocument();
-			XmlElement root = doc.CreateElement("Localization");
-			doc.AppendChild(root);
-			foreach (ILocalizableControl control in controls.ToArray())
+			doc.AppendChild(doc.CreateElement("Localization"));
+			foreach (ILocalizableControl control in controls)
 			{
-				if (IsDisposed(control))
-				{
-					continue;
-				}
 				XmlElement element = doc.CreateElement("Control");
 				element.SetAttribute("Type", control.GetType().Name);
-				root.AppendChild(element);
+				doc.DocumentElement.AppendChild(element);
 				saving = control;
-				try
-				{
-					control.SaveLocalization(element);
-				}
-				finally
-				{
-					saving = null;
-				}
+				control.SaveLocalization(element);
 			}
+			saving = null;
 			return doc;
 		}
 
-		/// <summary>Applies the texts of a document made by SaveLocalization to the registered controls, then calls their OnLocalized.</summary>
+		/// <summary>Applies the texts of a document made by SaveLocalization to every registered control.</summary>
 		public void LoadLocalization(XmlDocument doc)
 		{
-			if (doc.DocumentElement == null || doc.DocumentElement.Name != "Localization")
-			{
-				throw new XmlException("Not a localization document.");
-			}
 			document = doc;
-			foreach (ILocalizableControl control in controls.ToArray())
+			foreach (ILocalizableControl control in controls)
 			{
-				if (!IsDisposed(control))
-				{
-					Apply(control);
-				}
+				Apply(control);
 			}
 		}
 
-		/// <summary>Writes the texts of a control and its named children into a new Dialog element under parent.</summary>
+		void Apply(ILocalizableControl control)
+		{
+			LoadControl((Control)control);
+			control.OnLocalized(this, EventArgs.Empty);
+		}
+
+		/// <summary>Writes a Dialog element with the texts of the control (by the Parameters of the control being saved).</summary>
 		public void SaveControl(XmlElement parent, Control control)
 		{
 			XmlElement dialog = parent.OwnerDocument.CreateElement("Dialog");
 			dialog.SetAttribute("Type", control.GetType().Name);
 			parent.AppendChild(dialog);
-			ILocalizableControl owner = saving != null ? saving : control as ILocalizableControl;
-			SaveTexts(dialog, control, string.Empty, owner != null ? owner.Parameters : new LocalizationParams());
+			SaveTexts(dialog, control, string.Empty, (saving ?? (ILocalizableControl)control).Parameters);
 			List<LocalizationInfo> items = GetItems(control);
 			if (items != null)
 			{
@@ -138,92 +130,43 @@ namespace Dundas.Olap.Manager
 			}
 		}
 
-		/// <summary>Applies the loaded texts saved for this control's type.</summary>
+		/// <summary>Applies the first loaded Dialog saved for the control's type: Text entries by path, Item entries to Items.</summary>
 		public void LoadControl<T>(T control) where T : Control
 		{
-			XmlDocument doc = GetDocument();
-			if (doc != null)
+			XmlNode dialog = document == null ? null : document.SelectSingleNode("//Dialog[@Type='" + control.GetType().Name + "']");
+			if (dialog == null)
 			{
-				foreach (XmlElement dialog in doc.GetElementsByTagName("Dialog"))
-				{
-					if (dialog.GetAttribute("Type") == control.GetType().Name)
-					{
-						ApplyDialog(dialog, control);
-						break;
-					}
-				}
+				return;
 			}
-		}
-
-		XmlDocument GetDocument()
-		{
-			if (document == null && Enabled && !string.IsNullOrEmpty(CultureXmlPath))
+			List<LocalizationInfo> items = GetItems(control);
+			foreach (XmlElement entry in dialog.SelectNodes("*"))
 			{
-				XmlDocument doc = new XmlDocument();
-				doc.Load(CultureXmlPath);
-				document = doc;
-			}
-			return document;
-		}
-
-		void Apply(ILocalizableControl control)
-		{
-			string type = control.GetType().Name;
-			foreach (XmlElement element in document.DocumentElement.ChildNodes.OfType<XmlElement>())
-			{
-				if (element.GetAttribute("Type") != type || !(control is Control))
+				if (entry.Name == "Item")
 				{
-					continue;
-				}
-				foreach (XmlElement dialog in element.ChildNodes.OfType<XmlElement>())
-				{
-					if (dialog.Name == "Dialog" && dialog.GetAttribute("Type") == type)
-					{
-						ApplyDialog(dialog, (Control)control);
-					}
-				}
-			}
-			control.OnLocalized(this, EventArgs.Empty);
-		}
-
-		static void ApplyDialog(XmlElement dialog, Control root)
-		{
-			List<LocalizationInfo> items = GetItems(root);
-			foreach (XmlElement entry in dialog.ChildNodes.OfType<XmlElement>())
-			{
-				if (entry.Name == "Text")
-				{
-					Control target = root;
-					foreach (string name in entry.GetAttribute("Path").Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
-					{
-						target = target != null ? target.Controls[name] : null;
-					}
-					PropertyInfo property = target != null ? FindProperty(target.GetType(), entry.GetAttribute("Property"), typeof(string)) : null;
-					if (property != null && property.CanWrite)
-					{
-						property.SetValue(target, entry.InnerText, null);
-					}
-				}
-				else if (entry.Name == "Item" && items != null)
-				{
-					string value = entry.GetAttribute("Value");
-					int index = items.FindIndex(delegate(LocalizationInfo info) { return info.Value == value; });
+					int index = items.FindIndex(delegate(LocalizationInfo info) { return info.Value == entry.GetAttribute("Value"); });
 					if (index >= 0)
 					{
-						items[index] = new LocalizationInfo(value, entry.InnerText);
+						items[index] = new LocalizationInfo(entry.GetAttribute("Value"), entry.InnerText);
 					}
+					continue;
+				}
+				Control target = control;
+				foreach (string name in entry.GetAttribute("Path").Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+				{
+					target = target == null ? null : target.Controls[name];
+				}
+				if (target != null)
+				{
+					target.GetType().GetProperty(entry.GetAttribute("Property"), typeof(string)).SetValue(target, entry.InnerText, null);
 				}
 			}
 		}
 
 		static void SaveTexts(XmlElement dialog, Control control, string path, LocalizationParams parameters)
 		{
-			foreach (Type type in parameters.ExcludeTypes)
+			if (parameters.ExcludeTypes.Exists(delegate(Type type) { return type.IsInstanceOfType(control); }))
 			{
-				if (type.IsInstanceOfType(control))
-				{
-					return;
-				}
+				return;
 			}
 			List<string> names = new List<string>();
 			// Text of input controls is data, not a label.
@@ -231,30 +174,25 @@ namespace Dundas.Olap.Manager
 			{
 				names.Add("Text");
 			}
+			names.Add("ToolTipText");
 			foreach (KeyValuePair<Type, ArrayList> pair in parameters.ClassPropertyHash)
 			{
 				if (pair.Key.IsInstanceOfType(control))
 				{
-					foreach (string name in pair.Value)
-					{
-						names.Add(name);
-					}
+					names.AddRange((string[])pair.Value.ToArray(typeof(string)));
 				}
 			}
 			foreach (KeyValuePair<Type, ArrayList> pair in parameters.ExcludePropertyHash)
 			{
 				if (pair.Key.IsInstanceOfType(control))
 				{
-					foreach (string name in pair.Value)
-					{
-						names.Remove(name);
-					}
+					names.RemoveAll(pair.Value.Contains);
 				}
 			}
 			foreach (string name in names)
 			{
-				PropertyInfo property = FindProperty(control.GetType(), name, typeof(string));
-				string text = property != null && property.CanRead ? (string)property.GetValue(control, null) : null;
+				System.Reflection.PropertyInfo property = control.GetType().GetProperty(name, typeof(string));
+				string text = property == null ? null : (string)property.GetValue(control, null);
 				if (!string.IsNullOrEmpty(text))
 				{
 					XmlElement entry = dialog.OwnerDocument.CreateElement("Text");
@@ -275,27 +213,8 @@ namespace Dundas.Olap.Manager
 
 		static List<LocalizationInfo> GetItems(Control control)
 		{
-			PropertyInfo property = FindProperty(control.GetType(), "Items", typeof(List<LocalizationInfo>));
-			return property != null ? (List<LocalizationInfo>)property.GetValue(control, null) : null;
-		}
-
-		// The most derived declaration (a "new" property hides the base one).
-		static PropertyInfo FindProperty(Type type, string name, Type propertyType)
-		{
-			for (; type != null; type = type.BaseType)
-			{
-				PropertyInfo property = type.GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-				if (property != null)
-				{
-					return property.PropertyType == propertyType ? property : null;
-				}
-			}
-			return null;
-		}
-
-		static bool IsDisposed(ILocalizableControl control)
-		{
-			return control is Control && ((Control)control).IsDisposed;
+			System.Reflection.PropertyInfo property = control.GetType().GetProperty("Items", typeof(List<LocalizationInfo>));
+			return property == null ? null : (List<LocalizationInfo>)property.GetValue(control, null);
 		}
 	}
 }

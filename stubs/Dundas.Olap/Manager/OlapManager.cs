@@ -48,6 +48,7 @@ namespace Dundas.Olap.Manager
 		OlapReport currentReport = new OlapReport();
 		List<IToolbarClient> toolbarClients = new List<IToolbarClient>();
 		List<IToolbarControl> toolbarControls = new List<IToolbarControl>();
+		System.Windows.Forms.Timer toolbarWatch;
 		List<KpiImage> kpiImages = new List<KpiImage>();
 
 		class KpiImage
@@ -101,6 +102,7 @@ namespace Dundas.Olap.Manager
 		{
 			toolbarClients.Clear();
 			toolbarControls.Clear();
+			WatchToolbarClients(null, null);
 			CellSetChanged = null;
 			DataSchemaChanged = null;
 			CurrentCubeChanged = null;
@@ -574,6 +576,13 @@ namespace Dundas.Olap.Manager
 					toolbarControls.Add(toolbar);
 				}
 				toolbar.Invalidate();
+				if (toolbarWatch == null)
+				{
+					toolbarWatch = new System.Windows.Forms.Timer();
+					toolbarWatch.Interval = 100;
+					toolbarWatch.Tick += WatchToolbarClients;
+					toolbarWatch.Start();
+				}
 			}
 			else if (!toolbarClients.Contains(client))
 			{
@@ -587,8 +596,30 @@ namespace Dundas.Olap.Manager
 			if (client is IToolbarControl)
 			{
 				toolbarControls.Remove((IToolbarControl)client);
+				WatchToolbarClients(null, null);
 			}
 			else if (toolbarClients.Remove(client))
+			{
+				InvalidateToolbars();
+			}
+		}
+
+		// Clients mark changed commands (a toggled state, say) with IsChanged; the toolbars then show them anew.
+		// Watched while there is a toolbar.
+		void WatchToolbarClients(object sender, EventArgs e)
+		{
+			if (toolbarControls.Count == 0 && toolbarWatch != null)
+			{
+				toolbarWatch.Dispose();
+				toolbarWatch = null;
+			}
+			bool changed = false;
+			foreach (IToolbarClient client in toolbarClients)
+			{
+				changed |= client.IsChanged;
+				client.IsChanged = false;
+			}
+			if (changed)
 			{
 				InvalidateToolbars();
 			}

@@ -210,6 +210,11 @@ namespace Dundas.Olap.Manager
 
 		protected override void InsertItem(int index, OlapReport item)
 		{
+			// A report added without a name (a new one) gets the first free "Report N".
+			for (int n = Count + 1; string.IsNullOrEmpty(item.Name); n++)
+			{
+				item.Name = this.Any(r => r.Name == "Report " + n) ? null : "Report " + n;
+			}
 			if (item.original == null)
 			{
 				item.original = item.Clone();

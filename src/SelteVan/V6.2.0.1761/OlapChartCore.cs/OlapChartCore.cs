@@ -652,9 +652,9 @@ namespace Dundas.Olap.WinUIControls
 			}
 
 			AxisDescriptor yAxisDescriptor = OlapManager.GetAxisDescriptor(DataAxisType.Row);
-			if(yAxisDescriptor == null || this.YAxisLabelProcessingList.Count <= yAxisDescriptor.Dimensions.Count)
+			if(yAxisDescriptor == null)
 			{
-				// Only add these if there are more label rows than dimensions on the row axis.
+				// Labels whose level has no label row are skipped below (a single measure on the axis has no row).
 				return;
 			}
 

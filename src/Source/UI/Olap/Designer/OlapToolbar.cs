@@ -497,6 +497,7 @@ namespace Dundas.Olap.WinUIControls
                     {
                         this.OlapManager.UnRegisterToolbarClient(this);
                         this.OlapManager.OlapReportsChanged -= new OlapManager.OlapReportsChangedEventHandler(OnOlapReportsChanged);
+                        this.OlapManager.CurrentOlapReportChanged -= new OlapManager.CurrentOlapReportChangedEventHandler(OnCurrentOlapReportChanged);
                     }
 
                     this.olapManager = value;
@@ -507,6 +508,7 @@ namespace Dundas.Olap.WinUIControls
 
                         this.OlapManager.RegisterToolbarClient(this);
                         this.OlapManager.OlapReportsChanged += new OlapManager.OlapReportsChangedEventHandler(OnOlapReportsChanged);
+                        this.OlapManager.CurrentOlapReportChanged += new OlapManager.CurrentOlapReportChangedEventHandler(OnCurrentOlapReportChanged);
                     }
                     else
                     {
@@ -524,6 +526,14 @@ namespace Dundas.Olap.WinUIControls
         void OnOlapReportsChanged(object sender, EventArgs e)
         {
             UpdateReportList();
+        }
+
+        /// <summary>
+        /// Called when the current report is changed (e.g. in a report list)
+        /// </summary>
+        void OnCurrentOlapReportChanged(object sender, ReportEventArgs e)
+        {
+            UpdateReportListIndex();
         }
 
         /// <summary>
@@ -812,7 +822,7 @@ namespace Dundas.Olap.WinUIControls
             if (this.ReportListSettings.AllowReportAdding)
             {
                 this.coolBar1.ImageList.Images.Add(Resources.olap_newreport, Color.Red);
-                CoolBarButton newButton = new CoolBarButton(StringDecoder.Decode("ᒻᓎᓗᓊᓖᓎᒉᒻᓎᓙᓘᓛᓝ"), false, this.coolBar1.ImageList.Images.Count - 1, true, CoolBarButtonStyle.Button);
+                CoolBarButton newButton = new CoolBarButton(StringDecoder.Decode("ᒷᓎᓠᒉᒻᓎᓙᓘᓛᓝ"), false, this.coolBar1.ImageList.Images.Count - 1, true, CoolBarButtonStyle.Button);
                 newButton.ToolTipText = newButton.Control.Text;
                 newButton.Control.BackColor = GetButtonBackColor();
                 if (!IsDesignMode())
@@ -1629,8 +1639,8 @@ namespace Dundas.Olap.WinUIControls
         /// <param name="pe">Paint event arguments</param>
         protected override void OnPaint(PaintEventArgs pe)
         {
-            // Check if Items has to be invalidated
-            UpdateToolbar();
+            // Check if Items has to be invalidated (after the paint: Mono paints the toolbar inside its transparent items' paint)
+            if (this.invalidateToolbar) BeginInvoke(new MethodInvoker(UpdateToolbar));
 
             if (ToolbarStyle == OlapToolbarStyle.Flat1 || ToolbarStyle == OlapToolbarStyle.Flat2)
             {

@@ -259,6 +259,8 @@ internal sealed class CoolBarItemCollection : CollectionBase
 		{
 			item.Owner = null;
 			_owner.Controls.Remove(item.Control);
+			// The items are not used again; a removed control would still get its queued paint under Mono
+			item.Control.Dispose();
 		}
 
 		base.OnClear();

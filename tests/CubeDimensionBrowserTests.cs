@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Dundas.Olap.Data;
+using Dundas.Olap.Manager;
+using OlapExample;
+using Xunit;
+
+namespace Dundas.Olap.WinUIControls.Tests
+{
+	/// <summary>
+	/// The cube browser of the example's form and the browser dialog of the grid's "Add Dimension..." menu.
+	/// </summary>
+	public class CubeDimensionBrowserTests
+	{
+		static IEnumerable<TreeNode> All(TreeNodeCollection nodes)
+		{
+			return nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(All(n.Nodes)));
+		}
+
+		static TreeNode Node(TreeView tree, string parent, string child)
+		{
+			return tree.Nodes.Cast<TreeNode>().Single(n => n.Text == parent).Nodes.Cast<TreeNode>().Single(n => n.Text == child);
+		}
+
+		static string Image(TreeNode node)
+		{
+			return node.TreeView.ImageList.Images.Keys[node.ImageIndex];
+		}
+
+		// Drops a tree item (what the tree hands to DoDragDrop) on a control at a client point, as the mouse does.
+		static void Drop(Control target, object item, Point client)
+		{
+			Point screen = target.PointToScreen(client);
+			DragEventArgs e = new DragEventArgs(new DataObject(item), 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.None);
+			IDropTarget drop = target;
+			drop.OnDragEnter(e);
+			drop.OnDragOver(e);
+			Assert.Equal(DragDropEffects.Copy, e.Effect);
+			drop.OnDragDrop(e);
+			Application.DoEvents();
+		}
+
+		static string[] Descriptors(OlapManager manager, DataAxisType axis)
+		{
+			return manager.GetAxisDescriptor(axis).Dimensions.Cast<DimensionDescriptor>()
+				.Select(d => string.Join(" ", new[] { d.DimensionName, d.LevelName }.Concat(d.Members.Cast<DimensionMemberDescriptor>().Select(m => m.MemberName)).Where(s => s.Length > 0))).ToArray();
+		}
+
+		// The member captions of each tuple of an axis of the current cell set, totals left out.
+		static string[] Tuples(OlapManager manager, int axis)
+		{
+			return manager.GetCurrentData().Axes[axis].TupleSet.Cast<Dundas.Olap.Data.Tuple>().Where(t => !t.Members.Any(m => m.IsTopLevelMember))
+				.Select(t => string.Join(" ", t.Members.Select(m => m.Caption))).ToArray();
+		}
+
+		static string[] GridRow(OlapGrid grid, int row)
+		{
+			return grid.GetGridView().Rows[row].Cells.Cast<DataGridViewCell>().Select(c => Convert.ToString(c.FormattedValue)).ToArray();
+		}
+
+		[Fact]
+		public void TheTreeShowsTheCubeWithTheImagesOfItsKindsAndTheReportsItemsBold()
+		{
+			using (MainForm form = TestForm.Show())
+			{
+				CubeDimensionBrowser tree = form.CubeBrowser;
+				Assert.Equal(new[] {
+					"Measures toolbar-MeasureCollection.bmp", "Sales toolbar-Measure.bmp", "Quantity toolbar-Measure.bmp",
+					"Named Sets toolbar-NamedSetFolderClosed.bmp", "Big Cities toolbar-NamedSet.bmp",
+					"Product toolbar-Dimension.bmp", "Category toolbar-DimensionLevel1.bmp", "Subcategory toolbar-DimensionLevel2.bmp",
+					"Geography toolbar-Dimension.bmp", "Region toolbar-DimensionLevel1.bmp", "City toolbar-DimensionLevel2.bmp",
+					"Date toolbar-Dimension.bmp", "Year toolbar-DimensionLevel1.bmp", "Quarter toolbar-DimensionLevel2.bmp" },
+					All(tree.Nodes).Select(n => n.Text + " " + Image(n)));
+				// the first report: Year and Sales on the columns, Category on the rows
+				Assert.Equal(new[] { "Measures", "Sales", "Product", "Category", "Date", "Year" }, All(tree.Nodes).Where(n => n.NodeFont.Bold).Select(n => n.Text));
+
+				TreeNode sets = tree.Nodes[1];
+				sets.Expand();
+				Assert.Equal("toolbar-NamedSetFolderOpen.bmp", Image(sets));
+				sets.Collapse();
+				Assert.Equal("toolbar-NamedSetFolderClosed.bmp", Image(sets));
+			}
+		}
+
+		[Fact]
+		public void DraggingALevelOntoTheRowsBuilderAddsItAndTheGridFollows()
+		{
+			using (MainForm form = TestForm.Show())
+			{
+				AxisBuilder rows = form.RowsBuilder;
+				Drop(rows, Node(form.CubeBrowser, "Geography", "Region").Tag, new Point(rows.Width - 2, rows.Height / 2));
+				Assert.Equal(new[] { "Product Category", "Geography [Geography].[Region]" }, Descriptors(form.Manager, DataAxisType.DataAxisRows));
+				Assert.Equal(new[] { "Accessories North", "Accessories South", "Bikes North", "Bikes South", "Clothing North", "Clothing South" }, Tuples(form.Manager, 1));
+				// Bikes in 2023, North: 1,000 + 5,000 + 2,000 + 1,000; South: 4,000 + 3,000 + 5,000 + 4,000
+				Assert.Contains("9,000", GridRow(form.Grid, 0));
+				Assert.Contains("16,000", GridRow(form.Grid, 0));
+				Assert.True(Node(form.CubeBrowser, "Geography", "Region").NodeFont.Bold);
+			}
+		}
+
+		[Fact]
+		public void DroppingAMeasureOnTheGridsDataAreaAddsItBesideTheReportsMeasure()
+		{
+			using (MainForm form = TestForm.Show())
+			{
+				Drop(form.Grid, Node(form.CubeBrowser, "Measures", "Quantity").Tag, new Point(form.Grid.Width - 10, form.Grid.Height - 10));
+				Assert.Equal(new[] { "Date Year", "Measures Sales Quantity" }, Descriptors(form.Manager, DataAxisType.DataAxisColumns));
+				Assert.Equal(new[] { "2023 Sales", "2023 Quantity", "2024 Sales", "2024 Quantity" }, Tuples(form.Manager, 0));
+				// the quantities of 2023: 8 rows of 1, 3, 1, 3 for each category
+				Assert.Equal(new[] { "16", "16", "16" }, GridRow(form.Grid, 1).Take(3));
+			}
+		}
+
+		[Fact]
+		public void PickingALevelInTheGridsAddDimensionBrowserAddsItToTheRows()
+		{
+			using (MainForm form = TestForm.Show())
+			{
+				// the axis of the header the menu was opened on (the rows axis is shown on top)
+				typeof(OlapGrid).GetField("dropAxis", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form.Grid, DataAxisType.DataAxisRows);
+				MenuItem add = (MenuItem)typeof(OlapGrid).GetField("miAddDimension", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form.Grid);
+				Exception error = null;
+				Timer timer = new Timer();
+				timer.Interval = 50;
+				timer.Tick += delegate
+				{
+					CubeDimensionsBrowserForm browser = Application.OpenForms.OfType<CubeDimensionsBrowserForm>().FirstOrDefault(f => f.Visible);
+					if (browser == null)
+						return;
+					timer.Stop();
+					try
+					{
+						CubeDimensionBrowser tree = browser.Controls.OfType<CubeDimensionBrowser>().Single();
+						tree.SelectedNode = Node(tree, "Geography", "City");
+						((Button)browser.AcceptButton).PerformClick();
+					}
+					catch (Exception e) { error = e; browser.DialogResult = DialogResult.Cancel; }
+				};
+				timer.Start();
+				add.PerformClick();
+				timer.Dispose();
+				Assert.Null(error);
+
+				Assert.Equal(new[] { "Product Category", "Geography [Geography].[City]" }, Descriptors(form.Manager, DataAxisType.DataAxisRows));
+				Assert.Equal(12, Tuples(form.Manager, 1).Length);
+				Assert.Equal("Bikes Chicago", Tuples(form.Manager, 1)[5]);
+				// Bikes in Chicago in 2023: 5,000 + 1,000
+				Assert.Contains("6,000", GridRow(form.Grid, 0));
+			}
+		}
+
+		[Fact]
+		public void TheBrowserForTheSlicerLeavesTheMeasuresOut()
+		{
+			using (MainForm form = TestForm.Show())
+			using (CubeDimensionsBrowserForm browser = new CubeDimensionsBrowserForm(form.Manager, DataAxisType.DataAxisSlicer))
+			{
+				browser.Show();
+				string[] roots = browser.Controls.OfType<CubeDimensionBrowser>().Single().Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+				Assert.DoesNotContain("Measures", roots);
+				Assert.Contains("Geography", roots);
+			}
+		}
+	}
+}
