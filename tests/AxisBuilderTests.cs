@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
@@ -13,49 +12,6 @@ namespace Dundas.Olap.WinUIControls.Tests
 {
 	public class AxisBuilderTests
 	{
-		// The editor the filter area of a dimension button opens (the right end of the button, where its menu glyph is drawn).
-		static DimensionMembersEditor OpenMembersEditor(DimensionButton button)
-		{
-			Call(button, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, button.Width - 4, button.Height / 2, 0));
-			return Application.OpenForms.OfType<DimensionMembersEditor>().Single();
-		}
-
-		// Runs while a dialog of type T is modal: fills it in once it shows (a failure cancels the dialog and is rethrown).
-		static void WithDialog<T>(Action<T> fill, Action open) where T : Form
-		{
-			Exception error = null;
-			Timer timer = new Timer();
-			timer.Interval = 50;
-			timer.Tick += delegate
-			{
-				T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
-				if (dialog == null)
-					return;
-				timer.Stop();
-				try { fill(dialog); }
-				catch (Exception e) { error = e; dialog.DialogResult = DialogResult.Cancel; }
-			};
-			timer.Start();
-			open();
-			timer.Dispose();
-			if (error != null)
-				throw new Exception("Filling in the dialog failed", error);
-		}
-
-		static T Find<T>(Control parent, string name) where T : Control
-		{
-			return (T)parent.Controls.Find(name, true).Single();
-		}
-
-		// Clicks the check box in front of a node of the members tree.
-		static void ClickCheckBox(TreeView tree, TreeNode node)
-		{
-			Rectangle r = node.Bounds;
-			Call(tree, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, r.X - tree.ImageList.ImageSize.Width / 2, r.Y + r.Height / 2, 0));
-		}
-
-		static void Log(string s) { System.IO.File.AppendAllText("/tmp/axisbuilder/probe.txt", s + "\n"); }
-
 		// Calls a protected handler of a control, e.g. OnDragDrop.
 		static void Call(Control control, string handler, object e)
 		{
@@ -104,23 +60,45 @@ namespace Dundas.Olap.WinUIControls.Tests
 			return menu.MenuItems.Cast<MenuItem>().First(i => i.Text == itemText);
 		}
 
-		[Fact]
-		public void TheButtonMenuDrillsTheLevelDownAndUpAndRemovesTheDimension()
+		// The editor the filter area of a dimension button opens (the right end of the button, where its menu glyph is drawn).
+		static DimensionMembersEditor OpenMembersEditor(DimensionButton button)
 		{
-			MainForm form = TestForm.Show();
-			MenuItem down = OpenMenu(Buttons(form.RowsBuilder)[0], "Drill Down \"Subcategory\"");
-			Assert.False(OpenMenu(Buttons(form.RowsBuilder)[0], "Drill Up ").Enabled);
-			down.PerformClick();
-			Assert.Equal("Product: Subcategory", Buttons(form.RowsBuilder)[0].Text);
-			Assert.Equal(new[] { "Helmets 1,400", "Locks 1,300", "Mountain 13,000", "Road 12,000", "Gloves 2,200", "Jerseys 2,000" }, Rows(form.Manager));
+			Call(button, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, button.Width - 4, button.Height / 2, 0));
+			return Application.OpenForms.OfType<DimensionMembersEditor>().Single();
+		}
 
-			OpenMenu(Buttons(form.RowsBuilder)[0], "Drill Up \"Category\"").PerformClick();
-			Assert.Equal(new[] { "Accessories", "Bikes", "Clothing" }, Axis(form.Manager, 1));
+		// Clicks the check box in front of a node of the members tree.
+		static void ClickCheckBox(TreeView tree, TreeNode node)
+		{
+			Rectangle r = node.Bounds;
+			Call(tree, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, r.X - tree.ImageList.ImageSize.Width / 2, r.Y + r.Height / 2, 0));
+		}
 
-			OpenMenu(Buttons(form.ColumnsBuilder)[0], "Remove").PerformClick();
-			Assert.Equal(new[] { "Measures" }, Buttons(form.ColumnsBuilder).Select(b => b.Text));
-			Assert.Equal(new[] { "Accessories 5,000", "Bikes 46,000", "Clothing 9,600" }, Rows(form.Manager));
-			form.Close();
+		// Runs while a dialog of type T is modal: fills it in once it shows (a failure cancels the dialog and is rethrown).
+		static void WithDialog<T>(Action<T> fill, Action open) where T : Form
+		{
+			Exception error = null;
+			Timer timer = new Timer();
+			timer.Interval = 50;
+			timer.Tick += delegate
+			{
+				T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+				if (dialog == null)
+					return;
+				timer.Stop();
+				try { fill(dialog); }
+				catch (Exception e) { error = e; dialog.DialogResult = DialogResult.Cancel; }
+			};
+			timer.Start();
+			open();
+			timer.Dispose();
+			if (error != null)
+				throw new Exception("Filling in the dialog failed", error);
+		}
+
+		static T Find<T>(Control parent, string name) where T : Control
+		{
+			return (T)parent.Controls.Find(name, true).Single();
 		}
 
 		[Fact]
@@ -137,6 +115,25 @@ namespace Dundas.Olap.WinUIControls.Tests
 			Assert.Equal(new[] { "Measures" }, Buttons(form.ColumnsBuilder).Select(b => b.Text));
 			Assert.Equal(new[] { "Sales" }, Axis(form.Manager, 0));
 			Assert.Equal(new[] { "Accessories 2023", "Accessories 2024", "Bikes 2023", "Bikes 2024", "Clothing 2023", "Clothing 2024" }, Axis(form.Manager, 1));
+			form.Close();
+		}
+
+		[Fact]
+		public void TheButtonMenuDrillsTheLevelDownAndUpAndRemovesTheDimension()
+		{
+			MainForm form = TestForm.Show();
+			MenuItem down = OpenMenu(Buttons(form.RowsBuilder)[0], "Drill Down \"Subcategory\"");
+			Assert.False(OpenMenu(Buttons(form.RowsBuilder)[0], "Drill Up ").Enabled);
+			down.PerformClick();
+			Assert.Equal("Product: Subcategory", Buttons(form.RowsBuilder)[0].Text);
+			Assert.Equal(new[] { "Helmets 1,400", "Locks 1,300", "Mountain 13,000", "Road 12,000", "Gloves 2,200", "Jerseys 2,000" }, Rows(form.Manager));
+
+			OpenMenu(Buttons(form.RowsBuilder)[0], "Drill Up \"Category\"").PerformClick();
+			Assert.Equal(new[] { "Accessories", "Bikes", "Clothing" }, Axis(form.Manager, 1));
+
+			OpenMenu(Buttons(form.ColumnsBuilder)[0], "Remove").PerformClick();
+			Assert.Equal(new[] { "Measures" }, Buttons(form.ColumnsBuilder).Select(b => b.Text));
+			Assert.Equal(new[] { "Accessories 5,000", "Bikes 46,000", "Clothing 9,600" }, Rows(form.Manager));
 			form.Close();
 		}
 
@@ -193,6 +190,24 @@ namespace Dundas.Olap.WinUIControls.Tests
 		}
 
 		[Fact]
+		public void ADimensionDroppedOnTheSlicerFiltersTheRowsToTheMemberPickedInItsEditor()
+		{
+			MainForm form = TestForm.Show();
+			Drop(form.SlicerBuilder, form.Manager.GetDataSchema().Dimensions.FindByName("Geography"), new Point(10, 5));
+			Application.DoEvents();
+			DimensionMembersEditor editor = OpenMembersEditor(Buttons(form.SlicerBuilder).Single());
+			TreeView tree = (TreeView)editor.Controls["treeView"];
+			((Button)editor.Controls["buttonUnselectAll"]).PerformClick();
+			ClickCheckBox(tree, tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "North"));
+			((Button)editor.Controls["buttonOk"]).PerformClick();
+			Application.DoEvents();
+
+			Assert.Equal("North", Buttons(form.SlicerBuilder).Single().SelectionInfo);
+			Assert.Equal(new[] { "Accessories 1,500", "Bikes 9,000", "Clothing 2,400" }, Rows(form.Manager));
+			form.Close();
+		}
+
+		[Fact]
 		public void TopTwoBySalesFromTheFilterButtonLeavesTheTwoLargestInOrder()
 		{
 			MainForm form = TestForm.Show();
@@ -207,6 +222,24 @@ namespace Dundas.Olap.WinUIControls.Tests
 			}, () => ((Button)form.RowsBuilder.Controls["m_filterDropButton"]).PerformClick());
 
 			Assert.Equal(new[] { "Bikes 25,000", "Clothing 4,200" }, Rows(form.Manager));
+			form.Close();
+		}
+
+		[Fact]
+		public void BottomTenPercentKeepsTheSmallestRowsThatMakeUpATenthOfTheTotal()
+		{
+			MainForm form = TestForm.Show();
+			WithDialog<SortingAndFilteringEditor>(editor =>
+			{
+				Find<CheckBox>(editor, "chkTopBottomFilter").Checked = true;
+				Find<ComboBox>(editor, "cmbTopType").SelectedIndex = 1;
+				Assert.Equal("Percentage", Find<ComboBox>(editor, "cmbValueType").Text);
+				Find<NumericUpDown>(editor, "udValue").Value = 10;
+				Find<Button>(editor, "btnOk").PerformClick();
+			}, () => ((Button)form.RowsBuilder.Controls["m_filterDropButton"]).PerformClick());
+
+			// 5,000 of 60,600 is less than a tenth; with Clothing's 9,600 it is more.
+			Assert.Equal(new[] { "Accessories 2,700", "Clothing 4,200" }, Rows(form.Manager));
 			form.Close();
 		}
 
@@ -259,24 +292,6 @@ namespace Dundas.Olap.WinUIControls.Tests
 					: new[] { "Bikes", "Mountain", "Road", "Clothing", "Gloves", "Jerseys", "Accessories", "Helmets", "Locks" },
 					Axis(form.Manager, 1));
 			}
-			form.Close();
-		}
-
-		[Fact]
-		public void ADimensionDroppedOnTheSlicerFiltersTheRowsToTheMemberPickedInItsEditor()
-		{
-			MainForm form = TestForm.Show();
-			Drop(form.SlicerBuilder, form.Manager.GetDataSchema().Dimensions.FindByName("Geography"), new Point(10, 5));
-			Application.DoEvents();
-			DimensionMembersEditor editor = OpenMembersEditor(Buttons(form.SlicerBuilder).Single());
-			TreeView tree = (TreeView)editor.Controls["treeView"];
-			((Button)editor.Controls["buttonUnselectAll"]).PerformClick();
-			ClickCheckBox(tree, tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "North"));
-			((Button)editor.Controls["buttonOk"]).PerformClick();
-			Application.DoEvents();
-
-			Assert.Equal("North", Buttons(form.SlicerBuilder).Single().SelectionInfo);
-			Assert.Equal(new[] { "Accessories 1,500", "Bikes 9,000", "Clothing 2,400" }, Rows(form.Manager));
 			form.Close();
 		}
 	}

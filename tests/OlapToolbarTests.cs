@@ -27,12 +27,11 @@ namespace Dundas.Olap.WinUIControls.Tests
 			}
 		}
 
-		// The example's form with the report list shown in the toolbar, before the other toolbar items.
+		// The example's form in a toolbar style.
 		internal static MainForm Show(List<Exception> errors, OlapToolbarStyle style = OlapToolbarStyle.Rounded)
 		{
 			Application.ThreadException += (s, e) => errors.Add(e.Exception);
 			MainForm form = new MainForm(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sales.csv"));
-			form.Toolbar.ReportListPlacement = OlapReportListPlacement.BeforeItems;
 			form.Toolbar.ToolbarStyle = style;
 			form.Show();
 			Pump();
@@ -236,6 +235,17 @@ namespace Dundas.Olap.WinUIControls.Tests
 				ToolbarUser.Pump();
 				Assert.Equal(new[] { "North 28700", "South 31900" }, ToolbarUser.Rows(manager));
 				Assert.Equal(1, combo.SelectedIndex);
+
+				// Renamed in the list (its rename button opens the label for editing; the user types and presses Enter).
+				((Button)ToolbarUser.Field(form.ReportList, "buttonRenameReport")).PerformClick();
+				TextBox editor = (TextBox)ToolbarUser.Field(ToolbarUser.Field(list, "item_control"), "edit_text_box");
+				editor.Text = "Regions";
+				typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, new object[] { new KeyEventArgs(Keys.Return) });
+				ToolbarUser.Pump();
+				names[1] = "Regions";
+				Assert.Equal(names, list.Items.Cast<ListViewItem>().Select(i => i.Text));
+				Assert.Equal(names, combo.Items.Cast<object>().Select(r => r.ToString()));
+				Assert.Equal(new[] { 1, 1 }, new[] { list.SelectedIndices[0], combo.SelectedIndex });
 				Assert.Empty(errors);
 			}
 			finally

@@ -54,6 +54,7 @@ namespace OlapExample
 			left.Controls.Add(ReportList);
 			Controls.Add(left);
 			Toolbar.Dock = DockStyle.Top;
+			Toolbar.ReportListPlacement = OlapReportListPlacement.BeforeItems;
 			Controls.Add(Toolbar);
 
 			Toolbar.OlapManager = Manager;

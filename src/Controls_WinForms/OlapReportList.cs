@@ -700,6 +700,8 @@ namespace Dundas.Olap.WinUIControls
                         }
                         ((OlapReport)listView.Items[e.Item].Tag).Name = e.Label;
                         this.olapManager.CurrentOlapReport.Name = e.Label;        
+                        this.suppressListPopulating = true;
+                        this.olapManager.OnOlapReportsChanged();
                     }
                 }
                 else

@@ -219,6 +219,8 @@ namespace Dundas.Olap.WinUIControls
 	    m_menuOrganizer.SetImageIndex(m_memberSortingFilteringItem, 2);
 
 	    AllowDrop = true;
+	    // the pager shows itself once the loaded data has pages: make room for it then
+	    m_pager.VisibleChanged += delegate { UpdateUILayout(); };
 
 	    MenuOrganizer.CollectMenuItemText(_localizableItems, m_dimensionMenu.MenuItems);
 	    MenuOrganizer.CollectMenuItemText(_localizableItems, m_memberMenu.MenuItems);

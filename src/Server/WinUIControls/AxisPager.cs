@@ -24,14 +24,24 @@ namespace Dundas.Olap.WinUIControls
             this.previousButton.Text = "<";
             this.previousButton.FlatStyle = FlatStyle.Flat;
             this.previousButton.Dock = DockStyle.Left;
+            this.previousButton.Paint += delegate(object sender, PaintEventArgs e) { PaintArrow(e, this.previousButton, ScrollButton.Left); };
             this.previousButton.Click += delegate { GoToPage(GetPageIndex() - 1); };
             this.nextButton.Text = ">";
             this.nextButton.FlatStyle = FlatStyle.Flat;
             this.nextButton.Dock = DockStyle.Right;
+            this.nextButton.Paint += delegate(object sender, PaintEventArgs e) { PaintArrow(e, this.nextButton, ScrollButton.Right); };
             this.nextButton.Click += delegate { GoToPage(GetPageIndex() + 1); };
             this.pageLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             this.pageLabel.Dock = DockStyle.Fill;
             this.Controls.AddRange(new Control[] { this.pageLabel, this.previousButton, this.nextButton });
+        }
+
+        /// <summary>
+        /// Draws the button as an arrow: its text does not fit into the small button.
+        /// </summary>
+        private static void PaintArrow(PaintEventArgs e, Button button, ScrollButton direction)
+        {
+            ControlPaint.DrawScrollButton(e.Graphics, button.ClientRectangle, direction, button.Enabled ? ButtonState.Flat : ButtonState.Flat | ButtonState.Inactive);
         }
 
         internal void SetOlapManager(OlapManager manager)

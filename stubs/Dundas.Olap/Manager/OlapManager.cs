@@ -40,8 +40,6 @@ namespace Dundas.Olap.Manager
 		public event OlapReportsChangedEventHandler OlapReportsChanged;
 		public event CurrentOlapReportChangedEventHandler CurrentOlapReportChanged;
 		public event CurrentOlapReportUpdateEventHandler CurrentOlapReportUpdate;
-		/// <summary>Raised by OnErrorDetected; without a handler the error goes to the trace.</summary>
-		public event EventHandler<ErrorEventArgs> ErrorDetected;
 
 		InMemoryDataProvider dataProvider;
 		CellSet cellSet;
@@ -759,21 +757,9 @@ namespace Dundas.Olap.Manager
 			return ReplaceLocalizationKeywords(text, currentReport).Replace(DataAxisTypePlaceholder, names[(int)axis]);
 		}
 
-		/// <summary>Reports an error to ErrorDetected handlers (or the trace); never throws.</summary>
+		/// <summary>Reports an error to the trace; never throws.</summary>
 		public void OnErrorDetected(Exception error)
 		{
-			try
-			{
-				if (ErrorDetected != null)
-				{
-					ErrorDetected(this, new ErrorEventArgs(error));
-					return;
-				}
-			}
-			catch (Exception e)
-			{
-				error = e;
-			}
 			Trace.WriteLine(error);
 		}
 
