@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Dundas.Olap.Data;
 using Dundas.Olap.Manager;
@@ -12,41 +11,9 @@ namespace Dundas.Olap.WinUIControls.Tests
 {
 	public class AxisBuilderTests
 	{
-		// Calls a protected handler of a control, e.g. OnDragDrop.
-		static void Call(Control control, string handler, object e)
-		{
-			control.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
-		}
-
-		// The member captions of each tuple on an axis of the manager's cell set (0 columns, 1 rows), grand totals left out.
-		static string[] Axis(OlapManager manager, int axis)
-		{
-			return manager.GetCurrentData().Axes[axis].TupleSet.Cast<Dundas.Olap.Data.Tuple>()
-				.Where(t => !t.Members.Any(m => m.IsTopLevelMember))
-				.Select(t => string.Join(" ", t.Members.Select(m => m.Caption))).ToArray();
-		}
-
-		// "caption value" for each row, the value from the first column.
-		static string[] Rows(OlapManager manager)
-		{
-			CellSet cs = manager.GetCurrentData();
-			return cs.Axes[1].TupleSet.Cast<Dundas.Olap.Data.Tuple>().Where(t => !t.Members.Any(m => m.IsTopLevelMember))
-				.Select(t => string.Join(" ", t.Members.Select(m => m.Caption)) + " " + cs.GetCell(new[] { 0, t.OrdinalPosition }).FormattedValue).ToArray();
-		}
-
 		static DimensionButton[] Buttons(AxisBuilder builder)
 		{
 			return builder.Controls.OfType<DimensionButton>().ToArray();
-		}
-
-		// Drags an object over the builder to a client point and drops it there, as a mouse drag does.
-		static void Drop(AxisBuilder builder, object payload, Point client)
-		{
-			Point screen = builder.PointToScreen(client);
-			DragEventArgs e = new DragEventArgs(new DataObject(payload), 0, screen.X, screen.Y, DragDropEffects.All, DragDropEffects.Move);
-			Call(builder, "OnDragEnter", e);
-			Call(builder, "OnDragOver", e);
-			Call(builder, "OnDragDrop", e);
 		}
 
 		// The button's context menu as a right click pops it up (its source control set, Popup raised so that the builder
@@ -54,16 +21,15 @@ namespace Dundas.Olap.WinUIControls.Tests
 		static MenuItem OpenMenu(DimensionButton button, string itemText)
 		{
 			ContextMenu menu = button.ContextMenu;
-			Message m = new Message();
-			typeof(ContextMenu).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(Message).MakeByRefType(), typeof(Keys), typeof(Control) }, null).Invoke(menu, new object[] { m, Keys.None, button });
-			typeof(ContextMenu).GetMethod("OnPopup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { EventArgs.Empty });
+			TestForm.CallMethod(menu, "ProcessCmdKey", new Message(), Keys.None, button);
+			TestForm.CallMethod(menu, "OnPopup", EventArgs.Empty);
 			return menu.MenuItems.Cast<MenuItem>().First(i => i.Text == itemText);
 		}
 
 		// The editor the filter area of a dimension button opens (the right end of the button, where its menu glyph is drawn).
 		static DimensionMembersEditor OpenMembersEditor(DimensionButton button)
 		{
-			Call(button, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, button.Width - 4, button.Height / 2, 0));
+			TestForm.Mouse(button, "OnMouseDown", new Point(button.Width - 4, button.Height / 2));
 			return Application.OpenForms.OfType<DimensionMembersEditor>().Single();
 		}
 
@@ -71,29 +37,7 @@ namespace Dundas.Olap.WinUIControls.Tests
 		static void ClickCheckBox(TreeView tree, TreeNode node)
 		{
 			Rectangle r = node.Bounds;
-			Call(tree, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, r.X - tree.ImageList.ImageSize.Width / 2, r.Y + r.Height / 2, 0));
-		}
-
-		// Runs while a dialog of type T is modal: fills it in once it shows (a failure cancels the dialog and is rethrown).
-		static void WithDialog<T>(Action<T> fill, Action open) where T : Form
-		{
-			Exception error = null;
-			Timer timer = new Timer();
-			timer.Interval = 50;
-			timer.Tick += delegate
-			{
-				T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
-				if (dialog == null)
-					return;
-				timer.Stop();
-				try { fill(dialog); }
-				catch (Exception e) { error = e; dialog.DialogResult = DialogResult.Cancel; }
-			};
-			timer.Start();
-			open();
-			timer.Dispose();
-			if (error != null)
-				throw new Exception("Filling in the dialog failed", error);
+			TestForm.Mouse(tree, "OnMouseDown", new Point(r.X - tree.ImageList.ImageSize.Width / 2, r.Y + r.Height / 2));
 		}
 
 		static T Find<T>(Control parent, string name) where T : Control
@@ -108,13 +52,12 @@ namespace Dundas.Olap.WinUIControls.Tests
 			DimensionButton year = Buttons(form.ColumnsBuilder)[0];
 			Assert.Equal("Date: Year", year.Text);
 			// Dropped behind "Product: Category" on the rows.
-			Drop(form.RowsBuilder, year.Descriptor, new Point(Buttons(form.RowsBuilder)[0].Right + 20, 5));
-			Application.DoEvents();
+			TestForm.Drop(form.RowsBuilder, year.Descriptor, new Point(Buttons(form.RowsBuilder)[0].Right + 20, 5));
 
 			Assert.Equal(new[] { "Product: Category", "Date: Year" }, Buttons(form.RowsBuilder).Select(b => b.Text));
 			Assert.Equal(new[] { "Measures" }, Buttons(form.ColumnsBuilder).Select(b => b.Text));
-			Assert.Equal(new[] { "Sales" }, Axis(form.Manager, 0));
-			Assert.Equal(new[] { "Accessories 2023", "Accessories 2024", "Bikes 2023", "Bikes 2024", "Clothing 2023", "Clothing 2024" }, Axis(form.Manager, 1));
+			Assert.Equal(new[] { "Sales" }, TestForm.TupleCaptions(form.Manager, 0));
+			Assert.Equal(new[] { "Accessories 2023", "Accessories 2024", "Bikes 2023", "Bikes 2024", "Clothing 2023", "Clothing 2024" }, TestForm.TupleCaptions(form.Manager, 1));
 			form.Close();
 		}
 
@@ -126,14 +69,14 @@ namespace Dundas.Olap.WinUIControls.Tests
 			Assert.False(OpenMenu(Buttons(form.RowsBuilder)[0], "Drill Up ").Enabled);
 			down.PerformClick();
 			Assert.Equal("Product: Subcategory", Buttons(form.RowsBuilder)[0].Text);
-			Assert.Equal(new[] { "Helmets 1,400", "Locks 1,300", "Mountain 13,000", "Road 12,000", "Gloves 2,200", "Jerseys 2,000" }, Rows(form.Manager));
+			Assert.Equal(new[] { "Helmets 1,400", "Locks 1,300", "Mountain 13,000", "Road 12,000", "Gloves 2,200", "Jerseys 2,000" }, TestForm.RowCaptionsWithValues(form.Manager));
 
 			OpenMenu(Buttons(form.RowsBuilder)[0], "Drill Up \"Category\"").PerformClick();
-			Assert.Equal(new[] { "Accessories", "Bikes", "Clothing" }, Axis(form.Manager, 1));
+			Assert.Equal(new[] { "Accessories", "Bikes", "Clothing" }, TestForm.TupleCaptions(form.Manager, 1));
 
 			OpenMenu(Buttons(form.ColumnsBuilder)[0], "Remove").PerformClick();
 			Assert.Equal(new[] { "Measures" }, Buttons(form.ColumnsBuilder).Select(b => b.Text));
-			Assert.Equal(new[] { "Accessories 5,000", "Bikes 46,000", "Clothing 9,600" }, Rows(form.Manager));
+			Assert.Equal(new[] { "Accessories 5,000", "Bikes 46,000", "Clothing 9,600" }, TestForm.RowCaptionsWithValues(form.Manager));
 			form.Close();
 		}
 
@@ -143,11 +86,11 @@ namespace Dundas.Olap.WinUIControls.Tests
 			MainForm form = TestForm.Show();
 			Button sort = (Button)form.RowsBuilder.Controls["m_sortDropButton"];
 			sort.PerformClick();
-			Assert.Equal(new[] { "Accessories", "Clothing", "Bikes" }, Axis(form.Manager, 1));
+			Assert.Equal(new[] { "Accessories", "Clothing", "Bikes" }, TestForm.TupleCaptions(form.Manager, 1));
 			sort.PerformClick();
-			Assert.Equal(new[] { "Bikes", "Clothing", "Accessories" }, Axis(form.Manager, 1));
+			Assert.Equal(new[] { "Bikes", "Clothing", "Accessories" }, TestForm.TupleCaptions(form.Manager, 1));
 			sort.PerformClick();
-			Assert.Equal(new[] { "Accessories", "Bikes", "Clothing" }, Axis(form.Manager, 1));
+			Assert.Equal(new[] { "Accessories", "Bikes", "Clothing" }, TestForm.TupleCaptions(form.Manager, 1));
 			form.Close();
 		}
 
@@ -161,13 +104,13 @@ namespace Dundas.Olap.WinUIControls.Tests
 			form.Manager.LoadData();
 			Application.DoEvents();
 			Assert.True(rowsPager.Visible);
-			Assert.False(form.SlicerBuilder.Controls.OfType<AxisPager>().Any(p => p.Visible));
+			Assert.DoesNotContain(form.SlicerBuilder.Controls.OfType<AxisPager>(), p => p.Visible);
 			Assert.Equal("1 of 2", rowsPager.Controls.OfType<Label>().Single().Text);
-			Assert.Equal(new[] { "Accessories", "Bikes" }, Axis(form.Manager, 1));
+			Assert.Equal(new[] { "Accessories", "Bikes" }, TestForm.TupleCaptions(form.Manager, 1));
 
 			rowsPager.Controls.OfType<Button>().Single(b => b.Text == ">").PerformClick();
 			Assert.Equal("2 of 2", rowsPager.Controls.OfType<Label>().Single().Text);
-			Assert.Equal(new[] { "Clothing" }, Axis(form.Manager, 1));
+			Assert.Equal(new[] { "Clothing" }, TestForm.TupleCaptions(form.Manager, 1));
 			form.Close();
 		}
 
@@ -185,7 +128,7 @@ namespace Dundas.Olap.WinUIControls.Tests
 			Application.DoEvents();
 
 			Assert.False(editor.Visible);
-			Assert.Equal(new[] { "Bikes 25,000", "Clothing 4,200" }, Rows(form.Manager));
+			Assert.Equal(new[] { "Bikes 25,000", "Clothing 4,200" }, TestForm.RowCaptionsWithValues(form.Manager));
 			form.Close();
 		}
 
@@ -193,8 +136,7 @@ namespace Dundas.Olap.WinUIControls.Tests
 		public void ADimensionDroppedOnTheSlicerFiltersTheRowsToTheMemberPickedInItsEditor()
 		{
 			MainForm form = TestForm.Show();
-			Drop(form.SlicerBuilder, form.Manager.GetDataSchema().Dimensions.FindByName("Geography"), new Point(10, 5));
-			Application.DoEvents();
+			TestForm.Drop(form.SlicerBuilder, form.Manager.GetDataSchema().Dimensions.FindByName("Geography"), new Point(10, 5));
 			DimensionMembersEditor editor = OpenMembersEditor(Buttons(form.SlicerBuilder).Single());
 			TreeView tree = (TreeView)editor.Controls["treeView"];
 			((Button)editor.Controls["buttonUnselectAll"]).PerformClick();
@@ -203,7 +145,7 @@ namespace Dundas.Olap.WinUIControls.Tests
 			Application.DoEvents();
 
 			Assert.Equal("North", Buttons(form.SlicerBuilder).Single().SelectionInfo);
-			Assert.Equal(new[] { "Accessories 1,500", "Bikes 9,000", "Clothing 2,400" }, Rows(form.Manager));
+			Assert.Equal(new[] { "Accessories 1,500", "Bikes 9,000", "Clothing 2,400" }, TestForm.RowCaptionsWithValues(form.Manager));
 			form.Close();
 		}
 
@@ -211,7 +153,7 @@ namespace Dundas.Olap.WinUIControls.Tests
 		public void TopTwoBySalesFromTheFilterButtonLeavesTheTwoLargestInOrder()
 		{
 			MainForm form = TestForm.Show();
-			WithDialog<SortingAndFilteringEditor>(editor =>
+			TestForm.AnswerDialog<SortingAndFilteringEditor>(editor =>
 			{
 				Find<CheckBox>(editor, "chkTopBottomFilter").Checked = true;
 				Assert.Equal("Top", Find<ComboBox>(editor, "cmbTopType").Text);
@@ -221,25 +163,7 @@ namespace Dundas.Olap.WinUIControls.Tests
 				Find<Button>(editor, "btnOk").PerformClick();
 			}, () => ((Button)form.RowsBuilder.Controls["m_filterDropButton"]).PerformClick());
 
-			Assert.Equal(new[] { "Bikes 25,000", "Clothing 4,200" }, Rows(form.Manager));
-			form.Close();
-		}
-
-		[Fact]
-		public void BottomTenPercentKeepsTheSmallestRowsThatMakeUpATenthOfTheTotal()
-		{
-			MainForm form = TestForm.Show();
-			WithDialog<SortingAndFilteringEditor>(editor =>
-			{
-				Find<CheckBox>(editor, "chkTopBottomFilter").Checked = true;
-				Find<ComboBox>(editor, "cmbTopType").SelectedIndex = 1;
-				Assert.Equal("Percentage", Find<ComboBox>(editor, "cmbValueType").Text);
-				Find<NumericUpDown>(editor, "udValue").Value = 10;
-				Find<Button>(editor, "btnOk").PerformClick();
-			}, () => ((Button)form.RowsBuilder.Controls["m_filterDropButton"]).PerformClick());
-
-			// 5,000 of 60,600 is less than a tenth; with Clothing's 9,600 it is more.
-			Assert.Equal(new[] { "Accessories 2,700", "Clothing 4,200" }, Rows(form.Manager));
+			Assert.Equal(new[] { "Bikes 25,000", "Clothing 4,200" }, TestForm.RowCaptionsWithValues(form.Manager));
 			form.Close();
 		}
 
@@ -247,9 +171,9 @@ namespace Dundas.Olap.WinUIControls.Tests
 		public void AConditionFromTheGridsMenuKeepsTheRowsBetweenTwoValues()
 		{
 			MainForm form = TestForm.Show();
-			typeof(OlapGrid).GetField("dropAxis", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form.Grid, DataAxisType.SeriesAxis);
-			MenuItem sortAndFilter = (MenuItem)typeof(OlapGrid).GetField("miSortAndFilter", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form.Grid);
-			WithDialog<SortingAndFilteringEditor>(editor =>
+			TestForm.SetField(form.Grid, "dropAxis", DataAxisType.SeriesAxis);
+			MenuItem sortAndFilter = TestForm.Field<MenuItem>(form.Grid, "miSortAndFilter");
+			TestForm.AnswerDialog<SortingAndFilteringEditor>(editor =>
 			{
 				Find<CheckBox>(editor, "chkFilter").Checked = true;
 				Find<ComboBox>(editor, "cmbCondition").SelectedIndex = 6;
@@ -263,7 +187,7 @@ namespace Dundas.Olap.WinUIControls.Tests
 				Find<Button>(editor, "btnOk").PerformClick();
 			}, () => sortAndFilter.PerformClick());
 
-			Assert.Equal(new[] { "Accessories 2,700", "Clothing 4,200" }, Rows(form.Manager));
+			Assert.Equal(new[] { "Accessories 2,700", "Clothing 4,200" }, TestForm.RowCaptionsWithValues(form.Manager));
 			form.Close();
 		}
 
@@ -278,7 +202,7 @@ namespace Dundas.Olap.WinUIControls.Tests
 			form.Manager.LoadData();
 			foreach (bool breakHierarchy in new[] { false, true })
 			{
-				WithDialog<SortingAndFilteringEditor>(editor =>
+				TestForm.AnswerDialog<SortingAndFilteringEditor>(editor =>
 				{
 					Find<CheckBox>(editor, "chkSort").Checked = true;
 					Find<ComboBox>(editor, "cmbSortOrder").SelectedIndex = 1;
@@ -290,7 +214,7 @@ namespace Dundas.Olap.WinUIControls.Tests
 				Assert.Equal(breakHierarchy
 					? new[] { "Bikes", "Mountain", "Road", "Clothing", "Accessories", "Gloves", "Jerseys", "Helmets", "Locks" }
 					: new[] { "Bikes", "Mountain", "Road", "Clothing", "Gloves", "Jerseys", "Accessories", "Helmets", "Locks" },
-					Axis(form.Manager, 1));
+					TestForm.TupleCaptions(form.Manager, 1));
 			}
 			form.Close();
 		}

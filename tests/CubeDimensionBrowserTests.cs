@@ -1,8 +1,6 @@
-using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Dundas.Olap.Data;
 using Dundas.Olap.Manager;
@@ -31,35 +29,10 @@ namespace Dundas.Olap.WinUIControls.Tests
 			return node.TreeView.ImageList.Images.Keys[node.ImageIndex];
 		}
 
-		// Drops a tree item (what the tree hands to DoDragDrop) on a control at a client point, as the mouse does.
-		static void Drop(Control target, object item, Point client)
-		{
-			Point screen = target.PointToScreen(client);
-			DragEventArgs e = new DragEventArgs(new DataObject(item), 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.None);
-			IDropTarget drop = target;
-			drop.OnDragEnter(e);
-			drop.OnDragOver(e);
-			Assert.Equal(DragDropEffects.Copy, e.Effect);
-			drop.OnDragDrop(e);
-			Application.DoEvents();
-		}
-
 		static string[] Descriptors(OlapManager manager, DataAxisType axis)
 		{
 			return manager.GetAxisDescriptor(axis).Dimensions.Cast<DimensionDescriptor>()
 				.Select(d => string.Join(" ", new[] { d.DimensionName, d.LevelName }.Concat(d.Members.Cast<DimensionMemberDescriptor>().Select(m => m.MemberName)).Where(s => s.Length > 0))).ToArray();
-		}
-
-		// The member captions of each tuple of an axis of the current cell set, totals left out.
-		static string[] Tuples(OlapManager manager, int axis)
-		{
-			return manager.GetCurrentData().Axes[axis].TupleSet.Cast<Dundas.Olap.Data.Tuple>().Where(t => !t.Members.Any(m => m.IsTopLevelMember))
-				.Select(t => string.Join(" ", t.Members.Select(m => m.Caption))).ToArray();
-		}
-
-		static string[] GridRow(OlapGrid grid, int row)
-		{
-			return grid.GetGridView().Rows[row].Cells.Cast<DataGridViewCell>().Select(c => Convert.ToString(c.FormattedValue)).ToArray();
 		}
 
 		[Fact]
@@ -92,12 +65,12 @@ namespace Dundas.Olap.WinUIControls.Tests
 			using (MainForm form = TestForm.Show())
 			{
 				AxisBuilder rows = form.RowsBuilder;
-				Drop(rows, Node(form.CubeBrowser, "Geography", "Region").Tag, new Point(rows.Width - 2, rows.Height / 2));
+				Assert.Equal(DragDropEffects.Copy, TestForm.Drop(rows, Node(form.CubeBrowser, "Geography", "Region").Tag, new Point(rows.Width - 2, rows.Height / 2)));
 				Assert.Equal(new[] { "Product Category", "Geography [Geography].[Region]" }, Descriptors(form.Manager, DataAxisType.DataAxisRows));
-				Assert.Equal(new[] { "Accessories North", "Accessories South", "Bikes North", "Bikes South", "Clothing North", "Clothing South" }, Tuples(form.Manager, 1));
+				Assert.Equal(new[] { "Accessories North", "Accessories South", "Bikes North", "Bikes South", "Clothing North", "Clothing South" }, TestForm.TupleCaptions(form.Manager, 1));
 				// Bikes in 2023, North: 1,000 + 5,000 + 2,000 + 1,000; South: 4,000 + 3,000 + 5,000 + 4,000
-				Assert.Contains("9,000", GridRow(form.Grid, 0));
-				Assert.Contains("16,000", GridRow(form.Grid, 0));
+				Assert.Contains("9,000", TestForm.GridCellTexts(form.Grid)[0].Split(' '));
+				Assert.Contains("16,000", TestForm.GridCellTexts(form.Grid)[0].Split(' '));
 				Assert.True(Node(form.CubeBrowser, "Geography", "Region").NodeFont.Bold);
 			}
 		}
@@ -107,11 +80,11 @@ namespace Dundas.Olap.WinUIControls.Tests
 		{
 			using (MainForm form = TestForm.Show())
 			{
-				Drop(form.Grid, Node(form.CubeBrowser, "Measures", "Quantity").Tag, new Point(form.Grid.Width - 10, form.Grid.Height - 10));
+				Assert.Equal(DragDropEffects.Copy, TestForm.Drop(form.Grid, Node(form.CubeBrowser, "Measures", "Quantity").Tag, new Point(form.Grid.Width - 10, form.Grid.Height - 10)));
 				Assert.Equal(new[] { "Date Year", "Measures Sales Quantity" }, Descriptors(form.Manager, DataAxisType.DataAxisColumns));
-				Assert.Equal(new[] { "2023 Sales", "2023 Quantity", "2024 Sales", "2024 Quantity" }, Tuples(form.Manager, 0));
+				Assert.Equal(new[] { "2023 Sales", "2023 Quantity", "2024 Sales", "2024 Quantity" }, TestForm.TupleCaptions(form.Manager, 0));
 				// the quantities of 2023: 8 rows of 1, 3, 1, 3 for each category
-				Assert.Equal(new[] { "16", "16", "16" }, GridRow(form.Grid, 1).Take(3));
+				Assert.Equal(new[] { "16", "16", "16" }, TestForm.GridCellTexts(form.Grid)[1].Split(' ').Take(3));
 			}
 		}
 
@@ -121,35 +94,19 @@ namespace Dundas.Olap.WinUIControls.Tests
 			using (MainForm form = TestForm.Show())
 			{
 				// the axis of the header the menu was opened on (the rows axis is shown on top)
-				typeof(OlapGrid).GetField("dropAxis", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form.Grid, DataAxisType.DataAxisRows);
-				MenuItem add = (MenuItem)typeof(OlapGrid).GetField("miAddDimension", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form.Grid);
-				Exception error = null;
-				Timer timer = new Timer();
-				timer.Interval = 50;
-				timer.Tick += delegate
+				TestForm.SetField(form.Grid, "dropAxis", DataAxisType.DataAxisRows);
+				TestForm.AnswerDialog<CubeDimensionsBrowserForm>(browser =>
 				{
-					CubeDimensionsBrowserForm browser = Application.OpenForms.OfType<CubeDimensionsBrowserForm>().FirstOrDefault(f => f.Visible);
-					if (browser == null)
-						return;
-					timer.Stop();
-					try
-					{
-						CubeDimensionBrowser tree = browser.Controls.OfType<CubeDimensionBrowser>().Single();
-						tree.SelectedNode = Node(tree, "Geography", "City");
-						((Button)browser.AcceptButton).PerformClick();
-					}
-					catch (Exception e) { error = e; browser.DialogResult = DialogResult.Cancel; }
-				};
-				timer.Start();
-				add.PerformClick();
-				timer.Dispose();
-				Assert.Null(error);
+					CubeDimensionBrowser tree = browser.Controls.OfType<CubeDimensionBrowser>().Single();
+					tree.SelectedNode = Node(tree, "Geography", "City");
+					((Button)browser.AcceptButton).PerformClick();
+				}, () => TestForm.Field<MenuItem>(form.Grid, "miAddDimension").PerformClick());
 
 				Assert.Equal(new[] { "Product Category", "Geography [Geography].[City]" }, Descriptors(form.Manager, DataAxisType.DataAxisRows));
-				Assert.Equal(12, Tuples(form.Manager, 1).Length);
-				Assert.Equal("Bikes Chicago", Tuples(form.Manager, 1)[5]);
+				Assert.Equal(12, TestForm.TupleCaptions(form.Manager, 1).Length);
+				Assert.Equal("Bikes Chicago", TestForm.TupleCaptions(form.Manager, 1)[5]);
 				// Bikes in Chicago in 2023: 5,000 + 1,000
-				Assert.Contains("6,000", GridRow(form.Grid, 0));
+				Assert.Contains("6,000", TestForm.GridCellTexts(form.Grid)[0].Split(' '));
 			}
 		}
 

@@ -1,13 +1,11 @@
 using System;
 using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Dundas.Charting.WinControl;
 using Dundas.Olap.Manager;
 using OlapExample;
 using Xunit;
-using ICommand = Dundas.Olap.Manager.ICommand;
 
 namespace Dundas.Olap.WinUIControls.Tests
 {
@@ -47,26 +45,6 @@ namespace Dundas.Olap.WinUIControls.Tests
 				}
 			}
 			throw new InvalidOperationException("label not hit: " + label.Text);
-		}
-
-		/// <summary>Raises the chart's mouse handler (OnMouseDown, OnMouseMove, OnMouseUp) as the mouse would.</summary>
-		static void Mouse(OlapChart chart, string handler, Point at, MouseButtons button = MouseButtons.Left)
-		{
-			typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(chart, new object[] { new MouseEventArgs(button, 1, at.X, at.Y, 0) });
-			Application.DoEvents();
-		}
-
-		static void Click(OlapChart chart, Point at)
-		{
-			Mouse(chart, "OnMouseDown", at);
-			Mouse(chart, "OnMouseUp", at);
-		}
-
-		static void Execute(OlapToolbarCommand dropDown, string name)
-		{
-			dropDown.Commands.Cast<ICommand>().Single(c => c.CommandID == name).Execute("");
-			Application.DoEvents();
 		}
 
 		[Fact]
@@ -109,13 +87,13 @@ namespace Dundas.Olap.WinUIControls.Tests
 			using (MainForm form = TestForm.Show())
 			{
 				OlapChart chart = form.Chart;
-				Click(chart, Find(chart, Label(chart, "2023"), ChartElementType.AxisLabelImage));
+				TestForm.Click(chart, Find(chart, Label(chart, "2023"), ChartElementType.AxisLabelImage));
 
 				// The quarters of 2023 replace it; its label spans them one row further down, with a minus.
 				Assert.Equal(new double[] { 3000, 6000, 9000, 7000, 21000 }, Values(chart.Series["Bikes"]));
 				Assert.Equal("Q1/0 Q2/0 Q3/0 Q4/0 2023/1MINUS 2024/1PLUS", Labels(chart));
 
-				Click(chart, Find(chart, Label(chart, "2023"), ChartElementType.AxisLabelImage));
+				TestForm.Click(chart, Find(chart, Label(chart, "2023"), ChartElementType.AxisLabelImage));
 				Assert.Equal(new double[] { 25000, 21000 }, Values(chart.Series["Bikes"]));
 				Assert.Equal("2023/0PLUS 2024/0PLUS", Labels(chart));
 			}
@@ -128,7 +106,7 @@ namespace Dundas.Olap.WinUIControls.Tests
 			{
 				OlapChart chart = form.Chart;
 				Point at = Find(chart, Label(chart, "2024"), ChartElementType.AxisLabels);
-				Mouse(chart, "OnMouseDown", at, MouseButtons.Right);
+				TestForm.Mouse(chart, "OnMouseDown", at, MouseButtons.Right);
 				Command drillDown = chart.UI.Commands.FindCommand(104);
 				Assert.Equal("Drill Down to Level 'Quarter'", drillDown.Text);
 				Assert.True(drillDown.Enabled);
@@ -151,8 +129,8 @@ namespace Dundas.Olap.WinUIControls.Tests
 				string tooltip = null;
 				chart.GetToolTipText += (sender, e) => tooltip = e.Text;
 				Point text = Find(chart, Label(chart, "2024"), ChartElementType.AxisLabels);
-				Mouse(chart, "OnMouseMove", text);
-				Click(chart, text);
+				TestForm.Mouse(chart, "OnMouseMove", text);
+				TestForm.Click(chart, text);
 				Assert.Equal("2024", tooltip);
 				Assert.Equal(2, chart.Series[0].Points.Count);
 			}
@@ -171,13 +149,13 @@ namespace Dundas.Olap.WinUIControls.Tests
 
 				chart.UI.Commands.FindCommand(108).Execute(null, "");
 				Assert.NotEqual(Cursors.Default, chart.Cursor);
-				Click(chart, middle);
+				TestForm.Click(chart, middle);
 				// Half of the 6 wide axis, around the clicked third point (x = 3).
 				Assert.Equal(3, axisX.View.Size);
 				Assert.InRange(3, axisX.View.Position, axisX.View.Position + axisX.View.Size);
 
 				chart.UI.Commands.FindCommand(109).Execute(null, "");
-				Click(chart, middle);
+				TestForm.Click(chart, middle);
 				Assert.True(double.IsNaN(axisX.View.Size));
 			}
 		}
@@ -189,8 +167,8 @@ namespace Dundas.Olap.WinUIControls.Tests
 			{
 				OlapChart chart = form.Chart;
 				OlapChartToolbarSettings toolbar = chart.ToolbarSettings;
-				Execute(toolbar.SelectChartType, "SelectChartTypeBar");
-				Execute(toolbar.SelectPalette, "SelectPalette_Pastel");
+				TestForm.ExecuteCommand(toolbar.SelectChartType, "SelectChartTypeBar");
+				TestForm.ExecuteCommand(toolbar.SelectPalette, "SelectPalette_Pastel");
 				((ICommand)toolbar.ToggleLegend).Execute("");
 				Assert.Equal(new[] { "Bar", "Bar", "Bar" }, chart.Series.Select(s => s.ChartType));
 				Assert.Equal(ChartColorPalette.Pastel, chart.Palette);
@@ -198,7 +176,7 @@ namespace Dundas.Olap.WinUIControls.Tests
 				string template = chart.SaveTemplateIntoString();
 
 				// A pie chart gets one chart area per series, a title under each and a legend item per year.
-				Execute(toolbar.SelectChartType, "SelectChartTypePie");
+				TestForm.ExecuteCommand(toolbar.SelectChartType, "SelectChartTypePie");
 				Assert.Equal(3, chart.ChartAreas.Count);
 				Assert.Equal(new[] { "Accessories", "Bikes", "Clothing" },
 					chart.Titles.Where(t => t.Docking == Docking.Bottom).Select(t => t.Text));

@@ -1,9 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Dundas.Olap.Manager;
 using OlapExample;
@@ -19,14 +17,9 @@ namespace Dundas.Olap.WinUIControls.Tests
 	{
 		static readonly Color HeaderBack = Color.FromArgb(76, 99, 134);
 
-		static object Field(OlapGrid grid, string name)
-		{
-			return typeof(OlapGrid).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(grid);
-		}
-
 		static OlapGridModel Model(OlapGrid grid)
 		{
-			return (OlapGridModel)Field(grid, "ctrl");
+			return TestForm.Field<OlapGridModel>(grid, "ctrl");
 		}
 
 		// A header leaf with its parents, outermost first, e.g. "2023 Sales".
@@ -45,13 +38,6 @@ namespace Dundas.Olap.WinUIControls.Tests
 			return Model(grid).GetRowHeaders().GetItems().Select(Label).ToArray();
 		}
 
-		// The shown text of the data cells, a row at a time.
-		static string[] Cells(OlapGrid grid)
-		{
-			return grid.GetGridView().Rows.Cast<DataGridViewRow>()
-				.Select(r => string.Join(" ", r.Cells.Cast<DataGridViewCell>().Select(c => c.FormattedValue))).ToArray();
-		}
-
 		static HeaderItem Header(OlapGrid grid, string caption)
 		{
 			OlapGridModel model = Model(grid);
@@ -59,13 +45,13 @@ namespace Dundas.Olap.WinUIControls.Tests
 				.SelectMany(g => g.GetItems()).First(h => h.ToString() == caption);
 		}
 
-		// The middle of a header's +/- glyph, as last painted.
-		static Point Glyph(OlapGrid grid, string caption)
+		// Clicks the middle of a header's +/- glyph, as last painted.
+		static void ClickGlyph(OlapGrid grid, string caption)
 		{
 			grid.GetGridView().Refresh();
 			Point p = Header(grid, caption).GetImageLocation();
 			p.Offset(5, 5);
-			return p;
+			TestForm.Mouse(grid.GetGridView(), "OnMouseClick", p);
 		}
 
 		// A point inside a row header, in the grid view.
@@ -76,24 +62,10 @@ namespace Dundas.Olap.WinUIControls.Tests
 			return p;
 		}
 
-		// A click of the grid view as the mouse gives it.
-		static void Click(OlapGrid grid, Point at, MouseButtons button)
-		{
-			typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(grid.GetGridView(), new object[] { new MouseEventArgs(button, 1, at.X, at.Y, 0) });
-			Application.DoEvents();
-		}
-
-		// A right click that pops up the context menu (closed again from a timer), and the choice of an item.
+		// The choice of an item of the context menu that a right click at a point pops up.
 		static void Choose(OlapGrid grid, Point at, string text)
 		{
-			ContextMenu menu = (ContextMenu)Field(grid, "contextMenu");
-			MethodInfo hide = typeof(ContextMenu).GetMethod("Hide", BindingFlags.NonPublic | BindingFlags.Instance);
-			using (new System.Threading.Timer(delegate { grid.BeginInvoke((MethodInvoker)delegate { hide.Invoke(menu, null); }); }, null, 300, System.Threading.Timeout.Infinite))
-			{
-				Click(grid, at, MouseButtons.Right);
-			}
-			menu.MenuItems.Cast<MenuItem>().Single(i => i.Text == text && i.Visible && i.Enabled).PerformClick();
+			TestForm.OpenGridMenu(grid, at).MenuItems.Cast<MenuItem>().Single(i => i.Text == text && i.Visible && i.Enabled).PerformClick();
 			Application.DoEvents();
 		}
 
@@ -130,7 +102,7 @@ namespace Dundas.Olap.WinUIControls.Tests
 				Assert.Equal(new[] {
 					"2,700 25,000 4,200 31,900",
 					"2,300 21,000 5,400 28,700",
-					"5,000 46,000 9,600 60,600" }, Cells(form.Grid));
+					"5,000 46,000 9,600 60,600" }, TestForm.GridCellTexts(form.Grid));
 			}
 		}
 
@@ -139,7 +111,7 @@ namespace Dundas.Olap.WinUIControls.Tests
 		{
 			using (MainForm form = TestForm.Show())
 			{
-				Click(form.Grid, Glyph(form.Grid, "2023"), MouseButtons.Left);
+				ClickGlyph(form.Grid, "2023");
 				DataGridView view = form.Grid.GetGridView();
 				using (Bitmap bitmap = Draw(form.Grid))
 				{
@@ -158,19 +130,19 @@ namespace Dundas.Olap.WinUIControls.Tests
 			using (MainForm form = TestForm.Show())
 			{
 				OlapGrid grid = form.Grid;
-				Click(grid, Glyph(grid, "Bikes"), MouseButtons.Left);
+				ClickGlyph(grid, "Bikes");
 				Assert.Equal(new[] { "Accessories", "Bikes Mountain", "Bikes Road", "Bikes Total", "Clothing", "Total" }, Top(grid));
 				// Mountain and Road add up to the Bikes total.
-				Assert.Equal("2,700 13,000 12,000 25,000 4,200 31,900", Cells(grid)[0]);
-				Assert.Equal("2,300 11,000 10,000 21,000 5,400 28,700", Cells(grid)[1]);
+				Assert.Equal("2,700 13,000 12,000 25,000 4,200 31,900", TestForm.GridCellTexts(grid)[0]);
+				Assert.Equal("2,300 11,000 10,000 21,000 5,400 28,700", TestForm.GridCellTexts(grid)[1]);
 
-				Click(grid, Glyph(grid, "Bikes"), MouseButtons.Left);
+				ClickGlyph(grid, "Bikes");
 				Assert.Equal(new[] { "Accessories", "Bikes", "Clothing", "Total" }, Top(grid));
 
 				// A row header's plus: the quarters of 2023 (Mono's grid view reports no row header click itself).
-				Click(grid, Glyph(grid, "2023"), MouseButtons.Left);
+				ClickGlyph(grid, "2023");
 				Assert.Equal(new[] { "2023 Q1 Sales", "2023 Q2 Sales", "2023 Q3 Sales", "2023 Q4 Sales", "2024 Sales", "Total" }, Left(grid));
-				Assert.Equal(new[] { "600", "900", "700", "500", "2,300", "5,000" }, Cells(grid).Select(r => r.Split(' ')[0]));
+				Assert.Equal(new[] { "600", "900", "700", "500", "2,300", "5,000" }, TestForm.GridCellTexts(grid).Select(r => r.Split(' ')[0]));
 			}
 		}
 
@@ -188,14 +160,8 @@ namespace Dundas.Olap.WinUIControls.Tests
 				Assert.Equal(new[] {
 					"2023 Q1 Sales", "2023 Q2 Sales", "2023 Q3 Sales", "2023 Q4 Sales",
 					"2024 Q1 Sales", "2024 Q2 Sales", "2024 Q3 Sales", "2024 Q4 Sales", "Total" }, Left(grid));
-				Assert.Equal(new[] { "600", "900", "700", "500", "500", "300", "600", "900", "5,000" }, Cells(grid).Select(r => r.Split(' ')[0]));
+				Assert.Equal(new[] { "600", "900", "700", "500", "500", "300", "600", "900", "5,000" }, TestForm.GridCellTexts(grid).Select(r => r.Split(' ')[0]));
 			}
-		}
-
-		static void Execute(OlapToolbarCommand command, string id)
-		{
-			((ICommand)command.Commands.Cast<ICommand>().Single(c => c.CommandID == id)).Execute("");
-			Application.DoEvents();
 		}
 
 		[Fact]
@@ -204,16 +170,16 @@ namespace Dundas.Olap.WinUIControls.Tests
 			using (MainForm form = TestForm.Show())
 			{
 				OlapGrid grid = form.Grid;
-				Execute(grid.ToolbarSettings.Orientation, "Orientation_Horizontal");
+				TestForm.ExecuteCommand(grid.ToolbarSettings.Orientation, "Orientation_Horizontal");
 				Assert.Equal(new[] { "2023 Sales", "2024 Sales", "Total" }, Top(grid));
 				Assert.Equal(new[] { "Accessories", "Bikes", "Clothing", "Total" }, Left(grid));
-				Assert.Equal(new[] { "2,700 2,300 5,000", "25,000 21,000 46,000", "4,200 5,400 9,600", "31,900 28,700 60,600" }, Cells(grid));
+				Assert.Equal(new[] { "2,700 2,300 5,000", "25,000 21,000 46,000", "4,200 5,400 9,600", "31,900 28,700 60,600" }, TestForm.GridCellTexts(grid));
 
 				((ICommand)grid.ToolbarSettings.ShowTotal).Execute("");
 				Application.DoEvents();
 				Assert.False(grid.TotalsVisible);
 				Assert.Equal(new[] { "2023 Sales", "2024 Sales" }, Top(grid));
-				Assert.Equal(new[] { "2,700 2,300", "25,000 21,000", "4,200 5,400" }, Cells(grid));
+				Assert.Equal(new[] { "2,700 2,300", "25,000 21,000", "4,200 5,400" }, TestForm.GridCellTexts(grid));
 			}
 		}
 
@@ -223,11 +189,11 @@ namespace Dundas.Olap.WinUIControls.Tests
 			using (MainForm form = TestForm.Show())
 			{
 				OlapGrid grid = form.Grid;
-				Execute(grid.ToolbarSettings.SelectAppearance, "SelectPalette_Excel");
+				TestForm.ExecuteCommand(grid.ToolbarSettings.SelectAppearance, "SelectPalette_Excel");
 				Assert.Equal(Color.FromArgb(0xd4, 0xd0, 0xc8).ToArgb(), grid.ColumnsHeaderStyle.BackColor.ToArgb());
 				grid.SaveAppearance();
 
-				Execute(grid.ToolbarSettings.SelectAppearance, "SelectPalette_Fire");
+				TestForm.ExecuteCommand(grid.ToolbarSettings.SelectAppearance, "SelectPalette_Fire");
 				Assert.Equal(Color.FromArgb(0xb2, 0x22, 0x22).ToArgb(), grid.ColumnsHeaderStyle.BackColor.ToArgb());
 
 				grid.LoadAppearance();
@@ -278,7 +244,7 @@ namespace Dundas.Olap.WinUIControls.Tests
 				Assert.True(Count(page, all, c => c.R == 0 && c.G == 48 && c.B == 79) > 100);
 
 				// The styles the printing grid borrowed still lay out the grid: an appearance chosen afterwards applies.
-				Execute(form.Grid.ToolbarSettings.SelectAppearance, "SelectPalette_Excel");
+				TestForm.ExecuteCommand(form.Grid.ToolbarSettings.SelectAppearance, "SelectPalette_Excel");
 				Assert.Equal(Color.FromArgb(0xd4, 0xd0, 0xc8).ToArgb(), form.Grid.ColumnsHeaderStyle.BackColor.ToArgb());
 			}
 		}

@@ -39,13 +39,11 @@ namespace Dundas.Olap.WinUIControls
                     if (olapManager != null)
                     {
                         olapManager.OlapReportsChanged -= new OlapManager.OlapReportsChangedEventHandler(ManagerReportListChanged);
-                        olapManager.CurrentOlapReportChanged -= new OlapManager.CurrentOlapReportChangedEventHandler(ManagerCurrentReportChanged);
                     }
                     olapManager = value;
                     if (olapManager != null)
                     {
                         olapManager.OlapReportsChanged += new OlapManager.OlapReportsChangedEventHandler(ManagerReportListChanged);
-                        olapManager.CurrentOlapReportChanged += new OlapManager.CurrentOlapReportChangedEventHandler(ManagerCurrentReportChanged);
                         FillReportList();
                         olapManager.LocalizationManager.RegisterLocalizableControl(this);
                     }
@@ -290,7 +288,6 @@ namespace Dundas.Olap.WinUIControls
             if (olapManager != null)
             {
                 olapManager.OlapReportsChanged -= new OlapManager.OlapReportsChangedEventHandler(ManagerReportListChanged);
-                olapManager.CurrentOlapReportChanged -= new OlapManager.CurrentOlapReportChangedEventHandler(ManagerCurrentReportChanged);
                 olapManager = null;
             }
             base.Dispose(disposing);
@@ -537,17 +534,6 @@ namespace Dundas.Olap.WinUIControls
             else
             {
                 FillReportList();
-            }
-        }
-
-        private void ManagerCurrentReportChanged(object sender, ReportEventArgs e)
-        {
-            foreach (ListViewItem item in this.listView.Items)
-            {
-                if (item.Tag == e.Report && !item.Selected)
-                {
-                    item.Selected = true;
-                }
             }
         }
 

@@ -23,7 +23,6 @@ namespace Dundas.Charting.WinControl
 		private bool placingPressed;
 		private ToolTip toolTip;
 		private string toolTipText = string.Empty;
-		private Color[] paletteCustomColors = new Color[0];
 
 		public Chart()
 		{
@@ -60,11 +59,10 @@ namespace Dundas.Charting.WinControl
 		public int BorderWidth { get; set; }
 		public Color BorderColor { get; set; }
 
-		/// <summary>Colours used instead of the palette when not empty.</summary>
+		/// <summary>Colours used instead of the palette; no caller sets any.</summary>
 		public Color[] PaletteCustomColors
 		{
-			get { return this.paletteCustomColors; }
-			set { this.paletteCustomColors = value ?? new Color[0]; }
+			get { return new Color[0]; }
 		}
 
 		/// <summary>The legend named "Default" (else the first one; one is added when there is none).</summary>
@@ -94,8 +92,7 @@ namespace Dundas.Charting.WinControl
 		/// <summary>Gives palette colours to the series without a colour and to the points of pie-like series without one.</summary>
 		public void ApplyPaletteColors()
 		{
-			Color[] colors = this.paletteCustomColors.Length > 0 ? this.paletteCustomColors
-				: Dundas.Charting.WinControl.Utilities.ChartPaletteColors.GetPaletteColors(this.Palette);
+			Color[] colors = Dundas.Charting.WinControl.Utilities.ChartPaletteColors.GetPaletteColors(this.Palette);
 			for (int i = 0; i < this.Series.Count; i++)
 			{
 				Series s = this.Series[i];
@@ -268,7 +265,7 @@ namespace Dundas.Charting.WinControl
 		{
 			base.OnMouseDown(e);
 			this.placingPressed = this.placing != null && e.Button == MouseButtons.Left;
-			if (e.Button == MouseButtons.Right && this.UI.ContextMenu.Enabled)
+			if (e.Button == MouseButtons.Right)
 			{
 				HitTestResult hit = this.HitTest(e.X, e.Y);
 				ChartElementType type = hit.ChartElementType;

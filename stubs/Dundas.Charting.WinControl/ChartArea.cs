@@ -46,7 +46,6 @@ namespace Dundas.Charting.WinControl
 			this.AxisX2 = new Axis(this, AxisName.X2);
 			this.AxisY2 = new Axis(this, AxisName.Y2);
 			this.CursorX = new Cursor();
-			this.BackColor = Color.Empty;
 		}
 
 		public Axis AxisX { get; private set; }
@@ -237,10 +236,7 @@ namespace Dundas.Charting.WinControl
 
 		public void Zoom(double viewPosition, double viewSize, DateTimeIntervalType viewSizeType, bool saveState)
 		{
-			if (saveState)
-			{
-				this.states.Push(new double[] { this.Position, this.Size });
-			}
+			this.states.Push(new double[] { this.Position, this.Size });
 			this.Position = viewPosition;
 			this.Size = viewSize;
 		}
@@ -265,19 +261,13 @@ namespace Dundas.Charting.WinControl
 
 	public class CustomLabel
 	{
-		public CustomLabel()
-		{
-			this.Text = string.Empty;
-			this.Image = string.Empty;
-		}
-
-		public CustomLabel(double fromPosition, double toPosition, string text, int rowIndex, LabelMark mark) : this()
+		public CustomLabel(double fromPosition, double toPosition, string text, int rowIndex, LabelMark mark)
 		{
 			this.From = fromPosition;
 			this.To = toPosition;
 			this.Text = text;
 			this.RowIndex = rowIndex;
-			this.LabelMark = mark;
+			this.Image = string.Empty;
 		}
 
 		public object Tag { get; set; }
@@ -285,7 +275,6 @@ namespace Dundas.Charting.WinControl
 		public double To { get; set; }
 		public string Text { get; set; }
 		public int RowIndex { get; set; }
-		public LabelMark LabelMark { get; set; }
 
 		/// <summary>Name of an entry in Chart.Images drawn at the left of the label, or "".</summary>
 		public string Image { get; set; }

@@ -19,8 +19,6 @@ namespace Dundas.Charting.WinControl
 		internal ChartSerializer(Chart chart)
 		{
 			this.chart = chart;
-			this.SerializableContent = string.Empty;
-			this.NonSerializableContent = string.Empty;
 		}
 
 		public string SerializableContent { get; set; }

@@ -119,7 +119,6 @@ namespace Dundas.Charting.WinControl
 		internal Chart chart;
 		internal Command parent;
 		private ChartCommandType commandType;
-		private Command defaultSubCommand;
 		private Image image;
 
 		public Command()
@@ -176,7 +175,6 @@ namespace Dundas.Charting.WinControl
 
 		public void SetDefaultSubCommand(Command command)
 		{
-			this.defaultSubCommand = command;
 		}
 
 		public bool IsEnabled()
@@ -317,11 +315,9 @@ namespace Dundas.Charting.WinControl
 		public ContextMenuAttributes()
 		{
 			this.Items = new CommandUIItemsCollection();
-			this.Enabled = true;
 		}
 
 		public CommandUIItemsCollection Items { get; private set; }
-		public bool Enabled { get; set; }
 	}
 
 	/// <summary>The chart's own toolbar; disabled by default and not drawn.</summary>
@@ -337,50 +333,20 @@ namespace Dundas.Charting.WinControl
 	}
 
 	/// <summary>
-	/// Texts of the commands. SaveXml writes them as &lt;ChartCommand Name Text Description/&gt; elements; when enabled,
-	/// such elements anywhere in the file at CultureXmlPath set the texts of the commands with those names.
+	/// Texts of the commands: SaveXml writes them as &lt;ChartCommand Name Text Description/&gt; elements.
+	/// Loading texts from CultureXmlPath is never turned on by the callers, so it is not done.
 	/// </summary>
 	public class ChartLocalizationManager
 	{
 		private ChartUI ui;
-		private string cultureXmlPath = string.Empty;
-		private bool enabled;
 
 		internal ChartLocalizationManager(ChartUI ui)
 		{
 			this.ui = ui;
 		}
 
-		public string CultureXmlPath
-		{
-			get { return this.cultureXmlPath; }
-			set { this.cultureXmlPath = value ?? string.Empty; this.Apply(); }
-		}
-
-		public bool Enabled
-		{
-			get { return this.enabled; }
-			set { this.enabled = value; this.Apply(); }
-		}
-
-		private void Apply()
-		{
-			if (!this.enabled || !File.Exists(this.cultureXmlPath))
-			{
-				return;
-			}
-			XmlDocument document = new XmlDocument();
-			document.Load(this.cultureXmlPath);
-			foreach (XmlElement e in document.SelectNodes("//ChartCommand[@Name]"))
-			{
-				Command command = this.ui.Commands.FindCommand(e.GetAttribute("Name"));
-				if (command != null)
-				{
-					command.Text = e.HasAttribute("Text") ? e.GetAttribute("Text") : command.Text;
-					command.Description = e.HasAttribute("Description") ? e.GetAttribute("Description") : command.Description;
-				}
-			}
-		}
+		public string CultureXmlPath { get; set; }
+		public bool Enabled { get; set; }
 
 		/// <summary>Writes the texts as UTF-16 XML (with a byte order mark) under a LocalizationData root.</summary>
 		public void SaveXml(Stream stream)

@@ -27,18 +27,13 @@ namespace Dundas.Charting.WinControl
 
 	public class Title : ChartNamedElement
 	{
-		private Font font = new Font(FontFamily.GenericSansSerif, 8f);
-
-		public Title() : this(string.Empty, Docking.Top)
-		{
-		}
-
 		public Title(string text, Docking docking)
 		{
 			this.Text = text;
 			this.Docking = docking;
 			this.Visible = true;
 			this.DockToChartArea = string.Empty;
+			this.Font = new Font(FontFamily.GenericSansSerif, 8f);
 		}
 
 		public string Text { get; set; }
@@ -46,12 +41,7 @@ namespace Dundas.Charting.WinControl
 		public Docking Docking { get; set; }
 		public string DockToChartArea { get; set; }
 		public bool DockInsideChartArea { get; set; }
-
-		public Font Font
-		{
-			get { return this.font; }
-			set { this.font = value ?? this.font; }
-		}
+		public Font Font { get; set; }
 	}
 
 	public class LegendCollection : ChartElementCollection<Legend>
@@ -79,20 +69,14 @@ namespace Dundas.Charting.WinControl
 
 	public class LegendItem
 	{
-		public LegendItem() : this(string.Empty, Color.Empty, string.Empty)
-		{
-		}
-
 		public LegendItem(string name, Color color, string image)
 		{
 			this.Name = name;
 			this.Color = color;
-			this.Image = image;
 		}
 
 		public string Name { get; set; }
 		public Color Color { get; set; }
-		public string Image { get; set; }
 		public MarkerStyle MarkerStyle { get; set; }
 	}
 

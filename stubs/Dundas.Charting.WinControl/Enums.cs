@@ -58,16 +58,13 @@ namespace Dundas.Charting.WinControl
 	public enum ChartImageFormat { Bmp, Png, Jpeg }
 	public enum SerializationVisibility { Hidden, Attribute }
 
-	/// <summary>Marks how a property is serialized (Hidden: skipped).</summary>
+	/// <summary>Marks how a property is serialized; nothing reads it here.</summary>
 	[AttributeUsage(AttributeTargets.All)]
 	public sealed class SerializationVisibilityAttribute : Attribute
 	{
 		public SerializationVisibilityAttribute(SerializationVisibility visibility)
 		{
-			this.Visibility = visibility;
 		}
-
-		public SerializationVisibility Visibility { get; private set; }
 	}
 }
 

@@ -127,9 +127,6 @@ namespace Dundas.Charting.WinControl
 
 	public class Series : DataPointAttributes
 	{
-		private string chartType = "Column";
-		private string chartArea = "Default";
-
 		public Series()
 		{
 			this.Points = new DataPointCollection(this);
@@ -137,21 +134,15 @@ namespace Dundas.Charting.WinControl
 			this.ShowInLegend = true;
 			this.LabelFormat = string.Empty;
 			this.CustomAttributes = string.Empty;
+			this.ChartType = "Column";
+			this.ChartArea = "Default";
 		}
 
 		/// <summary>Chart type name, e.g. "Column", "Line", "Pie".</summary>
-		public string ChartType
-		{
-			get { return this.chartType; }
-			set { this.chartType = value ?? "Column"; }
-		}
+		public string ChartType { get; set; }
 
 		/// <summary>Name of the chart area that shows the series.</summary>
-		public string ChartArea
-		{
-			get { return this.chartArea; }
-			set { this.chartArea = value ?? string.Empty; }
-		}
+		public string ChartArea { get; set; }
 
 		public DataPointCollection Points { get; private set; }
 		public string LegendText { get; set; }
@@ -162,7 +153,7 @@ namespace Dundas.Charting.WinControl
 
 		internal bool IsPieLike()
 		{
-			return Array.IndexOf(new string[] { "Pie", "Doughnut", "Funnel", "Pyramid" }, this.chartType) >= 0;
+			return Array.IndexOf(new string[] { "Pie", "Doughnut", "Funnel", "Pyramid" }, this.ChartType) >= 0;
 		}
 	}
 
@@ -206,24 +197,11 @@ namespace Dundas.Charting.WinControl
 			set { this.color = value; }
 		}
 
-		/// <summary>Sets the Y value; null or a value that is not a number gives an empty point.</summary>
+		/// <summary>Sets the Y value from a cell value (a double, or null for an empty point).</summary>
 		public void SetValueY(object value)
 		{
-			double d = 0;
-			bool isNumber = value != null && !(value is DBNull);
-			if (isNumber)
-			{
-				try
-				{
-					d = Convert.ToDouble(value, CultureInfo.InvariantCulture);
-				}
-				catch (Exception)
-				{
-					isNumber = false;
-				}
-			}
-			this.YValues[0] = isNumber ? d : 0;
-			this.Empty = !isNumber;
+			this.YValues[0] = value == null ? 0 : Convert.ToDouble(value, CultureInfo.InvariantCulture);
+			this.Empty = value == null;
 		}
 	}
 }

@@ -73,10 +73,7 @@ namespace Dundas.Olap.Data
 		// The dimension and level this descriptor names (level: unique name or name; empty = default level).
 		internal Dimension FindDimension(CubeDataSchema schema)
 		{
-			Dimension d = schema.Dimensions.FindByName(DimensionName) ?? schema.Dimensions.FindByUniqueName(DimensionName);
-			if (d == null && DimensionName == "[Measures]")
-				d = schema.Dimensions.FindByName(CubeDataSchema.MeasureDimensionName);
-			return d;
+			return schema.Dimensions.FindByName(DimensionName) ?? schema.Dimensions.FindByUniqueName(DimensionName);
 		}
 
 		internal Level FindLevel(CubeDataSchema schema)
@@ -95,7 +92,7 @@ namespace Dundas.Olap.Data
 		{
 			Level l = FindLevel(schema);
 			deeper = higher = string.Empty;
-			if (l == null || l.ParentHierarchy == null)
+			if (l == null)
 				return;
 			LevelCollection levels = l.ParentHierarchy.Levels;
 			int i = levels.IndexOf(l);
@@ -143,7 +140,7 @@ namespace Dundas.Olap.Data
 	{
 		public DimensionDescriptor FindByName(string dimensionName)
 		{
-			return Find(d => (object)d != null && d.DimensionName == dimensionName);
+			return Find(d => d.DimensionName == dimensionName);
 		}
 	}
 
@@ -185,17 +182,14 @@ namespace Dundas.Olap.Data
 
 	public class AxisDescriptor
 	{
-		MemberSortingAndFiltering sortingAndFiltering = new MemberSortingAndFiltering();
-
 		public DimensionDescriptorCollection Dimensions { get; private set; }
+		public MemberSortingAndFiltering SortingAndFiltering { get; set; }
 
-		public MemberSortingAndFiltering SortingAndFiltering
+		public AxisDescriptor()
 		{
-			get { return sortingAndFiltering; }
-			set { sortingAndFiltering = value ?? new MemberSortingAndFiltering(); }
+			Dimensions = new DimensionDescriptorCollection();
+			SortingAndFiltering = new MemberSortingAndFiltering();
 		}
-
-		public AxisDescriptor() { Dimensions = new DimensionDescriptorCollection(); }
 
 		public AxisDescriptor Clone()
 		{

@@ -188,8 +188,6 @@ namespace Dundas.Olap.Data
 		// Marks as DrilledDown the members that end an expanded tuple (a leading part of a tuple of the cell set).
 		public void UpdateMemberMetadata(CellSet cellSet, ICollection<string> expandedTuples)
 		{
-			if (expandedTuples == null)
-				return;
 			foreach (Axis a in cellSet.Axes)
 				foreach (Tuple t in a.TupleSet)
 					for (int k = 1; k <= t.Members.Count; k++)
@@ -216,24 +214,21 @@ namespace Dundas.Olap.Data
 		CellSet Execute(bool nonEmptyOnly, AxisDescriptorCollection axes, AxisDescriptor slicer, ICollection<string> expanded)
 		{
 			Query q = new Query { rows = Enumerable.Range(0, rowCount).ToList(), measure = measureMembers.FirstOrDefault(), expanded = expanded };
-			if (slicer != null)
+			foreach (DimensionDescriptor dd in slicer.Dimensions)
 			{
-				foreach (DimensionDescriptor dd in slicer.Dimensions)
-				{
-					if ((object)dd == null || (dd.Members.Count == 0 && !dd.IsNamedSetUsed))
-						continue;
-					List<Member> ms = DescriptorMembers(dd);
-					Member measure = ms.FirstOrDefault(m => measureValues.ContainsKey(m));
-					if (measure != null)
-						q.measure = measure;
-					else if (ms.Count > 0)
-						q.rows = q.rows.Where(r => ms.Any(m => Matches(m, r))).ToList();
-				}
+				if (dd.Members.Count == 0 && !dd.IsNamedSetUsed)
+					continue;
+				List<Member> ms = DescriptorMembers(dd);
+				Member measure = ms.FirstOrDefault(m => measureValues.ContainsKey(m));
+				if (measure != null)
+					q.measure = measure;
+				else if (ms.Count > 0)
+					q.rows = q.rows.Where(r => ms.Any(m => Matches(m, r))).ToList();
 			}
 
 			List<Member[]>[] tuples = new List<Member[]>[2];
 			for (int a = 0; a < 2; a++)
-				tuples[a] = BuildAxis(axes != null && a < axes.Count ? axes[a] : null, q);
+				tuples[a] = BuildAxis(axes[a], q);
 
 			double?[,] values = Values(tuples[0], tuples[1], q);
 			if (nonEmptyOnly)
@@ -344,7 +339,7 @@ namespace Dundas.Olap.Data
 		List<Member[]> BuildAxis(AxisDescriptor ad, Query q)
 		{
 			List<Member[]> result = new List<Member[]>();
-			List<List<Member>> lists = ad == null ? new List<List<Member>>() : ad.Dimensions.Where(dd => (object)dd != null).Select(dd => DescriptorMembers(dd)).ToList();
+			List<List<Member>> lists = ad.Dimensions.Select(dd => DescriptorMembers(dd)).ToList();
 			if (lists.Count == 0 || lists.Any(l => l.Count == 0))
 				return result;
 			MemberSortingAndFiltering sf = ad.SortingAndFiltering;

@@ -36,16 +36,7 @@ namespace Dundas.Olap.Data
 			return ParentLevel == null || ParentLevel.ParentHierarchy == null ? null : ParentLevel.ParentHierarchy.ParentDimension;
 		}
 
-		public Dimension GetDimension(CubeDataSchema schema)
-		{
-			Dimension d = GetDimension();
-			if (d == null && schema != null)
-			{
-				Member m = schema.FindMemberByUniqueName(UniqueName, false);
-				d = m == null ? null : m.GetDimension();
-			}
-			return d;
-		}
+		public Dimension GetDimension(CubeDataSchema schema) { return GetDimension(); }
 
 		public MemberCollection GetFilteredAndSortedChildMemberList(CubeDataSchema schema, MemberSortOrder order)
 		{
@@ -203,8 +194,6 @@ namespace Dundas.Olap.Data
 		public string TrendGraphic { get; set; }
 		public string StatusGraphic { get; set; }
 		public KpiExpressionCollection Methods { get; private set; }
-
-		public Kpi() { Methods = new KpiExpressionCollection(); Visible = true; }
 
 		public string GetParentName() { return DisplayFolder; }
 		public override string ToString() { return Caption; }

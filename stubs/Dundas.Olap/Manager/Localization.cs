@@ -55,9 +55,9 @@ namespace Dundas.Olap.Manager
 		XmlDocument document;
 		ILocalizableControl saving;
 
-		/// <summary>When true, the texts are loaded from the file at CultureXmlPath on first need.</summary>
-		public bool Enabled;
-		public string CultureXmlPath = string.Empty;
+		/// <summary>No caller turns on loading texts from a culture file: texts come only through LoadLocalization.</summary>
+		public readonly bool Enabled;
+		public readonly string CultureXmlPath = string.Empty;
 
 		/// <summary>Adds the control; when texts are loaded it gets them at once.</summary>
 		public void RegisterLocalizableControl(ILocalizableControl control)
@@ -65,11 +65,6 @@ namespace Dundas.Olap.Manager
 			if (!controls.Contains(control))
 			{
 				controls.Add(control);
-			}
-			if (Enabled && document == null)
-			{
-				document = new XmlDocument();
-				document.Load(CultureXmlPath);
 			}
 			if (document != null)
 			{
@@ -110,13 +105,14 @@ namespace Dundas.Olap.Manager
 			control.OnLocalized(this, EventArgs.Empty);
 		}
 
-		/// <summary>Writes a Dialog element with the texts of the control (by the Parameters of the control being saved).</summary>
+		/// <summary>Writes a Dialog element with the texts of the control (by the Parameters of the control being saved;
+		/// called from ILocalizableControl.SaveLocalization).</summary>
 		public void SaveControl(XmlElement parent, Control control)
 		{
 			XmlElement dialog = parent.OwnerDocument.CreateElement("Dialog");
 			dialog.SetAttribute("Type", control.GetType().Name);
 			parent.AppendChild(dialog);
-			SaveTexts(dialog, control, string.Empty, (saving ?? (ILocalizableControl)control).Parameters);
+			SaveTexts(dialog, control, string.Empty, saving.Parameters);
 			List<LocalizationInfo> items = GetItems(control);
 			if (items != null)
 			{

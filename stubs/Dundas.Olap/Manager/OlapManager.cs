@@ -96,18 +96,9 @@ namespace Dundas.Olap.Manager
 
 		public IEnumerable<IToolbarClient> ToolbarClients { get { return toolbarClients.AsReadOnly(); } }
 
+		// Only the short-lived managers that read report files are disposed; they hold nothing.
 		public void Dispose()
 		{
-			toolbarClients.Clear();
-			toolbarControls.Clear();
-			WatchToolbarClients(null, null);
-			CellSetChanged = null;
-			DataSchemaChanged = null;
-			CurrentCubeChanged = null;
-			DataAxisDimensionsChanged = null;
-			OlapReportsChanged = null;
-			CurrentOlapReportChanged = null;
-			CurrentOlapReportUpdate = null;
 		}
 
 		// ****************************************************************
@@ -451,6 +442,8 @@ namespace Dundas.Olap.Manager
 				report.original = report.Clone();
 			}
 			if (CurrentOlapReportChanged != null) CurrentOlapReportChanged(this, new ReportEventArgs(report));
+			// the report lists show which report is current
+			OnOlapReportsChanged();
 			ReloadAllAxes();
 		}
 

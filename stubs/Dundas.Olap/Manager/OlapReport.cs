@@ -239,12 +239,6 @@ namespace Dundas.Olap.Manager
 			Changed();
 		}
 
-		protected override void ClearItems()
-		{
-			base.ClearItems();
-			Changed();
-		}
-
 		void Changed()
 		{
 			if (!suspend)

@@ -497,7 +497,6 @@ namespace Dundas.Olap.WinUIControls
                     {
                         this.OlapManager.UnRegisterToolbarClient(this);
                         this.OlapManager.OlapReportsChanged -= new OlapManager.OlapReportsChangedEventHandler(OnOlapReportsChanged);
-                        this.OlapManager.CurrentOlapReportChanged -= new OlapManager.CurrentOlapReportChangedEventHandler(OnCurrentOlapReportChanged);
                     }
 
                     this.olapManager = value;
@@ -508,7 +507,6 @@ namespace Dundas.Olap.WinUIControls
 
                         this.OlapManager.RegisterToolbarClient(this);
                         this.OlapManager.OlapReportsChanged += new OlapManager.OlapReportsChangedEventHandler(OnOlapReportsChanged);
-                        this.OlapManager.CurrentOlapReportChanged += new OlapManager.CurrentOlapReportChangedEventHandler(OnCurrentOlapReportChanged);
                     }
                     else
                     {
@@ -526,14 +524,6 @@ namespace Dundas.Olap.WinUIControls
         void OnOlapReportsChanged(object sender, EventArgs e)
         {
             UpdateReportList();
-        }
-
-        /// <summary>
-        /// Called when the current report is changed (e.g. in a report list)
-        /// </summary>
-        void OnCurrentOlapReportChanged(object sender, ReportEventArgs e)
-        {
-            UpdateReportListIndex();
         }
 
         /// <summary>
