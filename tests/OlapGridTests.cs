@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Dundas.Olap.Data;
 using Dundas.Olap.Manager;
 using OlapExample;
 using Xunit;
@@ -200,6 +201,16 @@ namespace Dundas.Olap.WinUIControls.Tests
 				Assert.Equal(Color.FromArgb(0xd4, 0xd0, 0xc8).ToArgb(), grid.ColumnsHeaderStyle.BackColor.ToArgb());
 				Assert.Equal(Color.FromArgb(0xf4, 0xf4, 0xf4).ToArgb(), grid.InterlacedRowsStyle.BackColor.ToArgb());
 				Assert.True(grid.TotalsStyle.Font.Bold);
+
+				// An appearance saved to a stream and loaded from it is also the report's, for LoadAppearance().
+				TestForm.ExecuteCommand(grid.ToolbarSettings.SelectAppearance, "SelectPalette_Fire");
+				MemoryStream saved = new MemoryStream();
+				grid.SaveAppearance(saved);
+				TestForm.ExecuteCommand(grid.ToolbarSettings.SelectAppearance, "SelectPalette_Excel");
+				grid.LoadAppearance(new MemoryStream(saved.ToArray()));
+				TestForm.ExecuteCommand(grid.ToolbarSettings.SelectAppearance, "SelectPalette_Excel");
+				grid.LoadAppearance();
+				Assert.Equal(Color.FromArgb(0xb2, 0x22, 0x22).ToArgb(), grid.ColumnsHeaderStyle.BackColor.ToArgb());
 			}
 		}
 
@@ -220,7 +231,7 @@ namespace Dundas.Olap.WinUIControls.Tests
 					+ "2024\tSales\t2,300\t21,000\t5,400\t28,700" + nl
 					+ "Total\t\t5,000\t46,000\t9,600\t60,600" + nl, Clipboard.GetText());
 				string csv = Text((Stream)Clipboard.GetData(DataFormats.CommaSeparatedValue));
-				Assert.StartsWith(",,Accessories,Bikes,Clothing,Total" + nl + "2023,Sales,2,700,25,000,", csv);
+				Assert.StartsWith(",,Accessories,Bikes,Clothing,Total" + nl + "2023,Sales,\"2,700\",\"25,000\",", csv);
 				string xml = Text((Stream)Clipboard.GetData("XML Spreadsheet"));
 				Assert.Contains("<Data ss:Type=\"String\">Bikes</Data>", xml);
 				Assert.Contains("<Cell ss:Index=\"4\"><Data ss:Type=\"String\">25,000</Data></Cell>", xml);
@@ -243,9 +254,16 @@ namespace Dundas.Olap.WinUIControls.Tests
 				Assert.True(Count(page, all, c => c.ToArgb() == HeaderBack.ToArgb()) > 6 * 150);
 				Assert.True(Count(page, all, c => c.R == 0 && c.G == 48 && c.B == 79) > 100);
 
-				// The styles the printing grid borrowed still lay out the grid: an appearance chosen afterwards applies.
-				TestForm.ExecuteCommand(form.Grid.ToolbarSettings.SelectAppearance, "SelectPalette_Excel");
-				Assert.Equal(Color.FromArgb(0xd4, 0xd0, 0xc8).ToArgb(), form.Grid.ColumnsHeaderStyle.BackColor.ToArgb());
+				// The styles the printing grid borrowed still lay out the grid: an appearance chosen afterwards applies,
+				// to the column and the row headers of the page.
+				TestForm.ExecuteCommand(form.Grid.ToolbarSettings.SelectAppearance, "SelectPalette_Fire");
+				Assert.Equal(Color.FromArgb(0xb2, 0x22, 0x22).ToArgb(), form.Grid.ColumnsHeaderStyle.BackColor.ToArgb());
+				using (Graphics g = Graphics.FromImage(page))
+				{
+					g.Clear(Color.White);
+					form.Grid.PrintPaint(g, new Rectangle(0, 0, 850, 1100));
+				}
+				Assert.Equal(0, Count(page, all, c => c.ToArgb() == HeaderBack.ToArgb()));
 			}
 		}
 
@@ -258,6 +276,15 @@ namespace Dundas.Olap.WinUIControls.Tests
 				int populated = 0;
 				grid.OlapDataPopulated += delegate { populated++; };
 				grid.DataCellPaint += (sender, e) => { if (e.Value == "25,000") e.BackColor = Color.Yellow; };
+				// a handler that paints the cell itself
+				grid.DataCellPaint += (sender, e) =>
+				{
+					if (e.Value == "4,200")
+					{
+						e.Graphics.FillRectangle(Brushes.Magenta, e.ClipBounds);
+						e.Handled = true;
+					}
+				};
 				grid.HeaderCellPaint += (sender, e) => { if (e.Tuple != null && e.Tuple.ToUniqueString() == "[Product].[Bikes]") e.BackColor = Color.Orange; };
 				grid.TitlePaint += (sender, e) => e.BackColor = Color.Lime;
 				grid.TitleVisible = true;
@@ -269,6 +296,8 @@ namespace Dundas.Olap.WinUIControls.Tests
 				{
 					Rectangle cell = view.GetCellDisplayRectangle(1, 0, false);
 					Assert.Equal(Color.Yellow.ToArgb(), bitmap.GetPixel(cell.X + 3, cell.Y + 3).ToArgb());
+					cell = view.GetCellDisplayRectangle(2, 0, false);
+					Assert.Equal(Color.Magenta.ToArgb(), bitmap.GetPixel(cell.X + 3, cell.Y + 3).ToArgb());
 					HeaderItem bikes = Header(grid, "Bikes");
 					Point corner = new Point(bikes.GetLocation().X + view.RowHeadersWidth - 1 + bikes.GetSize().Width - 4, bikes.GetSize().Height - 3);
 					Assert.Equal(Color.Orange.ToArgb(), bitmap.GetPixel(corner.X, corner.Y).ToArgb());
@@ -279,6 +308,80 @@ namespace Dundas.Olap.WinUIControls.Tests
 					Assert.Equal(Color.Lime.ToArgb(), bitmap.GetPixel(2, 2).ToArgb());
 				}
 			}
+		}
+
+		// The back colour drawn in a data cell.
+		static int Back(OlapGrid grid, int column, int row)
+		{
+			using (Bitmap bitmap = Draw(grid))
+			{
+				Rectangle cell = grid.GetGridView().GetCellDisplayRectangle(column, row, false);
+				return bitmap.GetPixel(cell.X + 2, cell.Y + 2).ToArgb();
+			}
+		}
+
+		[Fact]
+		public void TotalColumnsAreDrawnInTheTotalsStyleInBothOrientations()
+		{
+			using (MainForm form = TestForm.Show())
+			{
+				OlapGrid grid = form.Grid;
+				int totals = grid.TotalsStyle.BackColor.ToArgb();
+				Assert.NotEqual(totals, Back(grid, 0, 0));
+				// the Total column, and the subtotal column of a drilled member
+				Assert.Equal(totals, Back(grid, 3, 0));
+				ClickGlyph(grid, "Bikes");
+				Assert.Equal(new[] { "Accessories", "Bikes Mountain", "Bikes Road", "Bikes Total", "Clothing", "Total" }, Top(grid));
+				Assert.Equal(totals, Back(grid, 3, 0));
+				Assert.NotEqual(totals, Back(grid, 4, 0));
+
+				TestForm.ExecuteCommand(grid.ToolbarSettings.Orientation, "Orientation_Horizontal");
+				Assert.Equal(totals, Back(grid, 2, 0));
+				form.Manager.LoadData();
+				Application.DoEvents();
+				Assert.Equal(new[] { "2,700 2,300 5,000", "13,000 11,000 24,000" }, TestForm.GridCellTexts(grid).Take(2));
+				Assert.NotEqual(totals, Back(grid, 1, 0));
+				Assert.Equal(totals, Back(grid, 2, 0));
+			}
+		}
+
+		[Fact]
+		public void EmptyCellsShowTheEmptyCellValueOnScreenAndInTheCopy()
+		{
+			using (MainForm form = TestForm.Show())
+			{
+				// Quarters by city: Boston has sales in the first quarters only.
+				OlapReport report = form.Manager.CurrentOlapReport;
+				report.AxisDescriptors[0].Dimensions.Clear();
+				report.AxisDescriptors[0].Dimensions.Add(new DimensionDescriptor("Date", "Quarter"));
+				report.AxisDescriptors[1].Dimensions.Clear();
+				report.AxisDescriptors[1].Dimensions.Add(new DimensionDescriptor("Geography", "City"));
+				form.Grid.EmptyCellValue = "n/a";
+				form.Manager.LoadData();
+				Application.DoEvents();
+				Assert.Equal("5,000 n/a n/a n/a 5,000", TestForm.GridCellTexts(form.Grid)[0]);
+				form.Grid.Copy();
+				Assert.Contains("Q1\t5,000\tn/a\tn/a\tn/a\t5,000", Clipboard.GetText());
+			}
+		}
+
+		[Fact]
+		public void TheToolbarsPrintCommandPrintsTheGridOnTheDefaultPrinter()
+		{
+			// The printer is Debian's CUPS-PDF printer (README): each page it prints becomes a PDF file under ~/PDF.
+			DirectoryInfo folder = new DirectoryInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF"));
+			DateTime start = DateTime.Now.AddSeconds(-1);
+			Func<bool> printed = () => folder.Exists && folder.GetFiles("*.pdf").Any(f => f.LastWriteTime >= start && f.Length > 0);
+			using (MainForm form = TestForm.Show())
+			{
+				((ICommand)form.Grid.ToolbarSettings.Print).Execute("");
+			}
+			for (int i = 0; i < 300 && !printed(); i++)
+			{
+				folder.Refresh();
+				System.Threading.Thread.Sleep(100);
+			}
+			Assert.True(printed());
 		}
 	}
 }

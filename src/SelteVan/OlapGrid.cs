@@ -380,7 +380,7 @@ namespace Dundas.Olap.WinUIControls
                     string state = reader.ReadLine();
                     LoadAppearanceState(state, false);
 
-                    ctrl.GetOlapManager().CurrentOlapReport.ControlStateBag[this.GetHashCode().ToString()] = state;
+                    ctrl.GetOlapManager().CurrentOlapReport.ControlStateBag[this.GetHashCode().ToString()] = GetAppearanceState(true);
                 }
             }
             catch (Exception ex)
@@ -2304,6 +2304,7 @@ namespace Dundas.Olap.WinUIControls
 			this.DataCellPaintInvoke(de);
 			if (de.Handled)
 			{
+				e.Handled = true;
 				return;
 			}
 
@@ -3079,6 +3080,7 @@ namespace Dundas.Olap.WinUIControls
             olapGrid.OlapManager = this.OlapManager;
             olapGrid.TotalsStyle = this.TotalsStyle;
             olapGrid.ColumnsHeaderStyle = this.ColumnsHeaderStyle;
+            olapGrid.RowsHeaderStyle = this.RowsHeaderStyle;
             olapGrid.DataAreaStyle = this.DataAreaStyle;
             olapGrid.EmptyCellValue = this.EmptyCellValue;
             olapGrid.EnableMemberDrillDown = this.EnableMemberDrillDown;
@@ -3699,6 +3701,16 @@ namespace Dundas.Olap.WinUIControls
 			return new string(symbol, count);
 		}
 
+		// A text that holds the separator, a quote or a line break is quoted, as CSV quotes it.
+		private string Quote(string text, char separator)
+		{
+			if (text == null || text.IndexOfAny(new char[] { separator, '"', '\r', '\n' }) < 0)
+			{
+				return text;
+			}
+			return '"' + text.Replace("\"", "\"\"") + '"';
+		}
+
 		private void AddDelimitedText(ref DataObject data, string format)
 		{
 			if (format != DataFormats.CommaSeparatedValue && format != DataFormats.Text)
@@ -3779,7 +3791,7 @@ namespace Dundas.Olap.WinUIControls
 							}
 						}
 
-						text.Append(string.Format(StringDecoder.Decode("ᓤᒙᓦᓤᒚᓦ"), Repeat(separator, cellIndex - lastIndex), item.ToString()));
+						text.Append(string.Format(StringDecoder.Decode("ᓤᒙᓦᓤᒚᓦ"), Repeat(separator, cellIndex - lastIndex), Quote(item.ToString(), separator)));
 						lastIndex = cellIndex;
 					}
 					text.Append(Environment.NewLine);
@@ -3800,7 +3812,7 @@ namespace Dundas.Olap.WinUIControls
 								break;
 							}
 						}
-						text.Append(string.Format(StringDecoder.Decode("ᓤᒙᓦᓤᒚᓦ"), Repeat(separator, level - lastIndex), rowItem));
+						text.Append(string.Format(StringDecoder.Decode("ᓤᒙᓦᓤᒚᓦ"), Repeat(separator, level - lastIndex), Quote(rowItem.ToString(), separator)));
 						lastIndex = level;
 					}
 
@@ -3808,7 +3820,7 @@ namespace Dundas.Olap.WinUIControls
 					{
 						object value = ctrl.ExportTable().Rows[rowIndex].ItemArray[columnIndex];
 						string cellText = GetCellText(value);
-						text.Append(string.Format(StringDecoder.Decode("ᓤᒙᓦᓤᒚᓦ"), Repeat(separator, rowGroups.Count + columnIndex - lastIndex + 1), cellText));
+						text.Append(string.Format(StringDecoder.Decode("ᓤᒙᓦᓤᒚᓦ"), Repeat(separator, rowGroups.Count + columnIndex - lastIndex + 1), Quote(cellText, separator)));
 						lastIndex = rowGroups.Count + columnIndex + 1;
 					}
 					text.Append(Environment.NewLine);

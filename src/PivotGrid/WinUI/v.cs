@@ -348,7 +348,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
             if (cell != null)
             {
                 string formattedCellValue = string.Empty;
-                CellValue cellValue = new CellValue(cell.FormattedValue, false);
+                CellValue cellValue = new CellValue(cell.Value == null ? GetCaption() : cell.FormattedValue, false);
                 if (cell.Value != null)
                 {
                     if (formatCells)
@@ -407,7 +407,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
     void AddKnownColumn(Tuple everyTuple)
     {
         System.Data.DataColumn column = new System.Data.DataColumn();
-        column.ExtendedProperties.Add(StringDecoder.Decode("ᓝᓘᓝᓊᓕ"), everyTuple.IsTotals);
+        column.ExtendedProperties.Add(StringDecoder.Decode("ᓝᓘᓝᓊᓕ"), everyTuple.IsTotals || IsDummyTupleForMeasuresDimension(everyTuple));
         dataTable.Columns.Add(column);
         column.ExtendedProperties.Add(StringDecoder.Decode("ᒽᓞᓙᓕᓎ"), everyTuple);
         if (everyTuple.IsTotals)
@@ -1464,13 +1464,15 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
     /// </summary>
     void createChartTable()
     {
+        // the rows turn into columns under the column headers: a total row's header makes a total column
+        List<HeaderItem> rowItems = columnHeaders.GetItems();
         using (DataTable newTable = new DataTable())
         {
             int i = 0;
             for (i = 0; i < dataTable.Rows.Count; i++)
             {
                 System.Data.DataColumn column = new System.Data.DataColumn();
-                column.ExtendedProperties[StringDecoder.Decode("ᓝᓘᓝᓊᓕ")]= false;
+                column.ExtendedProperties[StringDecoder.Decode("ᓝᓘᓝᓊᓕ")]= i < rowItems.Count && IsTotalHeader(rowItems[i]);
                 newTable.Columns.Add(column);
             }
             for (i = 0; i < dataTable.Columns.Count; i++)
@@ -1625,6 +1627,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         }
         if (swapAxes)
         {
+            columnHeaders.SetHeaders(headers[1]);
             createChartTable();
         }
         for (int i = 0; i < olapManager.CurrentOlapReport.AxisDescriptors.Length - 1; i++)
