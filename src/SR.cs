@@ -1,5 +1,5 @@
 /// <summary>
-/// Texts of exception messages, parameter names and toolbar buttons.
+/// Texts of exception messages, parameter names, toolbar buttons and button tooltips.
 /// </summary>
 internal static class SR
 {
@@ -23,6 +23,10 @@ internal static class SR
 				return "index";
 			case "ParamNewImageIndex":
 				return "The image index is outside the image list.";
+			case "SortingPropertiesLocalized":
+				return "Sorting Properties";
+			case "AdvancedFilteringLocalized":
+				return "Advanced Filtering";
 		}
 		return name;
 	}

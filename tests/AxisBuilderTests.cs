@@ -85,6 +85,9 @@ namespace Dundas.Olap.WinUIControls.Tests
 		{
 			MainForm form = TestForm.Show();
 			Button sort = (Button)form.RowsBuilder.Controls["m_sortDropButton"];
+			ToolTip toolTip = TestForm.Field<ToolTip>(form.RowsBuilder, "m_toolTip");
+			Assert.Equal("Sorting Properties", toolTip.GetToolTip(sort));
+			Assert.Equal("Advanced Filtering", toolTip.GetToolTip(form.RowsBuilder.Controls["m_filterDropButton"]));
 			sort.PerformClick();
 			Assert.Equal(new[] { "Accessories", "Clothing", "Bikes" }, TestForm.TupleCaptions(form.Manager, 1));
 			sort.PerformClick();

@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
@@ -32,6 +33,35 @@ namespace Dundas.Olap.WinUIControls.Tests
 			finally
 			{
 				form.Close();
+			}
+		}
+
+		// A culture file (texts saved by SaveLocalization, then edited) set with Enabled: the grid shows its texts at once,
+		// the chart hands the file on to its charting UI when it next loads a report.
+		[Fact]
+		public void AnEnabledCultureFileGivesItsTextsToTheControls()
+		{
+			MainForm form = TestForm.Show();
+			string path = Path.GetTempFileName();
+			try
+			{
+				XmlDocument doc = form.Manager.LocalizationManager.SaveLocalization();
+				doc.SelectSingleNode("//Control[@Type='OlapGrid']/Dialog/Item[@Value='Drill &Down to Level {0}']").InnerText = "Aufklappen bis {0}";
+				doc.Save(path);
+				form.Manager.LocalizationManager.CultureXmlPath = path;
+				form.Manager.LocalizationManager.Enabled = true;
+
+				Rectangle header = form.Grid.GetGridView().GetCellDisplayRectangle(0, -1, false);
+				ContextMenu menu = TestForm.OpenGridMenu(form.Grid, new Point(header.X + 5, header.Y + 5));
+				Assert.Contains(menu.MenuItems.Cast<MenuItem>(), i => i.Text == "Aufklappen bis 'Subcategory'" || i.Text == "Aufklappen bis 'Quarter'");
+				form.Manager.SetCurrentOlapReport(form.Manager.CurrentOlapReport);
+				Assert.Equal(path, form.Chart.UI.LocalizationManager.CultureXmlPath);
+				Assert.True(form.Chart.UI.LocalizationManager.Enabled);
+			}
+			finally
+			{
+				form.Close();
+				File.Delete(path);
 			}
 		}
 	}

@@ -96,6 +96,10 @@ namespace Dundas.Olap.WinUIControls.Tests
 				TestForm.Click(chart, Find(chart, Label(chart, "2023"), ChartElementType.AxisLabelImage));
 				Assert.Equal(new double[] { 25000, 21000 }, Values(chart.Series["Bikes"]));
 				Assert.Equal("2023/0PLUS 2024/0PLUS", Labels(chart));
+
+				// A year before the drilled one: both years on the same label row.
+				TestForm.Click(chart, Find(chart, Label(chart, "2024"), ChartElementType.AxisLabelImage));
+				Assert.Equal("Q1/0 Q2/0 Q3/0 Q4/0 2023/1PLUS 2024/1MINUS", Labels(chart));
 			}
 		}
 
@@ -173,6 +177,9 @@ namespace Dundas.Olap.WinUIControls.Tests
 				Assert.Equal(new[] { "Bar", "Bar", "Bar" }, chart.Series.Select(s => s.ChartType));
 				Assert.Equal(ChartColorPalette.Pastel, chart.Palette);
 				Assert.False(chart.Legend.Enabled);
+				// the palette's colours stay when the data is loaded again
+				form.Manager.LoadData();
+				Assert.Equal(new[] { 0x87CEEB, 0xFFB6C1, 0x98FB98 }, chart.Series.Select(s => s.Color.ToArgb() & 0xFFFFFF));
 				string template = chart.SaveTemplateIntoString();
 
 				// A pie chart gets one chart area per series, a title under each and a legend item per year.

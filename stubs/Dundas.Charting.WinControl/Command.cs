@@ -334,7 +334,7 @@ namespace Dundas.Charting.WinControl
 
 	/// <summary>
 	/// Texts of the commands: SaveXml writes them as &lt;ChartCommand Name Text Description/&gt; elements.
-	/// Loading texts from CultureXmlPath is never turned on by the callers, so it is not done.
+	/// The stand-in keeps CultureXmlPath and Enabled as the chart hands them on; it loads no texts from the file.
 	/// </summary>
 	public class ChartLocalizationManager
 	{

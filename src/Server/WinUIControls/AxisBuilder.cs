@@ -438,7 +438,7 @@ namespace Dundas.Olap.WinUIControls
 			this.m_sortDropButton.Name = "m_sortDropButton";
 			this.m_sortDropButton.Size = new System.Drawing.Size(18, 18);
 			this.m_sortDropButton.TabIndex = 1;
-			this.m_sortDropButton.ToolTipText = "SortingPropertiesLocalized";
+			this.m_sortDropButton.ToolTipTextLocalized = "SortingPropertiesLocalized";
 			this.m_sortDropButton.Click += new System.EventHandler(this.OnSortOrderChanged);
 			// 
 			// m_filterDropButton
@@ -449,7 +449,7 @@ namespace Dundas.Olap.WinUIControls
 			this.m_filterDropButton.Name = "m_filterDropButton";
 			this.m_filterDropButton.Size = new System.Drawing.Size(18, 18);
 			this.m_filterDropButton.TabIndex = 0;
-			this.m_filterDropButton.ToolTipText = "AdvancedFilteringLocalized";
+			this.m_filterDropButton.ToolTipTextLocalized = "AdvancedFilteringLocalized";
 			this.m_filterDropButton.Click += new System.EventHandler(this.OnFilterButtonClick);
 			// 
 			// m_pager
@@ -937,7 +937,7 @@ namespace Dundas.Olap.WinUIControls
 	    }
 	    else
 	    {
-		m_toolTip.SetToolTip(m_sortDropButton, m_sortDropButton.ToolTipText);
+		m_toolTip.SetToolTip(m_sortDropButton, m_sortDropButton.ToolTipTextLocalized);
 	    }
 
 	    string filteringText = m_olapManager.GetFilteringText(m_axisType);
@@ -958,7 +958,7 @@ namespace Dundas.Olap.WinUIControls
 	    }
 	    else
 	    {
-		m_toolTip.SetToolTip(m_filterDropButton, m_filterDropButton.ToolTipText);
+		m_toolTip.SetToolTip(m_filterDropButton, m_filterDropButton.ToolTipTextLocalized);
 	    }
 	}
 
@@ -1412,7 +1412,7 @@ namespace Dundas.Olap.WinUIControls
 	    ImageButton button = e.Control as ImageButton;
 	    if (button != null)
 	    {
-		m_toolTip.SetToolTip(button, button.ToolTipText);
+		m_toolTip.SetToolTip(button, button.ToolTipTextLocalized);
 	    }
 	}
 

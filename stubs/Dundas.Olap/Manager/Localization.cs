@@ -54,10 +54,32 @@ namespace Dundas.Olap.Manager
 		List<ILocalizableControl> controls = new List<ILocalizableControl>();
 		XmlDocument document;
 		ILocalizableControl saving;
+		bool enabled;
+		string cultureXmlPath = string.Empty;
 
-		/// <summary>No caller turns on loading texts from a culture file: texts come only through LoadLocalization.</summary>
-		public readonly bool Enabled;
-		public readonly string CultureXmlPath = string.Empty;
+		/// <summary>Turns on the texts of the culture file: once enabled with a path, the file is loaded as LoadLocalization does.</summary>
+		public bool Enabled
+		{
+			get { return enabled; }
+			set { enabled = value; LoadCultureXml(); }
+		}
+
+		/// <summary>The culture file: a document saved by SaveLocalization (and edited).</summary>
+		public string CultureXmlPath
+		{
+			get { return cultureXmlPath; }
+			set { cultureXmlPath = value ?? string.Empty; LoadCultureXml(); }
+		}
+
+		void LoadCultureXml()
+		{
+			if (enabled && cultureXmlPath.Length > 0)
+			{
+				XmlDocument doc = new XmlDocument();
+				doc.Load(cultureXmlPath);
+				LoadLocalization(doc);
+			}
+		}
 
 		/// <summary>Adds the control; when texts are loaded it gets them at once.</summary>
 		public void RegisterLocalizableControl(ILocalizableControl control)

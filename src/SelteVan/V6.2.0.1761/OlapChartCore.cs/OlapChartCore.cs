@@ -1048,7 +1048,10 @@ namespace Dundas.Olap.WinUIControls
 										{
 											LevelEntry cmp2 = new LevelEntry(parent.LevelUniqueName, 0);
 											cmp2.Position = topIndexRow + (int)parent.LevelDepth;
-											this.YAxisLabelProcessingList.Add(cmp2);
+											if(!this.YAxisLabelProcessingList.Contains(cmp2))
+											{
+												this.YAxisLabelProcessingList.Add(cmp2);
+											}
 										}
 
 										if(parent.ParentLevel != null && topLevel.Length > 0)
@@ -1421,6 +1424,9 @@ namespace Dundas.Olap.WinUIControls
             string commandType = Enum.Format(typeof(ChartCommandType), e.Command.CommandType, StringDecoder.Decode("ᓐ"));
             if (commandType.Contains(StringDecoder.Decode("ᒼᓎᓕᓎᓌᓝᒹᓊᓕᓎᓝᓝᓎ")))
             {
+                // the palette's colours stay with the series when the data is repopulated
+                this.CollectSeriesColors();
+
                 foreach (ChartArea chartArea in this.ChartAreas)
                 {
                     chartArea.AxisX.MinorTickMark.LineColor = Color.Transparent;

@@ -188,5 +188,20 @@ using System.Drawing.Imaging;
                 this.SetTooltip( this, tooltipText);
             }
         }
+
+        /// <summary>
+        /// Gets the tooltip text of the button; sets it to the text stored under the given name
+        /// </summary>
+        public string ToolTipTextLocalized
+        {
+            get
+            {
+                return this.ToolTipText;
+            }
+            set
+            {
+                this.ToolTipText = SR.GetString(value);
+            }
+        }
         #endregion
     }
