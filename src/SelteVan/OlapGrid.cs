@@ -380,7 +380,7 @@ namespace Dundas.Olap.WinUIControls
                     string state = reader.ReadLine();
                     LoadAppearanceState(state, false);
 
-                    ctrl.GetOlapManager().CurrentOlapReport.ControlStateBag[this.GetHashCode().ToString()] = GetAppearanceState(true);
+                    saveAppearance(ctrl.GetOlapManager().CurrentOlapReport);
                 }
             }
             catch (Exception ex)
