@@ -106,6 +106,28 @@ namespace Dundas.Olap.WinUIControls.Tests
 		}
 
 		[Fact]
+		public void ThePaletteButtonSharedByTheGridAndTheChartOffersThePalettesToBoth()
+		{
+			MainForm form = TestForm.Show();
+			try
+			{
+				ToolbarUser.Click(form.Toolbar, "Select Palette");
+				Dundas.Charting.WinControl.Command menu = TestForm.Field<Dundas.Charting.WinControl.Chart>(form.Toolbar, "toolbarChart").UI.Commands.FindCommand(10000);
+				Assert.Equal(new[] { "Dundas", "Excel", "Pastel", "Earth Tones", "Berry", "Chocolate", "Fire", "Sea Green" },
+					menu.SubCommands.Select(c => c.Text));
+				menu.SubCommands[6].Execute(null, string.Empty);
+				TestForm.Pump();
+				Assert.Equal(Dundas.Charting.WinControl.ChartColorPalette.Fire, form.Chart.Palette);
+				Assert.Equal(Color.FromArgb(0xb2, 0x22, 0x22).ToArgb(), form.Grid.ColumnsHeaderStyle.BackColor.ToArgb());
+				Assert.Empty(TestForm.UnhandledErrors);
+			}
+			finally
+			{
+				form.Close();
+			}
+		}
+
+		[Fact]
 		public void EveryStyleHoldsTheButtonsAndPaintsWithoutErrors()
 		{
 			MainForm form = TestForm.Show();

@@ -662,7 +662,7 @@ namespace Dundas.Olap.WinUIControls
                             bool visible = client is Control && ((Control)client).Visible;
 
                             // Visible = true for all managers
-                            if (command.CommandID == StringDecoder.Decode("ᒼᓎᓕᓎᓌᓝᒹᓊᓕᓎᓝᓝᓎᒰᓛᓘᓞᓙ"))
+                            if (command.CommandID == StringDecoder.Decode("ᒼᓎᓕᓎᓌᓝᒹᓊᓕᓎᓝᓝᓎ"))
                             {
                                 visible = true;
                             }
@@ -1972,7 +1972,7 @@ namespace Dundas.Olap.WinUIControls
                     List<ToolbarItem> list = new List<ToolbarItem>(this.SourceCommandList);
 
                     // Check if it's toggle group
-                    if (this.Command.CommandID == StringDecoder.Decode("ᒼᓎᓕᓎᓌᓝᒹᓊᓕᓎᓝᓝᓎᒰᓛᓘᓞᓙ") &&
+                    if (this.Command.CommandID == StringDecoder.Decode("ᒼᓎᓕᓎᓌᓝᒹᓊᓕᓎᓝᓝᓎ") &&
                         this.CommandGroup.Length > 0)
                     {
                         // Find the right command
