@@ -40,6 +40,13 @@ namespace Dundas.Olap.WinUIControls.Tests
 			TestForm.Click(Button(toolbar, text), new Point(2, 2));
 		}
 
+		// Clicks a drop-down button; returns the menu the toolbar pops up (its command 10000 on the toolbar's chart UI).
+		internal static Dundas.Charting.WinControl.Command DropDown(OlapToolbar toolbar, string text)
+		{
+			Click(toolbar, text);
+			return TestForm.Field<Dundas.Charting.WinControl.Chart>(toolbar, "toolbarChart").UI.Commands.FindCommand(10000);
+		}
+
 		// Runs open and answers the message box it brings up; returns the box's "title: text".
 		internal static string AnswerMessage(DialogResult answer, Action open)
 		{
@@ -91,8 +98,7 @@ namespace Dundas.Olap.WinUIControls.Tests
 				Assert.False(ToolbarUser.Button(form.Toolbar, "ShowTotal").IsLatched());
 
 				// The orientation button drops down the grid's two orientations; the user picks the horizontal one (vertical is the default).
-				ToolbarUser.Click(form.Toolbar, "Orientation");
-				Dundas.Charting.WinControl.Command menu = TestForm.Field<Dundas.Charting.WinControl.Chart>(form.Toolbar, "toolbarChart").UI.Commands.FindCommand(10000);
+				Dundas.Charting.WinControl.Command menu = ToolbarUser.DropDown(form.Toolbar, "Orientation");
 				Assert.Equal(new[] { "HorzOrientation", "VerticalOrientation" }, menu.SubCommands.Select(c => c.Text));
 				Assert.Equal(OlapGridOrientation.Vertical, form.Grid.Orientation);
 				menu.SubCommands[0].Execute(null, string.Empty);
@@ -111,8 +117,7 @@ namespace Dundas.Olap.WinUIControls.Tests
 			MainForm form = TestForm.Show();
 			try
 			{
-				ToolbarUser.Click(form.Toolbar, "Select Palette");
-				Dundas.Charting.WinControl.Command menu = TestForm.Field<Dundas.Charting.WinControl.Chart>(form.Toolbar, "toolbarChart").UI.Commands.FindCommand(10000);
+				Dundas.Charting.WinControl.Command menu = ToolbarUser.DropDown(form.Toolbar, "Select Palette");
 				Assert.Equal(new[] { "Dundas", "Excel", "Pastel", "Earth Tones", "Berry", "Chocolate", "Fire", "Sea Green" },
 					menu.SubCommands.Select(c => c.Text));
 				menu.SubCommands[6].Execute(null, string.Empty);
