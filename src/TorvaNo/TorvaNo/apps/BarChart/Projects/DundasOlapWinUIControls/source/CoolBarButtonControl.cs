@@ -424,6 +424,9 @@ internal class CoolBarButtonControl : Control
 				// calculate the width
 				width = textSizeDummy.Width;
 			}
+
+			// release the graphics reference
+			graphics.Dispose();
 		}
 
 		// if the button has a drop item
