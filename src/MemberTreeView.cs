@@ -504,7 +504,7 @@ using Dundas.Olap.WinUIControls;
                 }
                 else
                 {
-                    node.Parent.ImageIndex = (int)NodeCheckState.Checked;
+                    node.Parent.ImageIndex = (int)NodeCheckState.Unchecked;
                 }
 
                 node.Parent.SelectedImageIndex = node.Parent.ImageIndex;
@@ -671,7 +671,7 @@ using Dundas.Olap.WinUIControls;
 
             // Add members
             if( ( this.targetDataAxis == DataAxisType.Z && this.IsMultipleAllowed() == false ) || 
-                this.dimensionDescriptor.DimensionName == CubeDataSchema.MeasureDimensionName || this.CheckForMemberSortOrder() == true
+                this.dimensionDescriptor.DimensionName == CubeDataSchema.MeasureDimensionName || this.dimensionDescriptor.DimensionName == OlapManager.KpisName || this.CheckForMemberSortOrder() == true
                 )
             {
                 AddToDescriptor(descriptor, this.Nodes);

@@ -127,6 +127,10 @@ namespace Dundas.Olap.WinUIControls.Tests
 			((Button)editor.Controls["buttonUnselectAll"]).PerformClick();
 			ClickCheckBox(tree, tree.Nodes[1]);
 			ClickCheckBox(tree, tree.Nodes[2]);
+			// a child checked and unchecked again leaves its parent unchecked
+			tree.Nodes[0].Expand();
+			ClickCheckBox(tree, tree.Nodes[0].Nodes[0]);
+			ClickCheckBox(tree, tree.Nodes[0].Nodes[0]);
 			((Button)editor.Controls["buttonOk"]).PerformClick();
 			Application.DoEvents();
 

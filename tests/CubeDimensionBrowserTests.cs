@@ -56,6 +56,16 @@ namespace Dundas.Olap.WinUIControls.Tests
 				Assert.Equal("toolbar-NamedSetFolderOpen.bmp", Image(sets));
 				sets.Collapse();
 				Assert.Equal("toolbar-NamedSetFolderClosed.bmp", Image(sets));
+
+				// KPIs stand in their display folders, each once; those without a folder under the KPIs node
+				KpiCollection kpis = form.Manager.GetDataSchema().KPIs;
+				foreach (string[] kpi in new[] { new[] { "Margin", "Finance" }, new[] { "Growth", "" }, new[] { "Margin", "Finance" } })
+				{
+					kpis.Add(new Kpi { Name = kpi[0], Caption = kpi[0], DisplayFolder = kpi[1], Visible = true });
+				}
+				tree.RebuildTree();
+				TreeNode kpisNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == OlapManager.KpisName);
+				Assert.Equal(new[] { "KPIs/Finance", "Finance/Margin", "KPIs/Growth" }, All(kpisNode.Nodes).Select(n => n.Parent.Text + "/" + n.Text));
 			}
 		}
 

@@ -43,6 +43,7 @@ namespace OlapExample
 			foreach (AxisBuilder builder in new AxisBuilder[] { RowsBuilder, ColumnsBuilder, SlicerBuilder })
 			{
 				builder.Dock = DockStyle.Top;
+				builder.ShowPager = true;
 				Controls.Add(builder);
 			}
 			Panel left = new Panel();

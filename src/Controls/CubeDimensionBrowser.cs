@@ -87,7 +87,7 @@ namespace Dundas.Olap.WinUIControls {
 						if(ds.KPIs.Count > 0 && this.AxisType != DataAxisType.SlicerAxis && this.ShowKpis)
 						{
 							TreeNode parent = this.Nodes.Add(OlapManager.KpisName);
-							parent.Tag = ds.Measures;			
+							parent.Tag = ds.KPIs;			
 							parent.ImageIndex = 26;
 							parent.SelectedImageIndex = parent.ImageIndex;
                             List<TreeNode> allParents = new List<TreeNode>();
@@ -117,7 +117,7 @@ namespace Dundas.Olap.WinUIControls {
 									string nodeText = measure.ToString();
                                     if (this.GetNode(nodeText, allParents) == null)
                                     {
-                                        TreeNode child = partialParent.Nodes.Add(nodeText);
+                                        TreeNode child = partialParent.Nodes.Add(nodeText, nodeText);
                                         child.Tag = measure;
                                         child.ImageIndex = 24;
                                         child.SelectedImageIndex = child.ImageIndex;
@@ -483,7 +483,7 @@ namespace Dundas.Olap.WinUIControls {
                 }
                 if (!found)
                 {
-                    folder = root.Nodes.Add(text);
+                    folder = root.Nodes.Add(text, text);
                     folder.ImageIndex = 25;
                     folder.SelectedImageIndex = 25;
                 }
@@ -733,6 +733,7 @@ namespace Dundas.Olap.WinUIControls {
 						this.TheOlapManager.DataSchemaChanged += new OlapManager.DataSchemaChangedEventHandler(OnDataSchemaChanged);
 						this.TheOlapManager.CurrentCubeChanged += new OlapManager.CurrentCubeChangedEventHandler(OnCurrentCubeChanged);
 						this.TheOlapManager.DataAxisDimensionsChanged += new OlapManager.DataAxisDimensionsChangedEventHandler(OnDataAxisDimensionsChanged);
+						this.Enabled = true;
 					}
 					else
 					{
@@ -744,6 +745,10 @@ namespace Dundas.Olap.WinUIControls {
 
 		protected override void Dispose(bool disposing)
 		{
+			if(disposing && components != null)
+			{
+				components.Dispose();
+			}
 			base.Dispose(disposing);
 
 			this.AfterCollapse -= new TreeViewEventHandler(this.OnAfterCollapse);

@@ -570,9 +570,16 @@ namespace Dundas.Olap.WinUIControls {
 				_sortingAndFiltering.FilterCondition = (FilterCondition)( cmbCondition.SelectedIndex + 1 );
 				try {
 					_sortingAndFiltering.FilterValue = double.Parse ( tbValue.Text );
+				}
+				catch {
+					_sortingAndFiltering.FilterValue = 0;
+				}
+				try {
 					_sortingAndFiltering.FilterValue2 = double.Parse ( tbValue2.Text );
 				}
-				catch {}
+				catch {
+					_sortingAndFiltering.FilterValue2 = 0;
+				}
 			} else
 				_sortingAndFiltering.FilterCondition = FilterCondition.None;
 			if ( chkSort.Checked ) {

@@ -846,9 +846,9 @@ namespace Dundas.Olap.WinUIControls
                     m_pager.SetAxisType(m_axisType);
 		    if (m_pager.Parent != null)
 		    {
-			if (m_pager.Parent.Width < Width + 4)
+			if (m_pager.Parent.Width < m_pager.Width + 4)
 			{
-			    m_pager.Parent.Width = Width + 4;
+			    m_pager.Parent.Width = m_pager.Width + 4;
 			}
 		    }
 		}
@@ -1127,7 +1127,7 @@ namespace Dundas.Olap.WinUIControls
             {
                 Height = CalculateRowHeight();
             }
-	    m_pager.Visible = m_pager.hasPages;
+	    m_pager.Visible = m_showPager && m_pager.hasPages;
         }
 
         #endregion
@@ -1203,27 +1203,29 @@ namespace Dundas.Olap.WinUIControls
 	/// </summary>
 	private void OnAddDimension(object sender, EventArgs e)
 	{
-	    CubeDimensionsBrowserForm browser = new CubeDimensionsBrowserForm(OlapManager, AxisType);
-	    if (browser.ShowDialog(this) == DialogResult.OK)
+	    using (CubeDimensionsBrowserForm browser = new CubeDimensionsBrowserForm(OlapManager, AxisType))
 	    {
-		m_currentIndex = OlapManager.GetAxisDescriptor(m_axisType).Dimensions.Count;
-		if (browser.SelectedMeasure != null)
+		if (browser.ShowDialog(this) == DialogResult.OK)
 		{
-		    OnDragDrop(new DragEventArgs(new DataObject(browser.SelectedMeasure), 0, 0, 0, DragDropEffects.All, DragDropEffects.Copy));
-		}
-		if (browser.SelectedLevel != null)
-		{
-		    OnDragDrop(new DragEventArgs(new DataObject(browser.SelectedLevel), 0, 0, 0, DragDropEffects.All, DragDropEffects.Copy));
-		    return;
-		}
-		if (browser.SelectedDimension != null)
-		{
-		    OnDragDrop(new DragEventArgs(new DataObject(browser.SelectedDimension), 0, 0, 0, DragDropEffects.All, DragDropEffects.Copy));
-		    return;
-		}
-		if (browser.SelectedNamedSet != null)
-		{
-		    OnDragDrop(new DragEventArgs(new DataObject(browser.SelectedNamedSet), 0, 0, 0, DragDropEffects.All, DragDropEffects.Copy));
+		    m_currentIndex = OlapManager.GetAxisDescriptor(m_axisType).Dimensions.Count;
+		    if (browser.SelectedMeasure != null)
+		    {
+			OnDragDrop(new DragEventArgs(new DataObject(browser.SelectedMeasure), 0, 0, 0, DragDropEffects.All, DragDropEffects.Copy));
+		    }
+		    if (browser.SelectedLevel != null)
+		    {
+			OnDragDrop(new DragEventArgs(new DataObject(browser.SelectedLevel), 0, 0, 0, DragDropEffects.All, DragDropEffects.Copy));
+			return;
+		    }
+		    if (browser.SelectedDimension != null)
+		    {
+			OnDragDrop(new DragEventArgs(new DataObject(browser.SelectedDimension), 0, 0, 0, DragDropEffects.All, DragDropEffects.Copy));
+			return;
+		    }
+		    if (browser.SelectedNamedSet != null)
+		    {
+			OnDragDrop(new DragEventArgs(new DataObject(browser.SelectedNamedSet), 0, 0, 0, DragDropEffects.All, DragDropEffects.Copy));
+		    }
 		}
 	    }
 	}
@@ -1307,14 +1309,16 @@ namespace Dundas.Olap.WinUIControls
 		AxisDescriptor axisDescr = m_olapManager.GetAxisDescriptor(m_axisType);
 		if (axisDescr != null)
 		{
-		    SortingAndFilteringEditor editor = new SortingAndFilteringEditor();
-		    editor.Initialize(OlapManager, axisDescr.SortingAndFiltering, AxisType);
-		    if (editor.ShowDialog(this) == DialogResult.OK)
+		    using (SortingAndFilteringEditor editor = new SortingAndFilteringEditor())
 		    {
-			MemberSortingAndFiltering sortingAndFiltering = editor.GetChangedSortingAndFiltering();
-			axisDescr.SortingAndFiltering = sortingAndFiltering;
-			OlapManager.OnDataAxisDimensionsChanged(m_axisType);
-			OlapManager.LoadData();
+			editor.Initialize(OlapManager, axisDescr.SortingAndFiltering, AxisType);
+			if (editor.ShowDialog(this) == DialogResult.OK)
+			{
+			    MemberSortingAndFiltering sortingAndFiltering = editor.GetChangedSortingAndFiltering();
+			    axisDescr.SortingAndFiltering = sortingAndFiltering;
+			    OlapManager.OnDataAxisDimensionsChanged(m_axisType);
+			    OlapManager.LoadData();
+			}
 		    }
 		}
 	    }
@@ -1581,7 +1585,7 @@ namespace Dundas.Olap.WinUIControls
 
                                 // if this is a level, get the parent hierarchy first
                                 Hierarchy parenthierarchy = null;
-                                if (dimensionDescriptor.LevelName.Length > 0)
+                                if (dimensionDescriptor.LevelName.Length > 0 && dim != null)
                                 {
                                     foreach (Hierarchy h in dim.Hierarchies)
                                     {

@@ -464,7 +464,7 @@ internal static class OlapHelper
         }
         else
         {
-            return 1;
+            return first.LevelDepth.CompareTo(second.LevelDepth);
         }
     }
 

@@ -198,6 +198,7 @@ using Dundas.Olap.WinUIControls;
             StringFormat	textFormat = new StringFormat();
 			textFormat.LineAlignment = StringAlignment.Center;
 			textFormat.Alignment = StringAlignment.Center;
+			SolidBrush textBrush = new SolidBrush(this.ForeColor);
 
             bool showMenu = true;
 			
@@ -227,7 +228,7 @@ using Dundas.Olap.WinUIControls;
 				if(selectionInfoWidthCalc.Width + nameWidthCalc.Width > this.Width)
 				{
 					int totalWidth = this.Width;
-					if(showMenu)
+					if(showMenu && this.ImageList != null)
 						totalWidth -= this.ImageList.ImageSize.Width;
 
 					// prevent getting the divided by zero exception
@@ -250,14 +251,12 @@ using Dundas.Olap.WinUIControls;
 				if(labelRectangle.Width > 1 && labelRectangle.Height >1)
 				{
 					e.Graphics.FillRectangle(
-						new SolidBrush(SystemColors.Window ),
+						SystemBrushes.Window,
 						labelRectangle );
 					e.Graphics.DrawRectangle(
-						new Pen(
-						SystemColors.WindowFrame,
-						1),
+						SystemPens.WindowFrame,
 						labelRectangle );
-					e.Graphics.DrawString( this.selectionInfoStr, this.Font, (Brush)new SolidBrush(this.ForeColor),(RectangleF)labelRectangle, textFormat);
+					e.Graphics.DrawString( this.selectionInfoStr, this.Font, textBrush,(RectangleF)labelRectangle, textFormat);
 				}
 			}		
 			if(nameWidth > 3 && this.Height > 3)
@@ -267,7 +266,7 @@ using Dundas.Olap.WinUIControls;
 
 				Rectangle nameRectangle = new Rectangle( 0, 0, nameWidth, this.Height);
 				nameRectangle.Inflate( -3, -3 );
-				e.Graphics.DrawString( this.Text, this.Font, (Brush)new SolidBrush(this.ForeColor), (RectangleF)nameRectangle, textFormat);
+				e.Graphics.DrawString( this.Text, this.Font, textBrush, (RectangleF)nameRectangle, textFormat);
 
 				if(showMenu)
 				{
@@ -296,5 +295,7 @@ using Dundas.Olap.WinUIControls;
 					}
 				}
 			}
+			textBrush.Dispose();
+			textFormat.Dispose();
         }
     }

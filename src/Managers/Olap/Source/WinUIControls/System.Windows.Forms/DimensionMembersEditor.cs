@@ -492,7 +492,7 @@ namespace Dundas.Olap.WinUIControls
 			}
 			else
 			{
-				returnValue = 1;
+				returnValue = memberX.LevelDepth.CompareTo(memberY.LevelDepth);
 			}
 			return returnValue;
 		}
