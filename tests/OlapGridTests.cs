@@ -286,6 +286,9 @@ namespace Dundas.Olap.WinUIControls.Tests
 					}
 				};
 				grid.HeaderCellPaint += (sender, e) => { if (e.Tuple != null && e.Tuple.ToUniqueString() == "[Product].[Bikes]") e.BackColor = Color.Orange; };
+				// a handler that keeps its font for every paint
+				Font bold = new Font(grid.Font, FontStyle.Bold);
+				grid.HeaderCellPaint += (sender, e) => e.Font = bold;
 				grid.TitlePaint += (sender, e) => e.BackColor = Color.Lime;
 				grid.TitleVisible = true;
 				grid.OlapDataBind();
@@ -307,6 +310,7 @@ namespace Dundas.Olap.WinUIControls.Tests
 					grid.DrawToBitmap(bitmap, new Rectangle(Point.Empty, grid.Size));
 					Assert.Equal(Color.Lime.ToArgb(), bitmap.GetPixel(2, 2).ToArgb());
 				}
+				Assert.True(bold.GetHeight() > 0);
 			}
 		}
 

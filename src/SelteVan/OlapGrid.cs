@@ -2111,9 +2111,8 @@ namespace Dundas.Olap.WinUIControls
                 textBrush = helperTextBrush;
             }
 
-            if (helperFont != null) // font
+            if (helperFont != null) // font: the handler's own, it may use it again
             {
-                defaultFont.Dispose();
                 defaultFont = helperFont;
             }
         }
