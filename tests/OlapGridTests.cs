@@ -181,6 +181,11 @@ namespace Dundas.Olap.WinUIControls.Tests
 				Assert.False(grid.TotalsVisible);
 				Assert.Equal(new[] { "2023 Sales", "2024 Sales" }, Top(grid));
 				Assert.Equal(new[] { "2,700 2,300", "25,000 21,000", "4,200 5,400" }, TestForm.GridCellTexts(grid));
+
+				// and back on while no manager is joined to the grid
+				grid.OlapManager = null;
+				grid.TotalsVisible = true;
+				Assert.True(grid.TotalsVisible);
 			}
 		}
 

@@ -1101,7 +1101,8 @@ namespace Dundas.Olap.WinUIControls
 
 				if (!this.DesignMode)
 				{
-					ctrl.GetOlapManager().LoadData();
+					if (ctrl.GetOlapManager() != null)
+						ctrl.GetOlapManager().LoadData();
 				}
 				else
 				{
