@@ -322,10 +322,9 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
     {
         object[] vals = new object[offsets.Count];
 
-        Cell cell = null;
-                
         for (int i = 0; i < offsets.Count; i++)
         {
+            Cell cell = null;
             bool isTotalColumn = (bool)dataTable.Columns[i].ExtendedProperties[StringDecoder.Decode("ᓝᓘᓝᓊᓕ")];
             Tuple columnTuple = (Tuple)dataTable.Columns[i].ExtendedProperties[StringDecoder.Decode("ᒽᓞᓙᓕᓎ")];
             
@@ -1213,7 +1212,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
                     }
 
                 }
-                if (hierarchy!= null && hierarchy.UniqueName == dimoneHierarchy.UniqueName)
+                if (hierarchy!= null && (dimoneHierarchy == null || hierarchy.UniqueName == dimoneHierarchy.UniqueName))
                 {
                     typedDim = ad.Dimensions[i];
                     break;
@@ -1466,7 +1465,8 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
     {
         // the rows turn into columns under the column headers: a total row's header makes a total column
         List<HeaderItem> rowItems = columnHeaders.GetItems();
-        using (DataTable newTable = new DataTable())
+        // newTable becomes the kept data table: it is not disposed here
+        DataTable newTable = new DataTable();
         {
             int i = 0;
             for (i = 0; i < dataTable.Rows.Count; i++)
