@@ -86,6 +86,9 @@ namespace Dundas.Olap.WinUIControls
 		Brush helperTextBrush;
 		Brush helperBkBrush;
 
+		// The images shown in image cells by cell value: a cell formats its value again on each paint
+		Dictionary<string, Bitmap> cellImages = new Dictionary<string, Bitmap>();
+
 		#region Printing state
 
 		int pageNumber;
@@ -537,7 +540,10 @@ namespace Dundas.Olap.WinUIControls
                 // Embedded images support.
                 DataGridViewRow thisRow = this.grid.Rows[e.RowIndex];
                 object descrValue = thisRow.Cells[e.ColumnIndex].Value;
-                object imgMgr = GetFormattedValue(descrValue as String);
+                Bitmap image;
+                object imgMgr = descrValue is String && cellImages.TryGetValue((string)descrValue, out image) ? image : GetFormattedValue(descrValue as String);
+                if (imgMgr is Bitmap)
+                    cellImages[(string)descrValue] = (Bitmap)imgMgr;
                 e.Value = imgMgr;
                 e.FormattingApplied = true;
             }
@@ -625,6 +631,7 @@ namespace Dundas.Olap.WinUIControls
 			}
 		   
 			grid.RowsDefaultCellStyle = cellStyle;
+			grid.ColumnAdded-=new DataGridViewColumnEventHandler(grid_ColumnAdded);
 			grid.ColumnAdded+=new DataGridViewColumnEventHandler(grid_ColumnAdded);
 			grid.DataSource=null;
 			grid.DataSource=workTable;
@@ -644,6 +651,7 @@ namespace Dundas.Olap.WinUIControls
 							DataGridViewImageCellLayout.Zoom;
 						imageCell.ValueType = typeof(Bitmap);
 						row.Cells[cellIndex] = imageCell;
+						((Bitmap)imgMgr).Dispose();
 					}
 				}
 			}
@@ -1641,10 +1649,12 @@ namespace Dundas.Olap.WinUIControls
 			using (Graphics graphics = this.CreateGraphics())
 			{
 				prepareHelperDataForPainting(gridStyle);
-				return graphics.MeasureString(
+				SizeF size = graphics.MeasureString(
 					text, 
 					defaultFont
 					);
+				DisposeHelperData();
+				return size;
 			}
 		}
         #endregion
@@ -1784,6 +1794,9 @@ namespace Dundas.Olap.WinUIControls
 						graphics.DrawLine(pens[index], subLines[index][n], subLines[index][n+1]);
 					}
 				}
+				// the white pen is this cell's own, bordersPen the style's
+				pens.Remove(bordersPen);
+				pens.ForEach(pen => pen.Dispose());
 			}
 
 			// correct the start point, to meet borders
@@ -1840,6 +1853,7 @@ namespace Dundas.Olap.WinUIControls
                 xPos, yPos,
                     widthSize.Width,widthSize.Height),
                     stf);
+            stf.Dispose();
 		}
 
         private void paintSingleCell(Graphics graphics, Bitmap image, Size widthSize, OlapGridElementStyle style,
@@ -1934,6 +1948,8 @@ namespace Dundas.Olap.WinUIControls
                         graphics.DrawLine(pens[index], subLines[index][n], subLines[index][n + 1]);
                     }
                 }
+                pens.Remove(bordersPen);
+                pens.ForEach(pen => pen.Dispose());
             }
 
             // correct the start point, to meet borders
@@ -1986,6 +2002,7 @@ namespace Dundas.Olap.WinUIControls
             }
 
             graphics.DrawImage(image, new Point(xPos,yPos));
+            stf.Dispose();
         }
 
 		private void paintHeaderLabel(
@@ -3110,6 +3127,7 @@ namespace Dundas.Olap.WinUIControls
 				PrintPreviewDialog previewDialog = new PrintPreviewDialog();
 				previewDialog.Document = olapGrid.CreatePrintDocument();
 				previewDialog.ShowDialog();
+				previewDialog.Dispose();
 			}
 		}
 
@@ -3883,6 +3901,8 @@ namespace Dundas.Olap.WinUIControls
 				m_headerCellPaintEvent = null;
 				m_titlePaintEvent = null;
 				m_olapDataPopulated = null;
+				foreach (Bitmap image in cellImages.Values)
+					image.Dispose();
 				if (ctrl != null)
 				{
 					ctrl.Dispose();
