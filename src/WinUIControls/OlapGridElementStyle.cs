@@ -254,7 +254,7 @@ namespace Dundas.Olap.WinUIControls
 		//	Methods are used to reset properties (needed for design mode)
 		internal bool ShouldSerializeWordWrap()
 		{
-			return !OlapGridStyleRegistry.GetInstance().MatchesProperty(m_dynamicId, @"CellIsSelectable", m_wordWrap);
+			return !OlapGridStyleRegistry.GetInstance().MatchesProperty(m_dynamicId, @"CellWordWrap", m_wordWrap);
 		}
 
 		internal bool ShouldSerializeAlignment()

@@ -36,7 +36,7 @@ internal class OlapGridStyleRegistry
 		m_globalStyle.Alignment = OlapGridAlignment.Far;
 		m_globalStyle.AlignmentVertical = OlapGridAlignment.Center;
 		m_globalStyle.WordWrap = true;
-		m_globalStyle.Font = new Font("Tohoma", 8f);
+		m_globalStyle.Font = new Font("Tahoma", 8f);
 
 		m_cornerCell.CopyFrom(m_globalStyle);
 		m_cornerCell.BackColor = Color.FromArgb(218, 226, 237);

@@ -329,7 +329,7 @@ internal class OlapGridXmlSerializer
         }
     }
 
-    internal static void ApplyColorString(string value, Color color)
+    internal static void ApplyColorString(string value, ref Color color)
     {
         if (value == null || string.Empty == value)
         {
@@ -344,12 +344,17 @@ internal class OlapGridXmlSerializer
             return Color.Empty;
         }
 
-        string[] components = new string[3];
+        // #rrggbb, or #aarrggbb for a color that is not opaque
+        string[] components = new string[4];
         for (int i = 1; i < value.Length; i += 2)
         {
             components[(i - 1) / 2] = "0x" + value.Substring(i, 2);
         }
 
+        if (components[3] != null)
+        {
+            return Color.FromArgb(Convert.ToInt32(components[0], 16), ParseColor("#" + value.Substring(3)));
+        }
         return Color.FromArgb(
                  Convert.ToInt32(components[0], 16),
                  Convert.ToInt32(components[1], 16),
@@ -369,7 +374,8 @@ internal class OlapGridXmlSerializer
         }
 
         StringBuilder builder = new StringBuilder();
-        builder.AppendFormat("#{0:x2}", color.R);
+        builder.Append(color.A == 255 ? "#" : string.Format("#{0:x2}", color.A));
+        builder.AppendFormat("{0:x2}", color.R);
         builder.AppendFormat("{0:x2}", color.G);
         builder.AppendFormat("{0:x2}", color.B);
         return builder.ToString();
