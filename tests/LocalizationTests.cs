@@ -12,7 +12,7 @@ namespace Dundas.Olap.WinUIControls.Tests
 	{
 		// The texts saved through the LocalizationManager, changed and loaded back, show in the grid's context menu
 		// (the drill item keeps its level: Category drills to Subcategory, Year to Quarter, whichever heads the first
-		// column) and in the report list's button tooltips.
+		// column) and in the report list's button tooltips, as does a text given to such a button later.
 		[Fact]
 		public void ChangedTextsLoadedBackShowInMenusAndButtons()
 		{
@@ -28,7 +28,13 @@ namespace Dundas.Olap.WinUIControls.Tests
 				Rectangle header = form.Grid.GetGridView().GetCellDisplayRectangle(0, -1, false);
 				ContextMenu menu = TestForm.OpenGridMenu(form.Grid, new Point(header.X + 5, header.Y + 5));
 				Assert.Contains(menu.MenuItems.Cast<MenuItem>(), i => i.Text == "Aufklappen bis 'Subcategory'" || i.Text == "Aufklappen bis 'Quarter'");
-				Assert.Equal("Neuer Bericht", TestForm.Field<ToolTip>(form.ReportList, "toolTip").GetToolTip(form.ReportList.Controls["buttonAddReport"]));
+				ToolTip toolTip = TestForm.Field<ToolTip>(form.ReportList, "toolTip");
+				Assert.Equal("Neuer Bericht", toolTip.GetToolTip(form.ReportList.Controls["buttonAddReport"]));
+
+				// A text given to a button itself goes to the tooltip of the control that holds it.
+				ImageButton delete = (ImageButton)form.ReportList.Controls["buttonRemoveReport"];
+				delete.ToolTipText = "Bericht löschen";
+				Assert.Equal("Bericht löschen", toolTip.GetToolTip(delete));
 			}
 			finally
 			{

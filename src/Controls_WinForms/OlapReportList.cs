@@ -44,6 +44,7 @@ namespace Dundas.Olap.WinUIControls
                     if (olapManager != null)
                     {
                         olapManager.OlapReportsChanged += new OlapManager.OlapReportsChangedEventHandler(ManagerReportListChanged);
+                        this.Enabled = true;
                         FillReportList();
                         olapManager.LocalizationManager.RegisterLocalizableControl(this);
                     }
@@ -676,6 +677,7 @@ namespace Dundas.Olap.WinUIControls
                     if (labelChanged)
                     {
                         this.OlapManager.OnErrorDetected(new InvalidOperationException("Report with name " + e.Label + " already exists. Please rename to a unique name!"));
+                        e.CancelEdit = true;
                         this.listView.SelectedItems[0].BeginEdit();
                     }
                     else
@@ -685,7 +687,11 @@ namespace Dundas.Olap.WinUIControls
                             this.lastReportName = e.Label;
                         }
                         ((OlapReport)listView.Items[e.Item].Tag).Name = e.Label;
-                        this.olapManager.CurrentOlapReport.Name = e.Label;        
+                        // the item still shows the old name: the current report is renamed only if it is this one
+                        if (this.olapManager.CurrentOlapReport.Name == this.listView.Items[e.Item].Text)
+                        {
+                            this.olapManager.CurrentOlapReport.Name = e.Label;
+                        }
                         this.suppressListPopulating = true;
                         this.olapManager.OnOlapReportsChanged();
                     }
@@ -870,7 +876,7 @@ namespace Dundas.Olap.WinUIControls
 
         private void cmiSaveReportsToFile_Click(object sender, EventArgs e)
         {
-            if (saveFileDialog.ShowDialog(this) == DialogResult.OK)
+            if (olapManager != null && saveFileDialog.ShowDialog(this) == DialogResult.OK)
             {
                 using (System.IO.Stream writeStream = System.IO.File.Create(saveFileDialog.FileName))
                 {
@@ -881,7 +887,7 @@ namespace Dundas.Olap.WinUIControls
 
         private void cmiLoadReportsMerge_Click(object sender, EventArgs e)
         {
-            if (loadFileDialog.ShowDialog(this) == DialogResult.OK)
+            if (olapManager != null && loadFileDialog.ShowDialog(this) == DialogResult.OK)
             {
                 using (System.IO.MemoryStream memDump = new System.IO.MemoryStream())
                 {

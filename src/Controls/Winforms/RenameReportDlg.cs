@@ -120,12 +120,14 @@ namespace Dundas.Olap.WinUIControls
         /// <returns><c>true</c> if the <paramref name="report"/> was renamed; <c>false</c> otherwise.</returns>
         static internal bool RenameReport(OlapReport report)
         {
-            RenameReportDlg dlg = new RenameReportDlg();
-            dlg.renameReportTextBox.Text = report.Name;
-            if (dlg.ShowDialog() == DialogResult.OK)
+            using (RenameReportDlg dlg = new RenameReportDlg())
             {
-                report.Name = dlg.renameReportTextBox.Text;
-                return true;
+                dlg.renameReportTextBox.Text = report.Name;
+                if (dlg.ShowDialog() == DialogResult.OK)
+                {
+                    report.Name = dlg.renameReportTextBox.Text;
+                    return true;
+                }
             }
             return false;
         }

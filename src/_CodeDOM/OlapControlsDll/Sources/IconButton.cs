@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
+using System.Reflection;
 
 	/// <summary>
 	/// Flat button that draws an image from its image list.
@@ -129,18 +130,19 @@ using System.Drawing.Imaging;
 		}
 
         /// <summary>
-        /// Searches the child controls for a control of a specified type
+        /// Searches the fields of a control for a component of a specified type (a tooltip is a component, not a child control)
         /// </summary>
-        /// <typeparam name="t">Type of the control</typeparam>
-        /// <param name="tControl">Control whose children are searched</param>
-        /// <returns>The found control or the default value</returns>
+        /// <typeparam name="t">Type of the component</typeparam>
+        /// <param name="tControl">Control whose fields are searched</param>
+        /// <returns>The found component or the default value</returns>
         private t GetRecControl<t> ( Control tControl)
         {
             Type tType = typeof(t);
             t retObj;
 
-            foreach ( Control c in tControl.Controls )
+            foreach ( FieldInfo f in tControl.GetType().GetFields( BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
+                object c = f.GetValue( tControl);
                 if ( tType.IsInstanceOfType( c))
                 {
                     retObj = ( t)Convert.ChangeType(c, tType);
