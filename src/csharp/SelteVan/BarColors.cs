@@ -74,7 +74,7 @@ internal class RoundedToolbarPainter
 				}
 			}
 
-			rect.Inflate(-(borderWidth / 2), -(borderWidth / 2));
+			rect.Inflate(-borderWidth, -borderWidth);
 		}
 
 		using (GraphicsPath path = CreateRoundedPath(new RectangleF((System.Drawing.PointF)rect.Location, (System.Drawing.SizeF)rect.Size), new float[] { 4, 4, 4, 4, 4, 4, 4, 4 }))

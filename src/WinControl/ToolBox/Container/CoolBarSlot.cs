@@ -255,6 +255,7 @@ internal class CoolBarSlot : System.Windows.Forms.Control
 		if (this.Dock == null) {
 			this.Relayout();
 		}
+		base.OnResize(e);
 	}
 }
 

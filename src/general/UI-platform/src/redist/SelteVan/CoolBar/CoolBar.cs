@@ -214,6 +214,16 @@ internal class CoolBar : Control
 		}
 	}
 
+	/// <summary>
+	/// Releases the tooltip of the items with the bar (a component, not a child control)
+	/// </summary>
+	protected override void Dispose(bool disposing)
+	{
+		if (disposing)
+			_toolTip.Dispose();
+		base.Dispose(disposing);
+	}
+
 	#endregion // Methods
 }
 

@@ -409,7 +409,7 @@ internal class MenuOrganizer : Component
 		if (!_attachedMenuItems.Contains(menu))
 			throw new ArgumentException(SR.GetString("ErrorMenuItemOrganizer"),
 				SR.GetString("ParamMenuItem"));
-		if (this.ImageList2 == null || (index != -1 && index < 0 && index >= this.ImageList2.Images.Count))
+		if (this.ImageList2 == null || (index != -1 && (index < 0 || index >= this.ImageList2.Images.Count)))
 			throw new ArgumentOutOfRangeException(SR.GetString("ParamImageIndex"));
 
 		((MenuItemInfo)_attachedMenuItems[menu]).ImageIndex = index;
@@ -610,7 +610,8 @@ internal class MenuOrganizer : Component
 		// get the menu font and create the bolded version if needed
 		Font menuFont = SystemInformation.MenuFont;
 		if (itemInfo.MenuItem.DefaultItem)
-			menuFont = new Font(menuFont, menuFont.Style | FontStyle.Bold);
+			using (Font systemFont = menuFont)
+				menuFont = new Font(systemFont, systemFont.Style | FontStyle.Bold);
 
 		// draw the text
 		if (itemInfo.MenuItem.Enabled)
@@ -809,7 +810,8 @@ internal class MenuOrganizer : Component
 		// get the menu font and create the bolded version if needed
 		Font menuFont = SystemInformation.MenuFont;
 		if (itemInfo.MenuItem.DefaultItem)
-			menuFont = new Font(menuFont, menuFont.Style | FontStyle.Bold);
+			using (Font systemFont = menuFont)
+				menuFont = new Font(systemFont, systemFont.Style | FontStyle.Bold);
 
 		// get the accelerator text
 		Keys accel = (Keys)itemInfo.MenuItem.Shortcut;
@@ -825,6 +827,7 @@ internal class MenuOrganizer : Component
 		// cleanup
 		textBrush.Dispose();			
 		sf.Dispose();
+		menuFont.Dispose();
 	}
 
 	#endregion // Draw Methods

@@ -109,7 +109,8 @@ internal class MenuItemInfo
 
 		Font font = SystemInformation.MenuFont;
 		if (_item.DefaultItem)
-			font = new Font(font, font.Style | FontStyle.Bold);
+			using (Font systemFont = font)
+				font = new Font(systemFont, systemFont.Style | FontStyle.Bold);
 		StringFormat sf = new StringFormat();
 		sf.HotkeyPrefix = HotkeyPrefix.Show;
 		Size text = Size.Ceiling(e.Graphics.MeasureString(_item.Text, font, PointF.Empty, sf));

@@ -111,8 +111,8 @@ internal class CoolBarButtonControl : Control
 		// set the drop image
 		this.SetButtonStyle(buttonStyle);
 
-		// if the drop item falg is set
-		if ( this.GetButtonStyle() == CoolBarButtonStyle.DropDown || this.GetButtonStyle() == CoolBarButtonStyle.DropButton )
+		// if the drop item falg is set and SetButtonStyle has not loaded the image yet
+		if ( ( this.GetButtonStyle() == CoolBarButtonStyle.DropDown || this.GetButtonStyle() == CoolBarButtonStyle.DropButton ) && _dropImage == null )
 		{
 			// load the drop item image
 			_dropImage = ImageResources.LoadImage(StringDecoder.Decode("ᒭᓛᓘᓙᒭᓘᓠᓗ"));
@@ -425,8 +425,9 @@ internal class CoolBarButtonControl : Control
 				width = textSizeDummy.Width;
 			}
 
-			// release the graphics reference
+			// release the graphics reference and the format
 			graphics.Dispose();
+			format.Dispose();
 		}
 
 		// if the button has a drop item
@@ -722,6 +723,9 @@ internal class CoolBarButtonControl : Control
 					ControlPaint.DrawImageDisabled (e.Graphics, _dropImage, dropPoint.X, dropPoint.Y, this.BackColor );
 				}
 			}
+
+			// release the format
+			format.Dispose();
 		}
 
 	}
