@@ -1,6 +1,9 @@
 using System;
 using System.Drawing;
+using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Dundas.Charting.WinControl;
 using Dundas.Olap.Manager;
@@ -209,6 +212,31 @@ namespace Dundas.Olap.WinUIControls.Tests
 				Assert.Equal(string.Join(Environment.NewLine, "\t\tAccessories\tBikes\tClothing\t",
 					"\"2023\"\t\"Q1\"\t600\t3000\t1400\t", "\t\"Q2\"\t900\t6000\t1000\t", "\t\"Q3\"\t700\t9000\t600\t",
 					"\t\"Q4\"\t500\t7000\t1200\t", "\"2024\"\t\t2300\t21000\t5400\t", ""), Clipboard.GetText());
+			}
+		}
+
+		// On a culture with a decimal comma, the CSV's numbers are written with a point, so its columns stay apart.
+		[Fact]
+		public void CopyWritesTheCsvNumbersWithAPointUnderADecimalCommaCulture()
+		{
+			string path = Path.GetTempFileName();
+			File.WriteAllLines(path, new[] { "Category,Subcategory,Region,City,Year,Quarter,Sales,Quantity", "Bikes,Mountain,North,Boston,2023,Q1,1000.5,1" });
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				using (MainForm form = new MainForm(path))
+				{
+					form.Show();
+					((ICommand)form.Chart.ToolbarSettings.Copy).Execute("");
+					Assert.Equal(",Bikes," + Environment.NewLine + "\"2023\",1000.5," + Environment.NewLine,
+						new StreamReader((Stream)Clipboard.GetData(DataFormats.CommaSeparatedValue)).ReadToEnd());
+				}
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+				File.Delete(path);
 			}
 		}
 

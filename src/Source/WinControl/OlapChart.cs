@@ -151,6 +151,7 @@ namespace Dundas.Olap.WinUIControls
 				this.OlapManager.CurrentCubeChanged -= new OlapManager.CurrentCubeChangedEventHandler(OnCurrentCubeChanged);
 				this.OlapManager.CurrentOlapReportChanged -= new OlapManager.CurrentOlapReportChangedEventHandler(OnCurrentOlapReportChanged);
 				this.OlapManager.CurrentOlapReportUpdate -= new OlapManager.CurrentOlapReportUpdateEventHandler(OnCurrentOlapReportUpdate);
+				this.OlapManager.UnRegisterToolbarClient(this);
 			}
 			this.CommandFired -= new CommandFiredEventHandler(OnCommandFired);
 			this.CommandFiring -= new CommandFiringEventHandler(OnCommandFiring);
@@ -168,6 +169,10 @@ namespace Dundas.Olap.WinUIControls
 			{
 				this.selectingCursor.Dispose();
 				this.selectingCursor = null;
+			}
+			if(disposing && this.components != null)
+			{
+				this.components.Dispose();
 			}
 
 			// General clean up
@@ -557,7 +562,12 @@ namespace Dundas.Olap.WinUIControls
 			using(MemoryStream stream = new MemoryStream())
 			{
 				this.SaveAsImage( stream, ChartImageFormat.Bmp );
-				dataObject.SetData( DataFormats.Bitmap, new Bitmap(stream) ); 
+				stream.Position = 0;
+				using(Bitmap image = new Bitmap(stream))
+				{
+					// A copy: a bitmap read from a stream needs the stream kept open
+					dataObject.SetData( DataFormats.Bitmap, new Bitmap(image) ); 
+				}
 			}
 		}
 
@@ -768,7 +778,7 @@ namespace Dundas.Olap.WinUIControls
 					{
 						if(!this.Series[seriesIndex].Points[index].Empty)
 						{
-							sb.Append(this.Series[seriesIndex].Points[index].YValues[0].ToString());
+							sb.Append(this.Series[seriesIndex].Points[index].YValues[0].ToString(format == DataFormats.CommaSeparatedValue ? CultureInfo.InvariantCulture : CultureInfo.CurrentCulture));
 						}
 						sb.Append(separator);
 					}
@@ -1531,7 +1541,7 @@ namespace Dundas.Olap.WinUIControls
 				// create XmlDocument out of the memory stream
 				System.Xml.XmlDocument	xmlDocument = new System.Xml.XmlDocument();
 				System.Text.StringBuilder xmlStr = new System.Text.StringBuilder();
-				byte[] bytes = stream.GetBuffer();
+				byte[] bytes = stream.ToArray();
 				xmlStr.Append(System.Text.Encoding.Unicode.GetChars(bytes));
 				System.IO.TextReader textReader = new StringReader(xmlStr.ToString());
 				textReader.Read();
