@@ -150,7 +150,7 @@ namespace Dundas.Olap.WinUIControls
         [
         Description("Enables KPI images."),
         Category("Appearance"),
-        DefaultValue(false),
+        DefaultValue(true),
         ]
         public bool ShowKpiImages
 		{
@@ -954,7 +954,7 @@ namespace Dundas.Olap.WinUIControls
 
 									if(this.OlapManager.CubeBrowserSettings.AllowMultipleHierarchiesFromSameDimensionOnAxis)
 									{
-										Hierarchy currentHierarchy = null;
+										Hierarchy currentHierarchy = l.ParentHierarchy;
 										if(m.ParentLevel != null)
 										{
 											currentHierarchy = m.ParentLevel.ParentHierarchy;
@@ -997,7 +997,7 @@ namespace Dundas.Olap.WinUIControls
 												if(this.OlapManager.CubeBrowserSettings.AllowMultipleHierarchiesFromSameDimensionOnAxis)
 												{
 													Hierarchy yAxisHierarchy = this.GetHierarchyFromDimension(dd);
-													Hierarchy currentHierarchy = null;
+													Hierarchy currentHierarchy = l.ParentHierarchy;
 													if(m.ParentLevel != null)
 													{
 														currentHierarchy = m.ParentLevel.ParentHierarchy;
@@ -2438,6 +2438,10 @@ namespace Dundas.Olap.WinUIControls
                 if (d != null)
                 {
                     AxisDescriptor axisDescriptor = this.OlapManager.GetAxisDescriptor(DataAxisType.Row);
+                    if (axisDescriptor == null)
+                    {
+                        return null;
+                    }
                     foreach (DimensionDescriptor dd in axisDescriptor.Dimensions)
                     {
                         if (dd.DimensionName == d.Name)
@@ -2493,9 +2497,9 @@ namespace Dundas.Olap.WinUIControls
             s.ShowLabelAsValue = bool.Parse(properties[0]);
             s.SmartLabels.Enabled = bool.Parse(properties[1]);
             s.FontAngle = int.Parse(properties[2]);
-            s.LabelFormat = new string(System.Text.Encoding.ASCII.GetChars(Convert.FromBase64String(properties[3])));
+            s.LabelFormat = new string(System.Text.Encoding.UTF8.GetChars(Convert.FromBase64String(properties[3])));
             s.FontColor = Color.FromArgb(int.Parse(properties[4]));
-            s.CustomAttributes = new string(System.Text.Encoding.ASCII.GetChars(Convert.FromBase64String(properties[5])));
+            s.CustomAttributes = new string(System.Text.Encoding.UTF8.GetChars(Convert.FromBase64String(properties[5])));
             s.Font = DeserializeFont(properties[7]);
         }
 
@@ -2512,9 +2516,9 @@ namespace Dundas.Olap.WinUIControls
             
             this.seriesProperties = string.Format(StringDecoder.Decode("ᓤᒙᓦᒤᓤᒚᓦᒤᓤᒛᓦᒤᓤᒜᓦᒤᓤᒝᓦᒤᓤᒞᓦᒤᓤᒟᓦᒤᓤᒠᓦ"), 
                 s.ShowLabelAsValue, s.SmartLabels.Enabled, s.FontAngle, 
-                Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(s.LabelFormat.ToCharArray())),
+                Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(s.LabelFormat.ToCharArray())),
                 s.FontColor.ToArgb(), 
-                Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(s.CustomAttributes)),
+                Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(s.CustomAttributes)),
                 string.Empty,
                 SerializeFont(s.Font));
         }
