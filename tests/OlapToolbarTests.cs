@@ -63,6 +63,8 @@ namespace Dundas.Olap.WinUIControls.Tests
 		internal static void AnswerFileDialog(Control owner, string fileDialogField, string path, Action open)
 		{
 			FileDialog fileDialog = TestForm.Field<FileDialog>(owner, fileDialogField);
+			// Opens in the file's folder, not in the last one this user's dialogs were left in, which may be gone.
+			fileDialog.InitialDirectory = System.IO.Path.GetDirectoryName(path);
 			TestForm.AnswerDialog<Form>(dialog =>
 			{
 				TestForm.Field<ComboBox>(fileDialog, "fileNameComboBox").Text = path;
