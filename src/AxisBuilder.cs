@@ -136,7 +136,7 @@ namespace Dundas.Olap.WinUIControls
 	/// <summary>
 	/// Context menu item separators.
 	/// </summary>
-	private MenuItem m_m1 = null, m_m2 = null, m_m3 = null, m_m4 = null;
+	private MenuItem m_dimensionSeparator = null, m_drillSeparator = null, m_parentsSeparator = null, m_sortingSeparator = null;
 
 	/// <summary>
 	/// Menu organizer that draws the context menus.
@@ -293,17 +293,17 @@ namespace Dundas.Olap.WinUIControls
 			this.m_imgListCommon = new System.Windows.Forms.ImageList(this.components);
 			this.m_dimensionMenu = new System.Windows.Forms.ContextMenu();
 			this.m_addDimensionItem = new System.Windows.Forms.MenuItem();
-			this.m_m1 = new System.Windows.Forms.MenuItem();
+			this.m_dimensionSeparator = new System.Windows.Forms.MenuItem();
 			this.m_sortingFilteringItem = new System.Windows.Forms.MenuItem();
 			this.m_memberMenu = new System.Windows.Forms.ContextMenu();
 			this.m_drillUpMenuItem = new System.Windows.Forms.MenuItem();
 			this.m_drillDownMenuItem = new System.Windows.Forms.MenuItem();
-			this.m_m2 = new System.Windows.Forms.MenuItem();
+			this.m_drillSeparator = new System.Windows.Forms.MenuItem();
 			this.m_showAllParentsItem = new System.Windows.Forms.MenuItem();
-			this.m_m3 = new System.Windows.Forms.MenuItem();
+			this.m_parentsSeparator = new System.Windows.Forms.MenuItem();
 			this.m_addMemberDimensionItem = new System.Windows.Forms.MenuItem();
 			this.m_removeItem = new System.Windows.Forms.MenuItem();
-			this.m_m4 = new System.Windows.Forms.MenuItem();
+			this.m_sortingSeparator = new System.Windows.Forms.MenuItem();
 			this.m_memberSortingFilteringItem = new System.Windows.Forms.MenuItem();
 			this.m_toolTip = new System.Windows.Forms.ToolTip(this.components);
 			this.m_dropDownSortOrderImages = new System.Windows.Forms.ImageList(this.components);
@@ -327,7 +327,7 @@ namespace Dundas.Olap.WinUIControls
 			// 
 			this.m_dimensionMenu.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																							this.m_addDimensionItem,
-																							this.m_m1,
+																							this.m_dimensionSeparator,
 																							this.m_sortingFilteringItem});
 			this.m_dimensionMenu.Popup += new System.EventHandler(this.OnPopupDimensionMenu);
 			// 
@@ -337,10 +337,10 @@ namespace Dundas.Olap.WinUIControls
 			this.m_addDimensionItem.Text = "Level Name ^^^";
 			this.m_addDimensionItem.Click += new System.EventHandler(this.OnAddDimension);
 			// 
-			// m_m1
+			// m_dimensionSeparator
 			// 
-			this.m_m1.Index = 1;
-			this.m_m1.Text = "-";
+			this.m_dimensionSeparator.Index = 1;
+			this.m_dimensionSeparator.Text = "-";
 			// 
 			// m_sortingFilteringItem
 			// 
@@ -354,12 +354,12 @@ namespace Dundas.Olap.WinUIControls
 			this.m_memberMenu.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																						 this.m_drillUpMenuItem,
 																						 this.m_drillDownMenuItem,
-																						 this.m_m2,
+																						 this.m_drillSeparator,
 																						 this.m_showAllParentsItem,
-																						 this.m_m3,
+																						 this.m_parentsSeparator,
 																						 this.m_addMemberDimensionItem,
 																						 this.m_removeItem,
-																						 this.m_m4,
+																						 this.m_sortingSeparator,
 																						 this.m_memberSortingFilteringItem});
 			this.m_memberMenu.Popup += new System.EventHandler(this.OnPopupMemberMenu);
 			// 
@@ -375,10 +375,10 @@ namespace Dundas.Olap.WinUIControls
 			this.m_drillDownMenuItem.Text = "Drill Down {0}";
 			this.m_drillDownMenuItem.Click += new System.EventHandler(this.OnDrillDown);
 			// 
-			// m_m2
+			// m_drillSeparator
 			// 
-			this.m_m2.Index = 2;
-			this.m_m2.Text = "-";
+			this.m_drillSeparator.Index = 2;
+			this.m_drillSeparator.Text = "-";
 			// 
 			// m_showAllParentsItem
 			// 
@@ -386,10 +386,10 @@ namespace Dundas.Olap.WinUIControls
 			this.m_showAllParentsItem.Text = "Show All Parents";
 			this.m_showAllParentsItem.Click += new System.EventHandler(this.OnShowAllParents);
 			// 
-			// m_m3
+			// m_parentsSeparator
 			// 
-			this.m_m3.Index = 4;
-			this.m_m3.Text = "-";
+			this.m_parentsSeparator.Index = 4;
+			this.m_parentsSeparator.Text = "-";
 			// 
 			// m_addMemberDimensionItem
 			// 
@@ -403,10 +403,10 @@ namespace Dundas.Olap.WinUIControls
 			this.m_removeItem.Text = "Remove";
 			this.m_removeItem.Click += new System.EventHandler(this.OnRemove);
 			// 
-			// m_m4
+			// m_sortingSeparator
 			// 
-			this.m_m4.Index = 7;
-			this.m_m4.Text = "-";
+			this.m_sortingSeparator.Index = 7;
+			this.m_sortingSeparator.Text = "-";
 			// 
 			// m_memberSortingFilteringItem
 			// 
@@ -1353,13 +1353,13 @@ namespace Dundas.Olap.WinUIControls
 
 	    m_drillDownMenuItem.Visible = m_axisType != DataAxisType.SlicerAxis;
 	    m_drillUpMenuItem.Visible = m_axisType != DataAxisType.SlicerAxis;
-	    m_m2.Visible = m_axisType != DataAxisType.SlicerAxis;
+	    m_drillSeparator.Visible = m_axisType != DataAxisType.SlicerAxis;
 	    m_sortingFilteringItem.Visible = m_axisType != DataAxisType.SlicerAxis && !IsEmptyAxis();
 	    m_memberSortingFilteringItem.Visible = m_axisType != DataAxisType.SlicerAxis && !IsEmptyAxis();
-	    m_m1.Visible = m_axisType != DataAxisType.SlicerAxis && !IsEmptyAxis();
-	    m_m4.Visible = m_axisType != DataAxisType.SlicerAxis && !IsEmptyAxis();
+	    m_dimensionSeparator.Visible = m_axisType != DataAxisType.SlicerAxis && !IsEmptyAxis();
+	    m_sortingSeparator.Visible = m_axisType != DataAxisType.SlicerAxis && !IsEmptyAxis();
 	    m_showAllParentsItem.Visible = m_axisType == DataAxisType.CategoryAxis;
-	    m_m3.Visible = m_axisType == DataAxisType.CategoryAxis;
+	    m_parentsSeparator.Visible = m_axisType == DataAxisType.CategoryAxis;
 
 	    if (m_axisType != DataAxisType.SlicerAxis && m_olapManager != null && m_memberMenu.SourceControl is DimensionButton && button.Descriptor != null)
 	    {
