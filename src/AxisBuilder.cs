@@ -824,17 +824,17 @@ namespace Dundas.Olap.WinUIControls
                     int index = 0;
                     foreach (DimensionDescriptor dimension in axisDescr.Dimensions)
                     {
-			DimensionButton cat = new DimensionButton(m_olapManager, this.m_axisType, dimension);
+			DimensionButton button = new DimensionButton(m_olapManager, this.m_axisType, dimension);
 			if (m_axisType == DataAxisType.SlicerAxis)
 			{
-			    cat.SelectionInfo = GetDimensionName(dimension);
+			    button.SelectionInfo = GetDimensionName(dimension);
 			}
-                        Controls.Add(cat);
-                        Controls.SetChildIndex(cat, index++);
-                        cat.ImageList = m_imgListCommon;
-                        cat.ImageIndex = 0;
-                        cat.ImageAlign = ContentAlignment.MiddleLeft;
-                        cat.ContextMenu = m_memberMenu;
+                        Controls.Add(button);
+                        Controls.SetChildIndex(button, index++);
+                        button.ImageList = m_imgListCommon;
+                        button.ImageIndex = 0;
+                        button.ImageAlign = ContentAlignment.MiddleLeft;
+                        button.ContextMenu = m_memberMenu;
                     }
 
                     // Init dropdowns
@@ -1383,20 +1383,20 @@ namespace Dundas.Olap.WinUIControls
 		    nextLevelUniqueName = nextLevel.ToString();
 		}
 
-		string levelPadding = nextLevelUniqueName;
-		if (levelPadding.Length > 0)
+		string nextLevelText = nextLevelUniqueName;
+		if (nextLevelText.Length > 0)
 		{
-		    levelPadding = '"' + levelPadding + '"';
+		    nextLevelText = '"' + nextLevelText + '"';
 		}
-		string previousLevelPadding = prevLevelUniqueName;
-		if (previousLevelPadding.Length > 0)
+		string prevLevelText = prevLevelUniqueName;
+		if (prevLevelText.Length > 0)
 		{
-		    previousLevelPadding = '"' + previousLevelPadding + '"';
+		    prevLevelText = '"' + prevLevelText + '"';
 		}
 
 		// populate drill up and down text
-		m_drillUpMenuItem.Text = string.Format(m_drillUpMoveText, levelPadding);
-		m_drillDownMenuItem.Text = string.Format(m_drillDownMoveText, previousLevelPadding);
+		m_drillUpMenuItem.Text = string.Format(m_drillUpMoveText, nextLevelText);
+		m_drillDownMenuItem.Text = string.Format(m_drillDownMoveText, prevLevelText);
 
 		// show all parent levels
 		m_showAllParentsItem.Checked = button.Descriptor.ShowAllParentLevels;
@@ -1499,7 +1499,7 @@ namespace Dundas.Olap.WinUIControls
 			if (m_axisType == DataAxisType.SlicerAxis)
 			{
 			    DimensionDescriptor descriptor = CreateDescriptorForDimension(dim, null);
-			    OlapManager.AddAxisDimensionDescriptor(AxisType, descriptor, (int)index);
+			    OlapManager.AddAxisDimensionDescriptor(AxisType, descriptor, index);
 			}
 			else
 			{
@@ -1511,7 +1511,7 @@ namespace Dundas.Olap.WinUIControls
 				levelUniqueName = (level.UniqueName.Length > 0) ? level.UniqueName : level.Name;
 			    }
 
-			    OlapManager.AddAxisDimensionDescriptor(AxisType, new DimensionDescriptor(dim.Name, levelUniqueName), (int)index);
+			    OlapManager.AddAxisDimensionDescriptor(AxisType, new DimensionDescriptor(dim.Name, levelUniqueName), index);
 			}
 		    }
 			// Add or move a hierarchy
@@ -1523,7 +1523,7 @@ namespace Dundas.Olap.WinUIControls
 			    if (m_axisType == DataAxisType.SlicerAxis)
 			    {
 				DimensionDescriptor descriptor = CreateDescriptorForDimension(hierarchy.ParentDimension, hierarchy);
-				OlapManager.AddAxisDimensionDescriptor(AxisType, descriptor, (int)index);
+				OlapManager.AddAxisDimensionDescriptor(AxisType, descriptor, index);
 			    }
 			    else
 			    {
@@ -1536,7 +1536,7 @@ namespace Dundas.Olap.WinUIControls
 				    levelUniqueName = (level.UniqueName.Length > 0) ? level.UniqueName : level.Name;
 				}
 
-				OlapManager.AddAxisDimensionDescriptor(AxisType, new DimensionDescriptor(hierarchy.ParentDimension.Name, levelUniqueName), (int)index);
+				OlapManager.AddAxisDimensionDescriptor(AxisType, new DimensionDescriptor(hierarchy.ParentDimension.Name, levelUniqueName), index);
 			    }
 			}
 		    }
@@ -1549,12 +1549,12 @@ namespace Dundas.Olap.WinUIControls
 			    if (level.ParentHierarchy != null && level.ParentHierarchy.ParentDimension != null)
 			    {
 				DimensionDescriptor descriptor = CreateDescriptorForDimension(level.ParentHierarchy.ParentDimension, level.ParentHierarchy);
-				OlapManager.AddAxisDimensionDescriptor(AxisType, descriptor, (int)index);
+				OlapManager.AddAxisDimensionDescriptor(AxisType, descriptor, index);
 			    }
 			}
 			else
 			{
-			    OlapManager.AddAxisDimensionDescriptor(AxisType, new DimensionDescriptor(level.ParentHierarchy.ParentDimension.Name, (level.UniqueName.Length > 0) ? level.UniqueName : level.Name), (int)index);
+			    OlapManager.AddAxisDimensionDescriptor(AxisType, new DimensionDescriptor(level.ParentHierarchy.ParentDimension.Name, (level.UniqueName.Length > 0) ? level.UniqueName : level.Name), index);
 			}
 		    }
 			// Add or move a measure
@@ -1563,14 +1563,14 @@ namespace Dundas.Olap.WinUIControls
 			Dundas.Olap.Data.Measure measure = (Dundas.Olap.Data.Measure)e.Data.GetData(typeof(Dundas.Olap.Data.Measure));
 			DimensionDescriptor dimDesc = new DimensionDescriptor(OlapManager.MeasuresName);
 			dimDesc.Members.Add(measure.Name, measure.UniqueName);
-			OlapManager.AddAxisDimensionDescriptor(AxisType, dimDesc, (int)index);
+			OlapManager.AddAxisDimensionDescriptor(AxisType, dimDesc, index);
 		    }
                     else if (e.Data.GetDataPresent(typeof(Dundas.Olap.Data.NamedSet)))
                     {
                         Dundas.Olap.Data.NamedSet namedSet = (Dundas.Olap.Data.NamedSet)e.Data.GetData(typeof(Dundas.Olap.Data.NamedSet));
                         DimensionDescriptor dimDesc = new DimensionDescriptor(string.Empty);
                         dimDesc.NamedSetName = namedSet.Name;
-                        OlapManager.AddAxisDimensionDescriptor(AxisType, dimDesc, (int)index);
+                        OlapManager.AddAxisDimensionDescriptor(AxisType, dimDesc, index);
                     }
 			// Add or move a cube dimension descriptor
 		    else if (e.Data.GetDataPresent(typeof(Dundas.Olap.Data.DimensionDescriptor)))
@@ -1619,27 +1619,27 @@ namespace Dundas.Olap.WinUIControls
                                 if (dim != null)
                                 {
                                     DimensionDescriptor descriptor = CreateDescriptorForDimension(dim, parenthierarchy);
-                                    OlapManager.AddAxisDimensionDescriptor(AxisType, descriptor, (int)index);
+                                    OlapManager.AddAxisDimensionDescriptor(AxisType, descriptor, index);
                                 }
                             }
 
                             if (dimensionDescriptor.IsNamedSetUsed)
                             {
-                                OlapManager.AddAxisDimensionDescriptor(AxisType, dimensionDescriptor, (int)index);
+                                OlapManager.AddAxisDimensionDescriptor(AxisType, dimensionDescriptor, index);
                             }
                         }
                         else
                         {
-			    foreach (DimensionDescriptor sldr in OlapManager.CurrentOlapReport.AxisDescriptorSlicer.Dimensions)
+			    foreach (DimensionDescriptor slicerDimension in OlapManager.CurrentOlapReport.AxisDescriptorSlicer.Dimensions)
 			    {
-				if (ReferenceEquals(sldr, dimensionDescriptor))
+				if (ReferenceEquals(slicerDimension, dimensionDescriptor))
 				{
 				    dimensionDescriptor.LevelName = string.Empty;
 				    dimensionDescriptor.Members.Clear();
 				    break;
 				}
 			    }
-			    OlapManager.AddAxisDimensionDescriptor(AxisType, dimensionDescriptor, (int)index);
+			    OlapManager.AddAxisDimensionDescriptor(AxisType, dimensionDescriptor, index);
 			}
 		    }
 			// Add or move a kpi
@@ -1651,7 +1651,7 @@ namespace Dundas.Olap.WinUIControls
 			{
 			    dimDesc.Members.Add(kpiMethod.Name, kpiMethod.ToString());
 			}
-			OlapManager.AddAxisDimensionDescriptor(AxisType, dimDesc, (int)index);
+			OlapManager.AddAxisDimensionDescriptor(AxisType, dimDesc, index);
 		    }
 		}
 	    }
