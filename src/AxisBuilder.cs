@@ -1018,7 +1018,7 @@ namespace Dundas.Olap.WinUIControls
 
             int maxWidth = 0;
 
-	    if (m_isVertical && m_pager.hasPages && Width < m_pager.Width + 4)
+	    if (m_isVertical && m_pager.HasPages && Width < m_pager.Width + 4)
 	    {
 		Width = m_pager.Width + 4;
 		m_pager.LayoutControls();
@@ -1127,7 +1127,7 @@ namespace Dundas.Olap.WinUIControls
             {
                 Height = CalculateRowHeight();
             }
-	    m_pager.Visible = m_showPager && m_pager.hasPages;
+	    m_pager.Visible = m_showPager && m_pager.HasPages;
         }
 
         #endregion

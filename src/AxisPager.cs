@@ -75,7 +75,7 @@ namespace Dundas.Olap.WinUIControls
             UpdatePage();
             if (this.Parent != null)
             {
-                this.Visible = this.hasPages;
+                this.Visible = this.HasPages;
             }
         }
 
@@ -98,7 +98,7 @@ namespace Dundas.Olap.WinUIControls
         /// <summary>
         /// True when the axis has more than one page.
         /// </summary>
-        internal bool hasPages
+        internal bool HasPages
         {
             get { return GetPageCount() > 1; }
         }
