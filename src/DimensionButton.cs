@@ -237,8 +237,8 @@ using Dundas.Olap.WinUIControls;
 						totalWidth = 0;
 					}
 
-					float factor = (float)nameWidthCalc.Width/((float)(selectionInfoWidthCalc.Width + nameWidthCalc.Width)/100);
-					nameWidthCalc.Width = (float)(int)(totalWidth/100f*factor);
+					float factor = nameWidthCalc.Width/((selectionInfoWidthCalc.Width + nameWidthCalc.Width)/100);
+					nameWidthCalc.Width = (int)(totalWidth/100f*factor);
 					selectionInfoWidthCalc.Width = totalWidth - nameWidthCalc.Width;
 					
 				}
@@ -256,7 +256,7 @@ using Dundas.Olap.WinUIControls;
 					e.Graphics.DrawRectangle(
 						SystemPens.WindowFrame,
 						labelRectangle );
-					e.Graphics.DrawString( this.selectionInfoStr, this.Font, textBrush,(RectangleF)labelRectangle, textFormat);
+					e.Graphics.DrawString( this.selectionInfoStr, this.Font, textBrush,labelRectangle, textFormat);
 				}
 			}		
 			if(nameWidth > 3 && this.Height > 3)
@@ -266,7 +266,7 @@ using Dundas.Olap.WinUIControls;
 
 				Rectangle nameRectangle = new Rectangle( 0, 0, nameWidth, this.Height);
 				nameRectangle.Inflate( -3, -3 );
-				e.Graphics.DrawString( this.Text, this.Font, textBrush, (RectangleF)nameRectangle, textFormat);
+				e.Graphics.DrawString( this.Text, this.Font, textBrush, nameRectangle, textFormat);
 
 				if(showMenu)
 				{
@@ -276,7 +276,7 @@ using Dundas.Olap.WinUIControls;
 						this.menuRectangle = new Rectangle(
 							this.Width-this.ImageList.ImageSize.Width,
 							0,
-							this.ImageList.ImageSize.Width-0,
+							this.ImageList.ImageSize.Width,
 							this.Height );
 
 						ControlPaint.DrawButton(
