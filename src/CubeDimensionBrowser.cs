@@ -14,11 +14,11 @@ namespace Dundas.Olap.WinUIControls {
 	Description("Dundas OLAP Cube Dimension Browser UI control.")]
 	public class CubeDimensionBrowser : TreeView {
 
-		private OlapManager TheOlapManager = null;
+		private OlapManager olapManager = null;
 
 		private Font drawFont = null;
 
-		private DataAxisType TheAxisType = DataAxisType.ColumnAxis;
+		private DataAxisType axisType = DataAxisType.ColumnAxis;
 		private ImageList imgMain;
 		private System.ComponentModel.IContainer components;
 
@@ -171,11 +171,11 @@ namespace Dundas.Olap.WinUIControls {
 														if (h.IsAttributeHierarchy)
 														{
 															insertPos = 0;
-															foreach (TreeNode junk in partialParent.Nodes)
+															foreach (TreeNode sibling in partialParent.Nodes)
 															{
-																if (junk.Tag != null)
+																if (sibling.Tag != null)
 																{
-																	if (!(junk.Tag is Dundas.Olap.Data.Level) || ((Dundas.Olap.Data.Level)junk.Tag).ParentHierarchy == null || !((Dundas.Olap.Data.Level)junk.Tag).ParentHierarchy.IsAttributeHierarchy)
+																	if (!(sibling.Tag is Dundas.Olap.Data.Level) || ((Dundas.Olap.Data.Level)sibling.Tag).ParentHierarchy == null || !((Dundas.Olap.Data.Level)sibling.Tag).ParentHierarchy.IsAttributeHierarchy)
 																		break;
 																}
 																else
@@ -242,9 +242,9 @@ namespace Dundas.Olap.WinUIControls {
 				{
 					if(folders[0].Length > 0)
 					{
-						string[] nums = folders[0].Split("\\".ToCharArray());
+						string[] pathParts = folders[0].Split("\\".ToCharArray());
 						currentNode = rootNode;
-						foreach(string folder in nums)
+						foreach(string folder in pathParts)
 						{
 							bool found = false;
 							foreach(TreeNode child in currentNode.Nodes)
@@ -260,9 +260,9 @@ namespace Dundas.Olap.WinUIControls {
 							if(!found)
 							{
 								int insertPos = 0;
-								foreach (TreeNode junk in currentNode.Nodes)
+								foreach (TreeNode sibling in currentNode.Nodes)
 								{
-									if (junk.Tag != null)
+									if (sibling.Tag != null)
 										break;
 									else
 										insertPos++;
@@ -407,8 +407,8 @@ namespace Dundas.Olap.WinUIControls {
 					{
 						if(h.DisplayFolder.Length > 0)
 						{
-							string[] stuff = h.DisplayFolder.Split(";".ToCharArray());
-							foreach(string folder2 in stuff)
+							string[] folderNames = h.DisplayFolder.Split(";".ToCharArray());
+							foreach(string folder2 in folderNames)
 							{
 								if(folder2.Trim() == folder.Trim())
 								{
@@ -542,13 +542,13 @@ namespace Dundas.Olap.WinUIControls {
 				//Allow double nested folders
 				UpdateHiddenItems(node.Nodes, partialDim);
 
-				if((node.Tag == null || node.Tag is Hierarchy) && node.Parent != null && this.HasCheckedParent(node))
+				if((node.Tag == null || node.Tag is Hierarchy) && node.Parent != null && this.HasCheckedChild(node))
 				{
 					drawFieldFont = null;
 				}
 				else if(node.Tag is NamedSetCollection || node.Tag is Dimension)
 				{
-					if(this.HasCheckedParent(node))
+					if(this.HasCheckedChild(node))
 					{
 						drawFieldFont = null;
 					}
@@ -566,7 +566,7 @@ namespace Dundas.Olap.WinUIControls {
 			}
 		}
 
-		private bool HasCheckedParent(TreeNode node)
+		private bool HasCheckedChild(TreeNode node)
 		{
 			foreach(TreeNode check in node.Nodes)
 			{
@@ -574,7 +574,7 @@ namespace Dundas.Olap.WinUIControls {
 				{
 					return true;
 				}
-				if(this.HasCheckedParent(check))
+				if(this.HasCheckedChild(check))
 				{
 					return true;
 				}
@@ -670,10 +670,10 @@ namespace Dundas.Olap.WinUIControls {
 
         public bool ShowKpis
         {
-            get { return this.MyShowKpis; }
-            set { this.MyShowKpis = value; }
+            get { return this.showKpis; }
+            set { this.showKpis = value; }
         }
-        private bool MyShowKpis = true;
+        private bool showKpis = true;
 
 		public override Font Font 
 		{
@@ -698,8 +698,8 @@ namespace Dundas.Olap.WinUIControls {
 		]
 		public virtual DataAxisType AxisType
 		{
-			get { return TheAxisType; }
-			set { TheAxisType = value; }
+			get { return axisType; }
+			set { axisType = value; }
 		}
 
 		
@@ -712,27 +712,27 @@ namespace Dundas.Olap.WinUIControls {
 		{
 			get
 			{
-				return this.TheOlapManager;
+				return this.olapManager;
 			}
 			set
 			{
-				if(this.TheOlapManager != value)
+				if(this.olapManager != value)
 				{
-					if(this.TheOlapManager != null)
+					if(this.olapManager != null)
 					{
-						this.TheOlapManager.DataSchemaChanged -= new OlapManager.DataSchemaChangedEventHandler(OnDataSchemaChanged);
-						this.TheOlapManager.CurrentCubeChanged -= new OlapManager.CurrentCubeChangedEventHandler(OnCurrentCubeChanged);
-						this.TheOlapManager.DataAxisDimensionsChanged -= new OlapManager.DataAxisDimensionsChangedEventHandler(OnDataAxisDimensionsChanged);
+						this.olapManager.DataSchemaChanged -= new OlapManager.DataSchemaChangedEventHandler(OnDataSchemaChanged);
+						this.olapManager.CurrentCubeChanged -= new OlapManager.CurrentCubeChangedEventHandler(OnCurrentCubeChanged);
+						this.olapManager.DataAxisDimensionsChanged -= new OlapManager.DataAxisDimensionsChangedEventHandler(OnDataAxisDimensionsChanged);
 
 					}
 
-					this.TheOlapManager = value;
+					this.olapManager = value;
 
-					if(this.TheOlapManager != null)
+					if(this.olapManager != null)
 					{
-						this.TheOlapManager.DataSchemaChanged += new OlapManager.DataSchemaChangedEventHandler(OnDataSchemaChanged);
-						this.TheOlapManager.CurrentCubeChanged += new OlapManager.CurrentCubeChangedEventHandler(OnCurrentCubeChanged);
-						this.TheOlapManager.DataAxisDimensionsChanged += new OlapManager.DataAxisDimensionsChangedEventHandler(OnDataAxisDimensionsChanged);
+						this.olapManager.DataSchemaChanged += new OlapManager.DataSchemaChangedEventHandler(OnDataSchemaChanged);
+						this.olapManager.CurrentCubeChanged += new OlapManager.CurrentCubeChangedEventHandler(OnCurrentCubeChanged);
+						this.olapManager.DataAxisDimensionsChanged += new OlapManager.DataAxisDimensionsChangedEventHandler(OnDataAxisDimensionsChanged);
 						this.Enabled = true;
 					}
 					else
@@ -754,11 +754,11 @@ namespace Dundas.Olap.WinUIControls {
 			this.AfterCollapse -= new TreeViewEventHandler(this.OnAfterCollapse);
 			this.AfterExpand -= new TreeViewEventHandler(this.OnAfterExpand);
 
-			if(this.TheOlapManager != null)
+			if(this.olapManager != null)
 			{
-				this.TheOlapManager.DataSchemaChanged -= new OlapManager.DataSchemaChangedEventHandler(OnDataSchemaChanged);
-				this.TheOlapManager.CurrentCubeChanged -= new OlapManager.CurrentCubeChangedEventHandler(OnCurrentCubeChanged);
-				this.TheOlapManager.DataAxisDimensionsChanged -= new OlapManager.DataAxisDimensionsChangedEventHandler(OnDataAxisDimensionsChanged);
+				this.olapManager.DataSchemaChanged -= new OlapManager.DataSchemaChangedEventHandler(OnDataSchemaChanged);
+				this.olapManager.CurrentCubeChanged -= new OlapManager.CurrentCubeChangedEventHandler(OnCurrentCubeChanged);
+				this.olapManager.DataAxisDimensionsChanged -= new OlapManager.DataAxisDimensionsChangedEventHandler(OnDataAxisDimensionsChanged);
 
 			}
 
@@ -773,7 +773,7 @@ namespace Dundas.Olap.WinUIControls {
 
 			TreeNode node = this.GetNodeAt(treeBuddyMouse);
 
-			if(node == this.SelectedNode && this.OlapManager != null && this.TheAxisType != DataAxisType.SlicerAxis && this.SelectedNode != null)
+			if(node == this.SelectedNode && this.OlapManager != null && this.axisType != DataAxisType.SlicerAxis && this.SelectedNode != null)
 			{
                 if (SelectedNode.Tag is Measure
                     || SelectedNode.Tag is Level
@@ -810,7 +810,7 @@ namespace Dundas.Olap.WinUIControls {
                         desc.NamedSetName = ((NamedSet)SelectedNode.Tag).Name;
                     }
 
-                    DataAxisType workAxis = this.TheAxisType;
+                    DataAxisType workAxis = this.axisType;
 
                     if (measure)
                     {
@@ -898,7 +898,7 @@ namespace Dundas.Olap.WinUIControls {
 				if(e.Data.GetDataPresent(typeof(DimensionDescriptor)))
 				{
 					DimensionDescriptor desc = (DimensionDescriptor)e.Data.GetData(typeof(DimensionDescriptor));
-					if(desc.DimensionName != StringDecoder.Decode("ᒶᓎᓊᓜᓞᓛᓎᓜ") || this.TheOlapManager.AllowRemoveMeasures)
+					if(desc.DimensionName != StringDecoder.Decode("ᒶᓎᓊᓜᓞᓛᓎᓜ") || this.olapManager.AllowRemoveMeasures)
 					{
 						e.Effect = DragDropEffects.Move;
 					}
