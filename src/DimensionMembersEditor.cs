@@ -29,7 +29,7 @@ namespace Dundas.Olap.WinUIControls
 		private bool _manuallyClosed = false;
 		private System.Windows.Forms.ToolTip toolTip;
 		private System.Windows.Forms.ImageList imageList;
-		private System.Windows.Forms.ImageList imageList2;
+		private System.Windows.Forms.ImageList imageListCommands;
 		private ImageButton transparentButtonSelectAll;
 		private ImageButton transparentButtonUnselectAll;
 		private ImageButton transparentButtonCollapseLevel;
@@ -64,7 +64,7 @@ namespace Dundas.Olap.WinUIControls
 			this.m_dimensionMembersSelector = new MemberTreeView();
 			this.imageList = new System.Windows.Forms.ImageList(this.components);
 			this.transparentButtonSelectAll = new ImageButton();
-			this.imageList2 = new System.Windows.Forms.ImageList(this.components);
+			this.imageListCommands = new System.Windows.Forms.ImageList(this.components);
 			this.transparentButtonUnselectAll = new ImageButton();
 			this.buttonCancel = new System.Windows.Forms.Button();
 			this.buttonOk = new System.Windows.Forms.Button();
@@ -94,7 +94,7 @@ namespace Dundas.Olap.WinUIControls
 			// transparentButtonSelectAll
 			// 
 			this.transparentButtonSelectAll.ImageIndex = 0;
-			this.transparentButtonSelectAll.ImageList = this.imageList2;
+			this.transparentButtonSelectAll.ImageList = this.imageListCommands;
 			this.transparentButtonSelectAll.Location = new System.Drawing.Point(16, 0);
 			this.transparentButtonSelectAll.Name = StringDecoder.Decode("ᓋᓞᓝᓝᓘᓗᒼᓎᓕᓎᓌᓝᒪᓕᓕ");
 			this.transparentButtonSelectAll.Size = new System.Drawing.Size(20, 20);
@@ -102,22 +102,22 @@ namespace Dundas.Olap.WinUIControls
 			this.transparentButtonSelectAll.ToolTipText = StringDecoder.Decode("ᒼᓎᓕᓎᓌᓝᒉᒪᓕᓕᒉᒶᓎᓖᓋᓎᓛᓜ");
 			this.transparentButtonSelectAll.Click += new System.EventHandler(this.btnSelectAll_Click);
 			// 
-			// imageList2
+			// imageListCommands
 			// 
-			this.imageList2.ImageStream = (System.Windows.Forms.ImageListStreamer)resources.GetObject(StringDecoder.Decode("ᓒᓖᓊᓐᓎᒵᓒᓜᓝᒬᓘᓖᓖᓊᓗᓍᓜᒗᒲᓖᓊᓐᓎᒼᓝᓛᓎᓊᓖ"));
-			this.imageList2.TransparentColor = System.Drawing.Color.Red;
-			this.imageList2.Images.SetKeyName(0, StringDecoder.Decode(""));
-			this.imageList2.Images.SetKeyName(1, StringDecoder.Decode(""));
-			this.imageList2.Images.SetKeyName(2, StringDecoder.Decode(""));
-			this.imageList2.Images.SetKeyName(3, StringDecoder.Decode(""));
-			this.imageList2.Images.SetKeyName(4, StringDecoder.Decode(""));
-			this.imageList2.Images.SetKeyName(5, StringDecoder.Decode(""));
-			this.imageList2.Images.SetKeyName(6, StringDecoder.Decode(""));
+			this.imageListCommands.ImageStream = (System.Windows.Forms.ImageListStreamer)resources.GetObject(StringDecoder.Decode("ᓒᓖᓊᓐᓎᒵᓒᓜᓝᒬᓘᓖᓖᓊᓗᓍᓜᒗᒲᓖᓊᓐᓎᒼᓝᓛᓎᓊᓖ"));
+			this.imageListCommands.TransparentColor = System.Drawing.Color.Red;
+			this.imageListCommands.Images.SetKeyName(0, StringDecoder.Decode(""));
+			this.imageListCommands.Images.SetKeyName(1, StringDecoder.Decode(""));
+			this.imageListCommands.Images.SetKeyName(2, StringDecoder.Decode(""));
+			this.imageListCommands.Images.SetKeyName(3, StringDecoder.Decode(""));
+			this.imageListCommands.Images.SetKeyName(4, StringDecoder.Decode(""));
+			this.imageListCommands.Images.SetKeyName(5, StringDecoder.Decode(""));
+			this.imageListCommands.Images.SetKeyName(6, StringDecoder.Decode(""));
 			// 
 			// transparentButtonUnselectAll
 			// 
 			this.transparentButtonUnselectAll.ImageIndex = 1;
-			this.transparentButtonUnselectAll.ImageList = this.imageList2;
+			this.transparentButtonUnselectAll.ImageList = this.imageListCommands;
 			this.transparentButtonUnselectAll.Location = new System.Drawing.Point(40, 0);
 			this.transparentButtonUnselectAll.Name = StringDecoder.Decode("ᓋᓞᓝᓝᓘᓗᒾᓗᓜᓎᓕᓎᓌᓝᒪᓕᓕ");
 			this.transparentButtonUnselectAll.Size = new System.Drawing.Size(20, 20);
@@ -152,7 +152,7 @@ namespace Dundas.Olap.WinUIControls
 			// transparentButtonCollapseLevel
 			// 
 			this.transparentButtonCollapseLevel.ImageIndex = 6;
-			this.transparentButtonCollapseLevel.ImageList = this.imageList2;
+			this.transparentButtonCollapseLevel.ImageList = this.imageListCommands;
 			this.transparentButtonCollapseLevel.Location = new System.Drawing.Point(128, 0);
 			this.transparentButtonCollapseLevel.Name = StringDecoder.Decode("ᓋᓞᓝᓝᓘᓗᒵᓎᓟᓎᓕᒭᓘᓠᓗ");
 			this.transparentButtonCollapseLevel.Size = new System.Drawing.Size(20, 20);
@@ -164,7 +164,7 @@ namespace Dundas.Olap.WinUIControls
 			// transparentButtonExpandLevel
 			// 
 			this.transparentButtonExpandLevel.ImageIndex = 5;
-			this.transparentButtonExpandLevel.ImageList = this.imageList2;
+			this.transparentButtonExpandLevel.ImageList = this.imageListCommands;
 			this.transparentButtonExpandLevel.Location = new System.Drawing.Point(104, 0);
 			this.transparentButtonExpandLevel.Name = StringDecoder.Decode("ᓋᓞᓝᓝᓘᓗᒵᓎᓟᓎᓕᒾᓙ");
 			this.transparentButtonExpandLevel.Size = new System.Drawing.Size(20, 20);
@@ -175,13 +175,13 @@ namespace Dundas.Olap.WinUIControls
 			// transparentButtonSortMembers
 			// 
 			this.transparentButtonSortMembers.ImageIndex = 2;
-			this.transparentButtonSortMembers.ImageList = this.imageList2;
+			this.transparentButtonSortMembers.ImageList = this.imageListCommands;
 			this.transparentButtonSortMembers.Location = new System.Drawing.Point(72, 0);
 			this.transparentButtonSortMembers.Name = StringDecoder.Decode("ᓒᓖᓊᓐᓎᒫᓞᓝᓝᓘᓗᒼᓘᓛᓝᒶᓎᓖᓋᓎᓛᓜ");
 			this.transparentButtonSortMembers.Size = new System.Drawing.Size(20, 20);
 			this.transparentButtonSortMembers.TabIndex = 10;
 			this.transparentButtonSortMembers.ToolTipText = StringDecoder.Decode("ᒼᓘᓛᓝᓒᓗᓐᒉᒭᓒᓜᓊᓋᓕᓎᓍ");
-			this.transparentButtonSortMembers.Click += new System.EventHandler(this.btnExpandLevel_Click);
+			this.transparentButtonSortMembers.Click += new System.EventHandler(this.btnSortMembers_Click);
 			// 
 			// timer_closeForm
 			// 
@@ -625,7 +625,7 @@ namespace Dundas.Olap.WinUIControls
 			}
 		}
 
-		private void btnExpandLevel_Click(object sender, System.EventArgs e)
+		private void btnSortMembers_Click(object sender, System.EventArgs e)
 		{
 			DimensionMemberDescriptorCollection dimMemberSelCollection = new DimensionMemberDescriptorCollection();
 			foreach (DimensionMemberDescriptor memberSel in _dimDescriptor.Members)
