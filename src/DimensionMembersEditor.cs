@@ -332,7 +332,7 @@ namespace Dundas.Olap.WinUIControls
 			}
 			
 			// Make the expand/collapse hidden for Kpis
-			if (_dimDescriptor.DimensionName == "Measures" || _dimDescriptor.DimensionName == OlapManager.KpisName)
+			if (_dimDescriptor.DimensionName == OlapManager.MeasuresName || _dimDescriptor.DimensionName == OlapManager.KpisName)
 			{
 				transparentButtonCollapseLevel.Visible = false;
 				transparentButtonExpandLevel.Visible = false;
@@ -499,8 +499,7 @@ namespace Dundas.Olap.WinUIControls
 
 		private static int MyMemberComparison(Member memberX, Member memberY)
 		{
-			int intComparisonResult = MemberComparison(memberX, memberY);
-			return intComparisonResult;
+			return MemberComparison(memberX, memberY);
 		}
 
 		internal void BuildDimensionMembers(DimensionDescriptor dimDescriptor, MemberCollection currentMembers, CubeDataSchema cds)
@@ -688,7 +687,7 @@ namespace Dundas.Olap.WinUIControls
 				// Get the current dimension descriptor
 				DimensionDescriptor currDimDescriptor = GetDimensionDescriptor();
 
-				if (_originalDimDescriptor != currDimDescriptor && currDimDescriptor.DimensionName != "Measures" && currDimDescriptor.DimensionName != OlapManager.KpisName)
+				if (_originalDimDescriptor != currDimDescriptor && currDimDescriptor.DimensionName != OlapManager.MeasuresName && currDimDescriptor.DimensionName != OlapManager.KpisName)
 				{
 					if (currDimDescriptor.MemberSortOrder == MemberSortOrder.MemberNameAscending)
 					{
