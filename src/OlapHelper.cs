@@ -350,11 +350,11 @@ internal static class OlapHelper
         {
             for (int c = 0; c < pathMembers.Count;)
             {
-                int d = pathMembers.Count;
+                int previousCount = pathMembers.Count;
                 Member member = pathMembers[c];
                 AddMemberWithChildren(schema, dimensionDesc, level, members, member, pathMembers);
 
-                if (pathMembers.Count == d)
+                if (pathMembers.Count == previousCount)
                 {
                     c++;
                 }
@@ -470,8 +470,7 @@ internal static class OlapHelper
 
     private static int CompareMembers(Member first, Member second)
     {
-        int result = CompareByHierarchy(first, second);
-        return result;
+        return CompareByHierarchy(first, second);
     }
 
     internal static string GetImageName(string name)
