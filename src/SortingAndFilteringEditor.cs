@@ -511,8 +511,8 @@ namespace Dundas.Olap.WinUIControls {
 			int condition = cmbCondition.SelectedIndex + 1;
 			
 
-			tbValue.Enabled = ( condition != 0 );
-			lblAnd.Enabled = ( condition == 7 || condition == 8 );
+			tbValue.Enabled = ( condition != (int)FilterCondition.None );
+			lblAnd.Enabled = ( condition == (int)FilterCondition.Between || condition == (int)FilterCondition.NotBetween );
 			tbValue2.Enabled = lblAnd.Enabled;
 		}
 
