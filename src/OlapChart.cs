@@ -1382,9 +1382,9 @@ namespace Dundas.Olap.WinUIControls
 			}
 
 			// Do not display 3D
-			if(((ChartArea3D)this.ChartAreas[0]).Area3DStyle.Enable3D)
+			if(this.ChartAreas[0].Area3DStyle.Enable3D)
 			{
-				((ChartArea3D)this.ChartAreas[0]).Area3DStyle.Enable3D = false;
+				this.ChartAreas[0].Area3DStyle.Enable3D = false;
 			}
 
 			// Hide major ticks

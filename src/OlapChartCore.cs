@@ -614,7 +614,7 @@ namespace Dundas.Olap.WinUIControls
 								}
 							}
 
-							if(dDescriptor == (DimensionDescriptor)null)
+							if(dDescriptor == null)
 							{
 								foreach(CustomLabel cl in labelRow)
 								{
@@ -977,7 +977,7 @@ namespace Dundas.Olap.WinUIControls
 										dimensionSortIndex[uniqueDimensionName] = topIndexRow;
 									}
 
-									cmp.Position = topIndexRow + (int)m.LevelDepth;
+									cmp.Position = topIndexRow + m.LevelDepth;
 									this.YAxisLabelProcessingList.Add(cmp);
 
 									bool stopAfterTopLevel = false;
@@ -1047,7 +1047,7 @@ namespace Dundas.Olap.WinUIControls
 										if(parent.ParentLevel == null || !parent.IsTopLevelMember)
 										{
 											LevelEntry cmp2 = new LevelEntry(parent.LevelUniqueName, 0);
-											cmp2.Position = topIndexRow + (int)parent.LevelDepth;
+											cmp2.Position = topIndexRow + parent.LevelDepth;
 											if(!this.YAxisLabelProcessingList.Contains(cmp2))
 											{
 												this.YAxisLabelProcessingList.Add(cmp2);
@@ -1182,13 +1182,11 @@ namespace Dundas.Olap.WinUIControls
 		
 		private string GetImageFromMember(Member m)
 		{		
-			string result = string.Empty;
-
 			if(m != null)
 			{
 				return axisLabelPlusImage;
 			}
-			return result;
+			return string.Empty;
 		}
 		#endregion
         
@@ -1653,7 +1651,7 @@ namespace Dundas.Olap.WinUIControls
 								seriesName += StringDecoder.Decode("ᒉᒖᒉ");
 							}
 
-							string seriesMemberCaption = ((object)m1).ToString();
+							string seriesMemberCaption = m1.ToString();
 
 							seriesName += seriesMemberCaption;
 
@@ -2049,7 +2047,7 @@ namespace Dundas.Olap.WinUIControls
 			}
 			else if(cell.Value != null)
 			{
-				s += ((object)cell.Value).ToString();
+				s += cell.Value.ToString();
 			}
 			else
 			{
