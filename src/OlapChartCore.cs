@@ -1442,7 +1442,7 @@ namespace Dundas.Olap.WinUIControls
                         return;
                     }
 
-                    this.UpdateCategoricalLabelsCommands();
+                    this.UpdateLegendItemColors();
                 }
                 return;
             }
@@ -1491,7 +1491,7 @@ namespace Dundas.Olap.WinUIControls
             return area.Name.IndexOf(StringDecoder.Decode("ᓈᓈᒹᓒᓎᒬᓑᓊᓛᓝᒪᓛᓎᓊᓈᓈ")) > -1;
         }
 
-        private void UpdateCategoricalLabelsCommands()
+        private void UpdateLegendItemColors()
         {
             foreach (Series series in this.Series)
             {
@@ -2037,7 +2037,7 @@ namespace Dundas.Olap.WinUIControls
 		private string GetOlapSeriesPointTooltip(Cell cell, Tuple rowTuple, Tuple seriesTuple)
 		{
 			string s = string.Empty;
-			string notConstant = StringDecoder.Decode("ᑶᑳ");
+			string lineBreak = StringDecoder.Decode("ᑶᑳ");
 
 			s += StringDecoder.Decode("ᒿᓊᓕᓞᓎᒣᒉ");
 
@@ -2062,13 +2062,13 @@ namespace Dundas.Olap.WinUIControls
 
 				foreach(Member m in rowTuple.Members)
 				{
-					s = s + notConstant + m.GetFullCaption(schema, false);
+					s = s + lineBreak + m.GetFullCaption(schema, false);
 				}
 				if(seriesTuple != null)
 				{
 					foreach(Member m in seriesTuple.Members)
 					{
-						s = s + notConstant + m.GetFullCaption(schema, false);
+						s = s + lineBreak + m.GetFullCaption(schema, false);
 					}
 				}
 			}
@@ -2129,11 +2129,11 @@ namespace Dundas.Olap.WinUIControls
 							firstMatch = false;
 						}
 				
-						Tuple volunteer = this.YAxisGetFirstDrilledDownTuple(t);
+						Tuple drilledDownTuple = this.YAxisGetFirstDrilledDownTuple(t);
 						
-						if(volunteer != null)
+						if(drilledDownTuple != null)
 						{
-							if(this.OlapManager.IsMemberDrilledDown(volunteer))
+							if(this.OlapManager.IsMemberDrilledDown(drilledDownTuple))
 							{
 								this._yAxisOutlineNodeVisible.Add(t.ToUniqueString());
 							}
@@ -2141,7 +2141,7 @@ namespace Dundas.Olap.WinUIControls
 							{
 								levelSkipped = true;
 								firstMatch = true;
-								testTuple = volunteer;
+								testTuple = drilledDownTuple;
 							}
 						}
 					}
