@@ -36,8 +36,8 @@ namespace Dundas.Olap.WinUIControls
 		private Point							startMousePosition = Point.Empty;
 		private Color							previousPageColor = Color.Empty;
 
-		private System.Windows.Forms.Cursor		selectingCursor;
-		private System.Windows.Forms.Cursor		zoomingCursor;
+		private System.Windows.Forms.Cursor		zoomOutCursor;
+		private System.Windows.Forms.Cursor		zoomInCursor;
 
 		private System.Windows.Forms.ImageList	commandImages;
 		private System.ComponentModel.IContainer components;
@@ -160,15 +160,15 @@ namespace Dundas.Olap.WinUIControls
 			this.KeyDown -= new KeyEventHandler(OnKeyDown);
 			this.MouseDown -= new MouseEventHandler(OnChartMouseDown);
 			this.MouseUp -= new MouseEventHandler(OnChartMouseUp);
-			if(this.zoomingCursor != null)
+			if(this.zoomInCursor != null)
 			{
-				this.zoomingCursor.Dispose();
-				this.zoomingCursor = null;
+				this.zoomInCursor.Dispose();
+				this.zoomInCursor = null;
 			}
-			if(this.selectingCursor != null)
+			if(this.zoomOutCursor != null)
 			{
-				this.selectingCursor.Dispose();
-				this.selectingCursor = null;
+				this.zoomOutCursor.Dispose();
+				this.zoomOutCursor = null;
 			}
 			if(disposing && this.components != null)
 			{
@@ -1336,11 +1336,11 @@ namespace Dundas.Olap.WinUIControls
 				{
 					toolbarCommand.Toggled = true;
 					this.UI.Commands.FindCommand(109).Toggled = false;
-					if(this.zoomingCursor == null)
+					if(this.zoomInCursor == null)
 					{
-						this.zoomingCursor = new System.Windows.Forms.Cursor(typeof(OlapChart), StringDecoder.Decode("ᓃᓘᓘᓖᒲᓗᒗᓌᓞᓛ"));
+						this.zoomInCursor = new System.Windows.Forms.Cursor(typeof(OlapChart), StringDecoder.Decode("ᓃᓘᓘᓖᒲᓗᒗᓌᓞᓛ"));
 					}
-					this.Cursor = this.zoomingCursor;
+					this.Cursor = this.zoomInCursor;
 					this.selectingModeOn = true;
 					this.zoomingModeOn = false;
 					this.ChartAreas[0].CursorX.UserSelection = true;
@@ -1363,11 +1363,11 @@ namespace Dundas.Olap.WinUIControls
 				{
 					toolbarCommand.Toggled = true;
 					this.UI.Commands.FindCommand(108).Toggled = false;
-					if(this.selectingCursor == null)
+					if(this.zoomOutCursor == null)
 					{
-						this.selectingCursor = new System.Windows.Forms.Cursor(typeof(OlapChart), StringDecoder.Decode("ᓃᓘᓘᓖᒸᓞᓝᒗᓌᓞᓛ"));
+						this.zoomOutCursor = new System.Windows.Forms.Cursor(typeof(OlapChart), StringDecoder.Decode("ᓃᓘᓘᓖᒸᓞᓝᒗᓌᓞᓛ"));
 					}
-					this.Cursor = this.selectingCursor;
+					this.Cursor = this.zoomOutCursor;
 					this.selectingModeOn = false;
 					this.zoomingModeOn = true;
 					this.ChartAreas[0].CursorX.UserSelection = false;
