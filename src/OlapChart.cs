@@ -387,18 +387,18 @@ namespace Dundas.Olap.WinUIControls
 			// Zoom commands
 			if(this.UI.Commands.FindCommand(107) == null)
 			{
-				Command showToolbarCmd = new Command();
-				showToolbarCmd.CommandID = 107;
-				showToolbarCmd.Text = StringDecoder.Decode("ᓃᓘᓘᓖᒉᒲᓗᒘᒸᓞᓝ");
-				showToolbarCmd.Description = StringDecoder.Decode("ᓃᓘᓘᓖᒉᒲᓗᒘᒸᓞᓝ");
-				showToolbarCmd.ToggleStyle = ToggleStyle.RadioButton;
+				Command zoomCommand = new Command();
+				zoomCommand.CommandID = 107;
+				zoomCommand.Text = StringDecoder.Decode("ᓃᓘᓘᓖᒉᒲᓗᒘᒸᓞᓝ");
+				zoomCommand.Description = StringDecoder.Decode("ᓃᓘᓘᓖᒉᒲᓗᒘᒸᓞᓝ");
+				zoomCommand.ToggleStyle = ToggleStyle.RadioButton;
 				if(this.Images.GetIndex(StringDecoder.Decode("ᓃᓘᓘᓖᒲᓗ")) == -1)
 				{
 					this.Images.Add(StringDecoder.Decode("ᓃᓘᓘᓖᒲᓗ"), commandImages.Images[4]);
 				}
-				showToolbarCmd.Image = StringDecoder.Decode("ᓃᓘᓘᓖᒲᓗ");
-				showToolbarCmd.ImageTranspColor = commandImages.TransparentColor;
-				this.UI.Commands.Add(showToolbarCmd);
+				zoomCommand.Image = StringDecoder.Decode("ᓃᓘᓘᓖᒲᓗ");
+				zoomCommand.ImageTranspColor = commandImages.TransparentColor;
+				this.UI.Commands.Add(zoomCommand);
 				int beginIndex = -1;
 				int i = 0;
 				foreach(CommandUIItem item in this.UI.Toolbar.Items)
@@ -413,12 +413,12 @@ namespace Dundas.Olap.WinUIControls
 				if(beginIndex == -1)
 				{
 					this.UI.Toolbar.Items.Add(this.UI.Commands.FindCommand(ChartCommandType.Separator));
-					this.UI.Toolbar.Items.Add(showToolbarCmd);
+					this.UI.Toolbar.Items.Add(zoomCommand);
 				}
 				else
 				{
 					this.UI.Toolbar.Items.Insert(beginIndex, this.UI.Commands.FindCommand(ChartCommandType.Separator));
-					this.UI.Toolbar.Items.Insert(beginIndex + 1, showToolbarCmd);
+					this.UI.Toolbar.Items.Insert(beginIndex + 1, zoomCommand);
 				}
 
 				// Zoom In
@@ -433,8 +433,8 @@ namespace Dundas.Olap.WinUIControls
 				}
 				zoomToolbarCmd.Image = StringDecoder.Decode("ᓃᓘᓘᓖᒲᓗ");
 				zoomToolbarCmd.ImageTranspColor = commandImages.TransparentColor;
-				showToolbarCmd.SubCommands.Add(zoomToolbarCmd);
-				showToolbarCmd.SetDefaultSubCommand(zoomToolbarCmd);
+				zoomCommand.SubCommands.Add(zoomToolbarCmd);
+				zoomCommand.SetDefaultSubCommand(zoomToolbarCmd);
 
 				// Zoom Out
 				Command zoomToolbarCmd1 = new Command();
@@ -448,7 +448,7 @@ namespace Dundas.Olap.WinUIControls
 				}
 				zoomToolbarCmd1.Image = StringDecoder.Decode("ᓃᓘᓘᓖᒸᓞᓝ");
 				zoomToolbarCmd1.ImageTranspColor = commandImages.TransparentColor;
-				showToolbarCmd.SubCommands.Add(zoomToolbarCmd1);
+				zoomCommand.SubCommands.Add(zoomToolbarCmd1);
 			}
 
 			// Drill up and drill down level commands
@@ -490,18 +490,18 @@ namespace Dundas.Olap.WinUIControls
 			// Free drawing command
 			if(this.UI.Commands.FindCommand(106) == null)
 			{
-				Command clearChartCommand = new Command();
-				clearChartCommand.CommandID = 106;
-				clearChartCommand.Text = StringDecoder.Decode("ᒯᓛᓎᓎᒉᒭᓛᓊᓠ");
-				clearChartCommand.Description = StringDecoder.Decode("ᒯᓛᓎᓎᒉᒭᓛᓊᓠ");
-				clearChartCommand.ToggleStyle = ToggleStyle.RadioButton;
+				Command freeDrawCommand = new Command();
+				freeDrawCommand.CommandID = 106;
+				freeDrawCommand.Text = StringDecoder.Decode("ᒯᓛᓎᓎᒉᒭᓛᓊᓠ");
+				freeDrawCommand.Description = StringDecoder.Decode("ᒯᓛᓎᓎᒉᒭᓛᓊᓠ");
+				freeDrawCommand.ToggleStyle = ToggleStyle.RadioButton;
 				if(this.Images.GetIndex(StringDecoder.Decode("ᒯᓛᓎᓎᒭᓛᓊᓠ")) == -1)
 				{
 					this.Images.Add(StringDecoder.Decode("ᒯᓛᓎᓎᒭᓛᓊᓠ"), commandImages.Images[3]);
 				}
-				clearChartCommand.Image = StringDecoder.Decode("ᒯᓛᓎᓎᒭᓛᓊᓠ");
-				clearChartCommand.ImageTranspColor = commandImages.TransparentColor;
-				this.UI.Commands.Add( clearChartCommand );
+				freeDrawCommand.Image = StringDecoder.Decode("ᒯᓛᓎᓎᒭᓛᓊᓠ");
+				freeDrawCommand.ImageTranspColor = commandImages.TransparentColor;
+				this.UI.Commands.Add( freeDrawCommand );
 
 				int beginIndex = -1;
 				int i = 0;
@@ -516,11 +516,11 @@ namespace Dundas.Olap.WinUIControls
 				}
 				if(beginIndex == -1)
 				{
-					this.UI.Toolbar.Items.Add( clearChartCommand );
+					this.UI.Toolbar.Items.Add( freeDrawCommand );
 				}
 				else
 				{
-					this.UI.Toolbar.Items.Insert( beginIndex, clearChartCommand);
+					this.UI.Toolbar.Items.Insert( beginIndex, freeDrawCommand);
 				}
 			}
 
@@ -964,10 +964,10 @@ namespace Dundas.Olap.WinUIControls
 					this.zoomingModeOn = false;
 				}
 
-				Command clearChartCommand = this.UI.Commands.FindCommand(106);
-				if(clearChartCommand.Toggled)
+				Command freeDrawCommand = this.UI.Commands.FindCommand(106);
+				if(freeDrawCommand.Toggled)
 				{
-					clearChartCommand.Toggled = false;
+					freeDrawCommand.Toggled = false;
 					this.ResetFreeSelection();
 				}
 			}
@@ -991,8 +991,8 @@ namespace Dundas.Olap.WinUIControls
 		/// <param name="e">Event args</param>
 		protected virtual void OnAnnotationPlaced(object sender, EventArgs e)
 		{
-			Command clearChartCommand = this.UI.Commands.FindCommand(106);
-			if(clearChartCommand != null && clearChartCommand.Toggled)
+			Command freeDrawCommand = this.UI.Commands.FindCommand(106);
+			if(freeDrawCommand != null && freeDrawCommand.Toggled)
 			{
 				this.StartFreeSelection();
 			}
