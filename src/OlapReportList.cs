@@ -254,8 +254,8 @@ namespace Dundas.Olap.WinUIControls
         private ImageButton buttonLoadReport;
         private System.Windows.Forms.SaveFileDialog saveFileDialog;
         private System.Windows.Forms.OpenFileDialog loadFileDialog;
+        private System.Windows.Forms.MenuItem cmiSeparator;
         private System.Windows.Forms.MenuItem cmiSaveReportsToFile;
-        private System.Windows.Forms.MenuItem cmiLoadReportsFromFile;
         private System.Windows.Forms.MenuItem cmiLoadReportsMerge;
         private System.ComponentModel.IContainer components;
         private List<LocalizationInfo> items = new List<LocalizationInfo>();
@@ -311,8 +311,8 @@ namespace Dundas.Olap.WinUIControls
             this.cmiDeleteReport = new System.Windows.Forms.MenuItem();
             this.cmiRevertToOriginalReport = new System.Windows.Forms.MenuItem();
             this.cmiRenameReport = new System.Windows.Forms.MenuItem();
+            this.cmiSeparator = new System.Windows.Forms.MenuItem();
             this.cmiSaveReportsToFile = new System.Windows.Forms.MenuItem();
-            this.cmiLoadReportsFromFile = new System.Windows.Forms.MenuItem();
             this.cmiLoadReportsMerge = new System.Windows.Forms.MenuItem();
             this.imageList = new System.Windows.Forms.ImageList(this.components);
             this.toolTip = new System.Windows.Forms.ToolTip(this.components);
@@ -362,8 +362,8 @@ namespace Dundas.Olap.WinUIControls
             this.cmiDeleteReport,
             this.cmiRevertToOriginalReport,
             this.cmiRenameReport,
+            this.cmiSeparator,
             this.cmiSaveReportsToFile,
-            this.cmiLoadReportsFromFile,
             this.cmiLoadReportsMerge});
             this.contextMenu.Popup += new System.EventHandler(this.contextMenu_Popup);
             // 
@@ -391,16 +391,16 @@ namespace Dundas.Olap.WinUIControls
             this.cmiRenameReport.Text = "Rename Report";
             this.cmiRenameReport.Click += new System.EventHandler(this.cmiRenameReportList_Click);
             // 
+            // cmiSeparator
+            // 
+            this.cmiSeparator.Index = 4;
+            this.cmiSeparator.Text = "-";
+            // 
             // cmiSaveReportsToFile
             // 
-            this.cmiSaveReportsToFile.Index = 4;
-            this.cmiSaveReportsToFile.Text = "-";
-            // 
-            // cmiLoadReportsFromFile
-            // 
-            this.cmiLoadReportsFromFile.Index = 5;
-            this.cmiLoadReportsFromFile.Text = "Save Reports To File...";
-            this.cmiLoadReportsFromFile.Click += new System.EventHandler(this.cmiSaveReportsToFile_Click);
+            this.cmiSaveReportsToFile.Index = 5;
+            this.cmiSaveReportsToFile.Text = "Save Reports To File...";
+            this.cmiSaveReportsToFile.Click += new System.EventHandler(this.cmiSaveReportsToFile_Click);
             // 
             // cmiLoadReportsMerge
             // 
