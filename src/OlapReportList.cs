@@ -248,7 +248,7 @@ namespace Dundas.Olap.WinUIControls
         private System.Windows.Forms.MenuItem cmiRenameReport;
         private System.Windows.Forms.ToolTip toolTip;
         private System.Windows.Forms.ImageList imageList;
-        private ListViewItem itemBeingEdited = null;
+        private ListViewItem itemToReselect = null;
         private int selectedIndex = -1;
         private ImageButton buttonSaveReport;
         private ImageButton buttonLoadReport;
@@ -571,7 +571,7 @@ namespace Dundas.Olap.WinUIControls
                 {
                     if (item2.Tag is OlapReport && ((OlapReport)item2.Tag).Name == this.lastReportName)
                     {
-                        this.itemBeingEdited = item2;
+                        this.itemToReselect = item2;
                         break;
                     }
                 }
@@ -580,10 +580,10 @@ namespace Dundas.Olap.WinUIControls
 
         private void listView_MouseUp(object sender, MouseEventArgs e)
         {
-            if (this.itemBeingEdited != null)
+            if (this.itemToReselect != null)
             {
-                this.itemBeingEdited.Selected = true;
-                this.itemBeingEdited = null;
+                this.itemToReselect.Selected = true;
+                this.itemToReselect = null;
             }
         }
 
@@ -664,17 +664,17 @@ namespace Dundas.Olap.WinUIControls
             {
                 if (e.Label != null && e.Label.Length > 0)
                 {
-                    bool labelChanged = false;
+                    bool nameExists = false;
                     for (int i = 0; i < this.olapManager.OlapReports.Count; i++)
                     {
                         if (i != e.Item && e.Label == this.olapManager.OlapReports[i].Name)
                         {
-                            labelChanged = true;
+                            nameExists = true;
                             break;
                         }
                     }
 
-                    if (labelChanged)
+                    if (nameExists)
                     {
                         this.OlapManager.OnErrorDetected(new InvalidOperationException("Report with name " + e.Label + " already exists. Please rename to a unique name!"));
                         e.CancelEdit = true;
