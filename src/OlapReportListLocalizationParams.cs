@@ -24,9 +24,9 @@ namespace Dundas.Olap.WinUIControls
 			excludeProperties.Add( StringDecoder.Decode( "ᒲᓝᓎᓖᓜ" ) );
 			ExcludePropertyHash.Add( typeof( System.Windows.Forms.ListView ), excludeProperties );
 
-			ArrayList chartareaProperties = new ArrayList(); // name of classes to have their properites exposed
-			chartareaProperties.Add( StringDecoder.Decode( "ᒭᓎᓕᓎᓝᓎᒶᓎᓜᓜᓊᓐᓎ" ) );
-			ClassPropertyHash.Add( typeof( OlapReportList ), chartareaProperties );
+			ArrayList reportListProperties = new ArrayList(); // name of classes to have their properites exposed
+			reportListProperties.Add( StringDecoder.Decode( "ᒭᓎᓕᓎᓝᓎᒶᓎᓜᓜᓊᓐᓎ" ) );
+			ClassPropertyHash.Add( typeof( OlapReportList ), reportListProperties );
 		}
 
 		#endregion
