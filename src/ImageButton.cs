@@ -135,18 +135,16 @@ using System.Reflection;
         /// <typeparam name="t">Type of the component</typeparam>
         /// <param name="tControl">Control whose fields are searched</param>
         /// <returns>The found component or the default value</returns>
-        private t GetRecControl<t> ( Control tControl)
+        private t GetFieldComponent<t> ( Control tControl)
         {
             Type tType = typeof(t);
-            t retObj;
 
             foreach ( FieldInfo f in tControl.GetType().GetFields( BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 object c = f.GetValue( tControl);
                 if ( tType.IsInstanceOfType( c))
                 {
-                    retObj = ( t)Convert.ChangeType(c, tType);
-                    return retObj;
+                    return ( t)Convert.ChangeType(c, tType);
                 }
             }
 
@@ -164,7 +162,7 @@ using System.Reflection;
             {
                 return;
             }
-            ToolTip tToolTip = GetRecControl<ToolTip>(cControl);
+            ToolTip tToolTip = GetFieldComponent<ToolTip>(cControl);
             if ( tToolTip == null)
             {
                 SetTooltip(cControl.Parent, sText);
