@@ -60,9 +60,9 @@ internal class CoolBarTextBox : CoolBarItem
 	[Description("Recalculate the layout of the text box contents.")]
 	public override void RecalcLayout()
 	{
-		if (((CoolBarItem)this).Owner != null)
+		if (this.Owner != null)
 		{
-			((CoolBarItem)this).Owner.RecalcLayout();
+			this.Owner.RecalcLayout();
 			return;
 		}
 		ResizeContent(RecalcSize());
@@ -93,7 +93,7 @@ internal class CoolBarTextBox : CoolBarItem
 	/// Raises the TextChanged notification.
 	/// </summary>
 	[Description("Raises the TextChanged event.")]
-	public new void Owner()
+	public void RaiseTextChanged()
 	{
 		OnTextChanged(EventArgs.Empty);
 	}

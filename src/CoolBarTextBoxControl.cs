@@ -36,9 +36,9 @@ internal class CoolBarTextBoxControl : TextBox
 	/// <summary>
 	/// The cool bar that holds the associated CoolBarTextBox.
 	/// </summary>
-	public CoolBar GetBarItem()
+	public CoolBar GetBar()
 	{
-		return ((CoolBarItem)GetOwner()).Owner;
+		return GetOwner().Owner;
 	}
 
 	/// <summary>
@@ -87,7 +87,7 @@ internal class CoolBarTextBoxControl : TextBox
 		// Notify the owning item only when not populating
 		if (!IsPopulating())
 		{
-			GetOwner().Owner();
+			GetOwner().RaiseTextChanged();
 		}
 		base.OnTextChanged(e);
 	}
