@@ -208,7 +208,7 @@ namespace Dundas.Olap.WinUIControls
 
 	    m_menuOrganizer.Attach(m_dimensionMenu);
 	    m_menuOrganizer.Attach(m_memberMenu);
-	    m_menuOrganizer.ImageList2 = m_imgListCommon;
+	    m_menuOrganizer.ImageList = m_imgListCommon;
 
 	    m_menuOrganizer.SetImageIndex(m_addDimensionItem, 1);
 	    m_menuOrganizer.SetImageIndex(m_sortingFilteringItem, 2);

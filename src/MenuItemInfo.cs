@@ -96,7 +96,7 @@ internal class MenuItemInfo
 
 	private void OnMeasureItem(object sender, MeasureItemEventArgs e)
 	{
-		Size imageSize = _organizer.ImageList2 != null ? _organizer.ImageList2.ImageSize : new Size(16, 16);
+		Size imageSize = _organizer.ImageList != null ? _organizer.ImageList.ImageSize : new Size(16, 16);
 		int iconWidth = imageSize.Width + 8;
 
 		if (_item.Text == "-")
@@ -151,8 +151,8 @@ internal class MenuItemInfo
 		}
 		if (!IsMainMenu)
 		{
-			ImageList images = _organizer.ImageList2;
-			bool hasImage = _organizer.DisplayingImageFlag2 && images != null && _imageIndex >= 0 && _imageIndex < images.Images.Count;
+			ImageList images = _organizer.ImageList;
+			bool hasImage = _organizer.DisplayingImageFlag && images != null && _imageIndex >= 0 && _imageIndex < images.Images.Count;
 			if (_item.Checked)
 			{
 				if (_item.RadioCheck)

@@ -101,7 +101,7 @@ internal class MenuOrganizer : Component
 	/// <summary>
 	/// Image List
 	/// </summary>
-	public ImageList ImageList2
+	public ImageList ImageList
 	{
 		get { return _imageList; }
 		set { 
@@ -245,7 +245,7 @@ internal class MenuOrganizer : Component
 	/// <summary>
 	/// Whether the item is displaying image.
 	/// </summary>
-	public bool DisplayingImageFlag2 
+	public bool DisplayingImageFlag 
 	{ 
 		get 
 		{ 
@@ -261,7 +261,7 @@ internal class MenuOrganizer : Component
 	/// <summary>
 	/// Whether the item is displaying text.
 	/// </summary>
-	public bool DisplayingTextFlag2 
+	public bool DisplayingTextFlag 
 	{ 
 		get 
 		{ 
@@ -409,7 +409,7 @@ internal class MenuOrganizer : Component
 		if (!_attachedMenuItems.Contains(menu))
 			throw new ArgumentException(SR.GetString("ErrorMenuItemOrganizer"),
 				SR.GetString("ParamMenuItem"));
-		if (this.ImageList2 == null || (index != -1 && (index < 0 || index >= this.ImageList2.Images.Count)))
+		if (this.ImageList == null || (index != -1 && (index < 0 || index >= this.ImageList.Images.Count)))
 			throw new ArgumentOutOfRangeException(SR.GetString("ParamImageIndex"));
 
 		((MenuItemInfo)_attachedMenuItems[menu]).ImageIndex = index;
@@ -493,7 +493,7 @@ internal class MenuOrganizer : Component
 			Rectangle checkRect = itemInfo.CheckRectangle;
 
 			// draw the icon area
-			if (DisplayingImageFlag2)
+			if (DisplayingImageFlag)
 			{
 				rect.Width = checkRect.Width;
 				iconBrush = new SolidBrush(IconAreaColor);
@@ -502,7 +502,7 @@ internal class MenuOrganizer : Component
 			}
 
 			// draw the text portion
-			if (DisplayingTextFlag2)
+			if (DisplayingTextFlag)
 			{
 				rect = e.Bounds;
 				rect.X = rect.X + itemInfo.CheckRectangle.Width;
@@ -634,8 +634,8 @@ internal class MenuOrganizer : Component
 	protected internal virtual void DrawImage(MenuItemInfo itemInfo, DrawItemEventArgs e)
 	{
 		// ensure that we have a valid image index for drawing
-		if (ImageList2 == null || itemInfo.ImageIndex < 0 || 
-			itemInfo.ImageIndex >= ImageList2.Images.Count)
+		if (ImageList == null || itemInfo.ImageIndex < 0 || 
+			itemInfo.ImageIndex >= ImageList.Images.Count)
 		{
 			throw new ArgumentOutOfRangeException(SR.GetString("ParamImageIndex"),
 				SR.GetString("ParamNewImageIndex"));
@@ -651,7 +651,7 @@ internal class MenuOrganizer : Component
 		rect.Offset(itemInfo.ImageRectangle.Left, itemInfo.ImageRectangle.Top);
 
 		// get the image
-		Image tImage = ImageList2.Images[itemInfo.ImageIndex];
+		Image tImage = ImageList.Images[itemInfo.ImageIndex];
 		Bitmap image = new Bitmap(tImage);
 
 		try
@@ -662,7 +662,7 @@ internal class MenuOrganizer : Component
 			else
 				// draw the image as disabled
 				ControlPaint.DrawImageDisabled(g, image, rect.Left,
-					rect.Top, ImageList2.TransparentColor);
+					rect.Top, ImageList.TransparentColor);
 		}
 		finally
 		{

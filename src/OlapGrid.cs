@@ -270,7 +270,7 @@ namespace Dundas.Olap.WinUIControls
 			grid.AllowDrop=true;
 			// Adding context menu
 			menuOrganizer.Attach(contextMenu);
-			menuOrganizer.ImageList2 = imageList;
+			menuOrganizer.ImageList = imageList;
 			menuOrganizer.SetImageIndex(miAddDimension, 1);
 			menuOrganizer.SetImageIndex(miSortAndFilter, 2);
 			menuOrganizer.SetImageIndex(miDrillUp, 3);
@@ -4174,7 +4174,7 @@ namespace Dundas.Olap.WinUIControls
 			// 
 			// menuOrganizer
 			// 
-			this.menuOrganizer.ImageList2 = this.imageList;
+			this.menuOrganizer.ImageList = this.imageList;
 			// 
 			// OlapGrid
 			// 

@@ -268,7 +268,7 @@ namespace Dundas.Olap.WinUIControls
         {
             InitializeComponent();
             menuOrganizer.Attach(this.contextMenu);
-            menuOrganizer.ImageList2 = this.imageList;
+            menuOrganizer.ImageList = this.imageList;
             menuOrganizer.SetImageIndex(this.cmiAddNewReport, 0);
             menuOrganizer.SetImageIndex(this.cmiDeleteReport, 1);
             menuOrganizer.SetImageIndex(this.cmiRevertToOriginalReport, 2);
