@@ -53,10 +53,10 @@ namespace Dundas.Olap.WinUIControls
         private BorderSkinStyle borderSkinStyle;
 
         // Border line style
-        private ChartDashStyle borderStyle1;
+        private ChartDashStyle borderStyle;
 
         // Skin frame border line style
-        private ChartDashStyle frameBorderStyle1;
+        private ChartDashStyle frameBorderStyle;
 
         // Olap manager
         private OlapManager olapManager;
@@ -74,8 +74,8 @@ namespace Dundas.Olap.WinUIControls
         private System.Drawing.Image[] flatImages1;
         private System.Drawing.Image[] flatImages2;
 
-        // Border style
-        private OlapToolbarStyle borderStyle = OlapToolbarStyle.Rounded;
+        // Toolbar style
+        private OlapToolbarStyle toolbarStyle = OlapToolbarStyle.Rounded;
 
         // Hidden line color for rounded border
         private Color pageColor = Color.Empty;
@@ -252,11 +252,11 @@ namespace Dundas.Olap.WinUIControls
         {
             get
             {
-                return borderStyle;
+                return toolbarStyle;
             }
             set
             {
-                borderStyle = value;
+                toolbarStyle = value;
 
                 // Skin styles are handled by BorderSkinStyle and ToolbarStyle is just a facade
                 ToolbarStyleToSkinStyle(value);
@@ -275,7 +275,7 @@ namespace Dundas.Olap.WinUIControls
         private void SkinStyleToToolbarStyle(BorderSkinStyle skinStyle)
         {
             string name = skinStyle.ToString().Replace(StringDecoder.Decode("ᒽᓒᓝᓕᓎ"), StringDecoder.Decode("ᒽᓑᓒᓗ"));
-            borderStyle = (OlapToolbarStyle)Enum.Parse(typeof(OlapToolbarStyle), name);
+            toolbarStyle = (OlapToolbarStyle)Enum.Parse(typeof(OlapToolbarStyle), name);
         }
 
         /// <summary>
@@ -387,11 +387,11 @@ namespace Dundas.Olap.WinUIControls
         {
             get
             {
-                return this.borderStyle1;
+                return this.borderStyle;
             }
             set
             {
-                this.borderStyle1 = value;
+                this.borderStyle = value;
                 this.Invalidate();
             }
         }
@@ -462,11 +462,11 @@ namespace Dundas.Olap.WinUIControls
         {
             get
             {
-                return this.frameBorderStyle1;
+                return this.frameBorderStyle;
             }
             set
             {
-                this.frameBorderStyle1 = value;
+                this.frameBorderStyle = value;
                 this.Invalidate();
             }
         }
@@ -882,14 +882,14 @@ namespace Dundas.Olap.WinUIControls
             if (this.ReportListSettings.AllowReportLoading)
             {
                 this.coolBar1.ImageList.Images.Add(Resources.olap_openreport, Color.Red);
-                CoolBarButton fileOpenlButton = new CoolBarButton(StringDecoder.Decode("ᒵᓘᓊᓍᒉᒻᓎᓙᓘᓛᓝᓜ"), false, this.coolBar1.ImageList.Images.Count - 1, true, CoolBarButtonStyle.Button);
-                fileOpenlButton.ToolTipText = fileOpenlButton.Control.Text;
-                fileOpenlButton.Control.BackColor = GetButtonBackColor();
+                CoolBarButton fileOpenButton = new CoolBarButton(StringDecoder.Decode("ᒵᓘᓊᓍᒉᒻᓎᓙᓘᓛᓝᓜ"), false, this.coolBar1.ImageList.Images.Count - 1, true, CoolBarButtonStyle.Button);
+                fileOpenButton.ToolTipText = fileOpenButton.Control.Text;
+                fileOpenButton.Control.BackColor = GetButtonBackColor();
                 if (!IsDesignMode())
                 {
-                    fileOpenlButton.Click += new EventHandler(toolbarReports_LoadReport);
+                    fileOpenButton.Click += new EventHandler(toolbarReports_LoadReport);
                 }
-                this.coolBar1.Buttons.Add(fileOpenlButton);
+                this.coolBar1.Buttons.Add(fileOpenButton);
             }
         }
 
@@ -1227,8 +1227,8 @@ namespace Dundas.Olap.WinUIControls
                     if (!IsDesignMode())
                     {
                         // Add handles
-                        btn.Click += new EventHandler(bandObject1_Invoke);
-                        btn.DropDown += new EventHandler(bandObject1_DropDownClicked);
+                        btn.Click += new EventHandler(toolbarButton_Invoke);
+                        btn.DropDown += new EventHandler(toolbarButton_DropDownClicked);
                     }
 
                     // Time to add object to the toolbar;
@@ -1256,7 +1256,7 @@ namespace Dundas.Olap.WinUIControls
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void bandObject1_DropDownClicked(object sender, EventArgs e)
+        void toolbarButton_DropDownClicked(object sender, EventArgs e)
         {
             ToolbarItem commandWrapper = ((CoolBarItem)sender).Tag as ToolbarItem;
 
@@ -1266,10 +1266,10 @@ namespace Dundas.Olap.WinUIControls
             dropDownCommand.SetTag(commandWrapper);
             dropDownCommand.CommandID = 10000;
             int subCommandID = 10001;
-            foreach (ToolbarItem commandWrapper1 in commandWrapper.SubCommandList)
+            foreach (ToolbarItem subCommandWrapper in commandWrapper.SubCommandList)
             {
-                ICommand command = commandWrapper1.Command;
-                if (commandWrapper1.Command.IsVisible)
+                ICommand command = subCommandWrapper.Command;
+                if (subCommandWrapper.Command.IsVisible)
                 {
                     string imageName = command.Owner.ToolbarClientID + StringDecoder.Decode("ᓈ") + command.CommandID;
                     chart.Images.Add(imageName, command.Image);
@@ -1280,7 +1280,7 @@ namespace Dundas.Olap.WinUIControls
                     subCommand.Enabled = command.IsEnabled;
                     subCommand.Toggled = command.IsToggled;
                     dropDownCommand.SubCommands.Add(subCommand);
-                    subCommand.SetTag(commandWrapper1);
+                    subCommand.SetTag(subCommandWrapper);
                 }
             }
 
@@ -1317,7 +1317,7 @@ namespace Dundas.Olap.WinUIControls
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void bandObject1_Invoke(object sender, EventArgs e)
+        void toolbarButton_Invoke(object sender, EventArgs e)
         {
             ToolbarItem commandWrapper = ((CoolBarItem)sender).Tag as ToolbarItem;
 
@@ -1681,11 +1681,11 @@ namespace Dundas.Olap.WinUIControls
             }
             else
             {
-                RoundedToolbarPainter graph = new RoundedToolbarPainter();
+                RoundedToolbarPainter painter = new RoundedToolbarPainter();
                 Rectangle borderRect = ClientRectangle;
                 borderRect.Inflate(-1, -1);
                 borderRect.Width -= 1;
-                graph.DrawBackground(pe.Graphics, borderRect, BackColor, GetBorderPageColor(),
+                painter.DrawBackground(pe.Graphics, borderRect, BackColor, GetBorderPageColor(),
                         BorderColor, false,
                          BorderWidth
                         );
@@ -1817,7 +1817,7 @@ namespace Dundas.Olap.WinUIControls
         internal class ToolbarItem
         {
             // Shares set of commands with parent command and the same client
-            List<ICommand> ClientCommandList;
+            List<ICommand> clientCommandList;
             System.Windows.Forms.Control control;
             ICommand command;
             List<ToolbarItem> commandList;
@@ -1834,8 +1834,8 @@ namespace Dundas.Olap.WinUIControls
             internal ToolbarItem(ICommand command, IEnumerable<ICommand> clientCommandList, System.Windows.Forms.Control control)
             {
                 this.command = command;
-                this.ClientCommandList = new List<ICommand>();
-                this.ClientCommandList.AddRange(clientCommandList);
+                this.clientCommandList = new List<ICommand>();
+                this.clientCommandList.AddRange(clientCommandList);
                 this.control = control;
             }
 
@@ -1913,10 +1913,10 @@ namespace Dundas.Olap.WinUIControls
 
                     if (Command.ItemOrderIndex == 0)
                     {
-                        return Command.GroupOrderBase + ClientCommandList.IndexOf(Command);
+                        return Command.GroupOrderBase + clientCommandList.IndexOf(Command);
                     }
 
-                    return Command.GroupOrderBase + Command.ItemOrderIndex + ClientCommandList.Count;
+                    return Command.GroupOrderBase + Command.ItemOrderIndex + clientCommandList.Count;
                 }
             }
 
