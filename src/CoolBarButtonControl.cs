@@ -540,9 +540,9 @@ internal class CoolBarButtonControl : Control
 			// if the button is hot
 			if (IsHot())
 			{
-				Rectangle _rect = rect;
+				Rectangle hotRect = rect;
 				// if we can have icon highlight
-				if (this.GetButtonItem().ClickStyle != 0)
+				if (this.GetButtonItem().ClickStyle != CoolBarButtonClickStyle.None)
 				{
 					// find the location of the mouse
 					Point mousePoint = this.PointToClient((Control.MousePosition));
@@ -550,32 +550,32 @@ internal class CoolBarButtonControl : Control
 					// if we can have vertical highlight
 					if (this.GetButtonItem().ClickStyle == CoolBarButtonClickStyle.Horizontal)
 					{
-						_rect.Height = _rect.Height/2;
-						if (mousePoint.Y >_rect.Bottom)
+						hotRect.Height = hotRect.Height/2;
+						if (mousePoint.Y >hotRect.Bottom)
 						{
 							_isInDropRect = true;
-							_rect.Offset(0,_rect.Height);
+							hotRect.Offset(0,hotRect.Height);
 						}
 					}
 					else
 					{
-						_rect.Width = _rect.Width/2;
-						if (mousePoint.X >_rect.Right)
+						hotRect.Width = hotRect.Width/2;
+						if (mousePoint.X >hotRect.Right)
 						{
 							_isInDropRect = true;
-							_rect.Offset(_rect.Width,0);
+							hotRect.Offset(hotRect.Width,0);
 						}
 					}
 				}
 				if ( IsLatched() || IsPushed() )
 				{
 					using (Brush hotBrush = new SolidBrush(Color.FromArgb(152, 181, 226)))
-						e.Graphics.FillRectangle( hotBrush, _rect );        
+						e.Graphics.FillRectangle( hotBrush, hotRect );        
 				}
 				else
 				{
 					using (Brush hotBrush = new SolidBrush(Color.FromArgb(193, 210, 238)))
-						e.Graphics.FillRectangle( hotBrush, _rect );     
+						e.Graphics.FillRectangle( hotBrush, hotRect );     
 				}
 			}
             // otherwise the button is pressed OR the button is latched
@@ -587,7 +587,7 @@ internal class CoolBarButtonControl : Control
 		}
 
 		// shrink the rectangle ( cool bar border width )
-		rect.Inflate(-(2), -(2));
+		rect.Inflate(-2, -2);
 
 		// if we have a cool bar
 		if (GetParentBar() != null)
@@ -662,8 +662,6 @@ internal class CoolBarButtonControl : Control
 			// if the drop item flag is set
 			if (GetButtonStyle() == CoolBarButtonStyle.DropDown)
 			{
-				SizeF textSize = e.Graphics.MeasureString(Text , GetParentBar().Font, new PointF(0,0), format);
-				textSize.ToSize();
 				// update the point of the text
 				rect.Offset( 1, 0 );
 
@@ -699,10 +697,6 @@ internal class CoolBarButtonControl : Control
 						}
 					}
 				}
-
-				// the measured size
-				SizeF textSize = e.Graphics.MeasureString(Text, GetParentBar().Font, new PointF(0,0), format);
-				textSize.ToSize();
 
 				// update the point of the text
 				rect.Offset( 3, 0 );
@@ -799,7 +793,7 @@ internal class CoolBarButtonControl : Control
 			}
 		}
 		//we need to set the repaint for the buttons if they will be paiting an outer rectangle
-		if (this.GetButtonItem().ClickStyle != 0)
+		if (this.GetButtonItem().ClickStyle != CoolBarButtonClickStyle.None)
 		{
 			this.Invalidate();
 		}
