@@ -78,7 +78,7 @@ internal class BarGripper : Control
 		}
 		set
 		{
-			if ((object)value != (object)m_owner)
+			if (value != m_owner)
 			{
 				m_owner = value;
 			}
@@ -277,9 +277,9 @@ internal class BarGripper : Control
 				}
 			}
 
-			using (TextureBrush bitamap = new TextureBrush(bmp, WrapMode.Tile))
+			using (TextureBrush textureBrush = new TextureBrush(bmp, WrapMode.Tile))
 			{
-				e.Graphics.FillRectangle(bitamap, k);
+				e.Graphics.FillRectangle(textureBrush, k);
 			}
 		}
 	}

@@ -91,7 +91,7 @@ using System.Windows.Forms;
 		{
 			foreach(DictionaryEntry pair in this.Dictionary)
 			{
-				if(pair.Value == (object)item)
+				if(pair.Value == item)
 				{
 					return pair.Key as string;
 				}

@@ -148,10 +148,10 @@ internal class CoolBarSeparatorControl : Control
 			}
 		}
 
-		using( Pen foreBrush = new Pen( ControlPaint.Dark( this.BackColor ) ) )
+		using( Pen forePen = new Pen( ControlPaint.Dark( this.BackColor ) ) )
 		{
 			int left = ( bounds.Left + ( bounds.Width / 2 ) );
-			e.Graphics.DrawLine( foreBrush, left, ClientRectangle.Top + 2, left, ClientRectangle.Bottom - 2 - 1 );
+			e.Graphics.DrawLine( forePen, left, ClientRectangle.Top + 2, left, ClientRectangle.Bottom - 2 - 1 );
 		}
 	}
 }

@@ -87,7 +87,7 @@ internal class CoolBarSlot : System.Windows.Forms.Control
 	{
 		get { return this.coolBarDock; }
 		set {
-			if ((object)value != (object)this.coolBarDock) {
+			if (value != this.coolBarDock) {
 				this.coolBarDock = value;
 			}
 		}
@@ -224,7 +224,7 @@ internal class CoolBarSlot : System.Windows.Forms.Control
 		// Check if first in the row goes off to the far left
 		Rectangle firstItem = altItems[0].Bounds;
 
-		if ((firstItem).Left < ClientRectangle.Left) {
+		if (firstItem.Left < ClientRectangle.Left) {
 			r = altItems[0].Bounds;
 			offset = (ClientRectangle.Left) - (altItems[0].Bounds.Left);
 			r.Offset(offset, 0);

@@ -616,10 +616,10 @@ internal class MenuOrganizer : Component
 		// draw the text
 		if (itemInfo.MenuItem.Enabled)
 			g.DrawString(itemInfo.MenuItem.Text, menuFont, textBrush, 
-				(RectangleF)rect, sf);
+				rect, sf);
 		else
 			ControlPaint.DrawStringDisabled(g, itemInfo.MenuItem.Text, 
-				menuFont, DisabledBackColor, (RectangleF)rect, sf);
+				menuFont, DisabledBackColor, rect, sf);
 
 		// cleanup
 		textBrush.Dispose();
@@ -668,7 +668,7 @@ internal class MenuOrganizer : Component
 		{
 			if (image != null)
 			{
-				((IDisposable) image).Dispose();
+				image.Dispose();
 			}
 		}
 	}
@@ -819,10 +819,10 @@ internal class MenuOrganizer : Component
 		
 		// draw the text
 		if (itemInfo.MenuItem.Enabled)
-			g.DrawString(shortcutText, menuFont, textBrush, (RectangleF)rect, sf);
+			g.DrawString(shortcutText, menuFont, textBrush, rect, sf);
 		else
 			ControlPaint.DrawStringDisabled(g, shortcutText, menuFont, DisabledBackColor,
-				(RectangleF)rect, sf);
+				rect, sf);
 
 		// cleanup
 		textBrush.Dispose();			

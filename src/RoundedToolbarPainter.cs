@@ -64,7 +64,7 @@ internal class RoundedToolbarPainter
 			Color borderLight = ColorConverter.ScaleBrightness(borderBase, 1.1f);
 			Color borderDark = ColorConverter.ScaleBrightness(borderBase, 0.9f);
 
-			using (GraphicsPath borderPath = CreateRoundedPath(new RectangleF((System.Drawing.PointF)rect.Location, (System.Drawing.SizeF)rect.Size), new float[] { 4, 4, 4, 4, 4, 4, 4, 4 }))
+			using (GraphicsPath borderPath = CreateRoundedPath(new RectangleF(rect.Location, rect.Size), new float[] { 4, 4, 4, 4, 4, 4, 4, 4 }))
 			{
 				using (LinearGradientBrush borderBrush = new LinearGradientBrush(rect, borderLight, borderDark, LinearGradientMode.Vertical))
 				{
@@ -77,7 +77,7 @@ internal class RoundedToolbarPainter
 			rect.Inflate(-borderWidth, -borderWidth);
 		}
 
-		using (GraphicsPath path = CreateRoundedPath(new RectangleF((System.Drawing.PointF)rect.Location, (System.Drawing.SizeF)rect.Size), new float[] { 4, 4, 4, 4, 4, 4, 4, 4 }))
+		using (GraphicsPath path = CreateRoundedPath(new RectangleF(rect.Location, rect.Size), new float[] { 4, 4, 4, 4, 4, 4, 4, 4 }))
 		{
 			using (LinearGradientBrush brush = new LinearGradientBrush(rect, lightColor, darkColor, LinearGradientMode.Vertical))
 			{
