@@ -7,7 +7,6 @@ using Dundas.Olap.Data;
 using Dundas.Olap.Manager;
 using Dundas.Olap.WinUIControls;
 using Tuple = Dundas.Olap.Data.Tuple;
-using DD = Dundas.Olap.Data.DimensionDescriptor;
 
 /// <summary>
 /// This is all of the data that is exposed publicly
@@ -31,7 +30,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
     OlapGridElementStyle cornerStyle;
 
     List<int> indices;
-    Dictionary<string, DD> dimensionsByName;
+    Dictionary<string, DimensionDescriptor> dimensionsByName;
     int currentOrdinal;
     List<HeaderItem> currentHeaders;
     CellSet gridData;
@@ -480,7 +479,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         return null;
     }
 
-    private bool addMemberRow(Member member, List<HeaderItem> rowList, bool addTotal, out bool totalInserted, Tuple tuple, HeaderItem parent, DD typedDimension)
+    private bool addMemberRow(Member member, List<HeaderItem> rowList, bool addTotal, out bool totalInserted, Tuple tuple, HeaderItem parent, DimensionDescriptor typedDimension)
     {
         string uniqueName = tuple.ToUniqueString();
         string parentUniqueName = createParentTuple(tuple).ToUniqueString();
@@ -630,10 +629,10 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         rowslist[position] = item;
     }
 
-    private HeaderState calculateHeaderState(Member m, Tuple tpl, DD typedDimension)
+    private HeaderState calculateHeaderState(Member m, Tuple tpl, DimensionDescriptor typedDimension)
     {
         if (!allowDrillDown || !GetOlapManager().CanDrillDownMembers()
-            || (DD)null == typedDimension)
+            || null == typedDimension)
         {
             return HeaderState.None;
         }
@@ -664,9 +663,9 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         return true;
     }
 
-    DD GetTypedDimension(Member m)
+    DimensionDescriptor GetTypedDimension(Member m)
     {
-        DD dimensionDescriptor = null;
+        DimensionDescriptor dimensionDescriptor = null;
         if (m == null)
             return null;
 
@@ -701,9 +700,9 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
             return false;
         if (!newMember.DrilledDown)
             return false;
-        DD dim = GetTypedDimension(newMember);
+        DimensionDescriptor dim = GetTypedDimension(newMember);
         if (
-            (DD)null != dim &&
+            null != dim &&
             dim.ParentList.Contains(newMember.UniqueName))
         {
             return true;
@@ -750,10 +749,10 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         return false;
     }
 
-    private Level GetTypedLevel(DD typedDim)
+    private Level GetTypedLevel(DimensionDescriptor typedDim)
     {
         Level typedLevel = null;
-        if ((DD)null == typedDim)
+        if (null == typedDim)
             return null;
         if (filterDimensionDescriptorLevel.ContainsKey(typedDim))
         {
@@ -854,7 +853,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
             }
             Dundas.Olap.Data.Level typedLevel = null;
             filterDimension = GetTypedDimension(m);
-            if ((DD)null != filterDimension)
+            if (null != filterDimension)
             {
                 typedLevel = GetTypedLevel(filterDimension);
             }
@@ -887,7 +886,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
 
                     }
                 }
-                if ( buildRowHierarchy && rowSupportingObject != null && (DD)null != filterDimension)
+                if ( buildRowHierarchy && rowSupportingObject != null && null != filterDimension)
                 {
                     HeaderCell newParent = createTotalCell(rowSupportingObject.GetKey(), rowSupportingObject, false);
                     if (newParent != null)
@@ -906,7 +905,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
                     if (prevMemberIndex > -1)
                     {
                         Member prevmember = members[prevMemberIndex];
-                        if (!IsMeasureMember(prevmember) && !IsMeasureMember(m) && (DD)null != filterDimension && !tupleHasMeasureDescriptor && m.LevelDepth != 0
+                        if (!IsMeasureMember(prevmember) && !IsMeasureMember(m) && null != filterDimension && !tupleHasMeasureDescriptor && m.LevelDepth != 0
                             && (prevmember.ParentLevel.Members.Count > 0) &&
                                   (prevmember.ParentLevel.Members[0].ParentLevel.LevelType == LevelType.All))
                         {
@@ -998,13 +997,13 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
                     {
                         firstItem = lastItem;
                     }
-                    else if (allowDrillDown && GetOlapManager().CanDrillDownMembers() && (DD)null != filterDimension)
+                    else if (allowDrillDown && GetOlapManager().CanDrillDownMembers() && null != filterDimension)
                     {
                         lastItem.SetState(HeaderState.Expanded);
                     }
 
                     // this will cause us to repeat for all of the top level members
-                    if (filterDimension == (DD)null || typedLevel == null || (!filterDimension.ShowAllParentLevels && typedLevel.LevelDepth >= innerMostMember.ParentLevel.LevelDepth))
+                    if (filterDimension == null || typedLevel == null || (!filterDimension.ShowAllParentLevels && typedLevel.LevelDepth >= innerMostMember.ParentLevel.LevelDepth))
                     {
                         break;
                     }
@@ -1183,7 +1182,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
     private void addMemberForChart(Member member, Dundas.Olap.Data.AxisDescriptor ad)
     {
         Dundas.Olap.Data.Dimension dimension = member.GetDimension(olapManager.GetDataSchema());
-        DD typedDim = null;
+        DimensionDescriptor typedDim = null;
         Level typedLevel = member.ParentLevel;
         Hierarchy dimoneHierarchy =null;
         if (typedLevel != null)
@@ -1193,7 +1192,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         for (int i = 0; i < ad.Dimensions.Count; i++)
         {
             Hierarchy hierarchy = null; 
-            if ((DD)null != ad.Dimensions[i] && dimension.UniqueName == ad.Dimensions[i].DimensionName)
+            if (null != ad.Dimensions[i] && dimension.UniqueName == ad.Dimensions[i].DimensionName)
             {
 
                 if (ad.Dimensions[i].Members.Count > 0)
@@ -1219,15 +1218,15 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
                 }
             }
         }
-        if ((DD)null == typedDim)
+        if (null == typedDim)
         {
             if (typedLevel != null)
             {
-                typedDim = new DD(dimension.UniqueName, typedLevel.Name);
+                typedDim = new DimensionDescriptor(dimension.UniqueName, typedLevel.Name);
             }
             else
             {
-                typedDim = new DD(dimension.UniqueName);
+                typedDim = new DimensionDescriptor(dimension.UniqueName);
             }
             ad.Dimensions.Add(typedDim);
         }
@@ -1348,8 +1347,8 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
                     return true;
             }
 
-            DD dim = GetTypedDimension(member);
-            if ((DD)null != dim)
+            DimensionDescriptor dim = GetTypedDimension(member);
+            if (null != dim)
             {
                 if ("Measures" == dim.DimensionName ||
                     Dundas.Olap.Manager.OlapManager.KpisName == dim.DimensionName
@@ -1375,7 +1374,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
     {
         foreach (AxisDescriptor ad in reverseAxis)
         {
-            foreach (DD dim in ad.Dimensions)
+            foreach (DimensionDescriptor dim in ad.Dimensions)
             {
                 if (dim.DimensionName == "[Measures]" || dim.DimensionName == Dundas.Olap.Manager.OlapManager.KpisName)
                 {
@@ -1574,12 +1573,12 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         dataTable = new DataTable();
         currentOrdinal = 0;
         offsets.Clear();
-        dimensionsByName = new Dictionary<string, DD>();
+        dimensionsByName = new Dictionary<string, DimensionDescriptor>();
         // a descriptor's level may have changed since the last refresh
         filterDimensionDescriptorLevel.Clear();
         foreach (DataAxisType axisType in Enum.GetValues(typeof(DataAxisType)))
         {
-            foreach (DD dimension in olapManager.GetAxisDescriptor(axisType).Dimensions)
+            foreach (DimensionDescriptor dimension in olapManager.GetAxisDescriptor(axisType).Dimensions)
             {
                 hasDimensions = true;
                 if (!dimensionsByName.ContainsKey(dimension.DimensionName))
@@ -1696,7 +1695,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         dataTable = value;
     }
 
-    internal Dictionary<string, DD> GetDimensionsByName()
+    internal Dictionary<string, DimensionDescriptor> GetDimensionsByName()
     {
         return dimensionsByName;
     }
