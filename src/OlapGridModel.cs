@@ -48,7 +48,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
     List<string> hasDrilled = new List<string>();
     Dictionary<DimensionDescriptor, Dundas.Olap.Data.Level> filterDimensionDescriptorLevel = new Dictionary<DimensionDescriptor, Dundas.Olap.Data.Level>();
     List<int> offsets = new List<int>();
-    Dictionary<string, List<HeaderItem>> rowHodler = new Dictionary<string, List<HeaderItem>>();
+    Dictionary<string, List<HeaderItem>> rowHolder = new Dictionary<string, List<HeaderItem>>();
     string lastRowUniqueName = string.Empty;
     List<HeaderItem> lastLevelRowlist = new List<HeaderItem>();
     List<HeaderItem> rowslist = new List<HeaderItem>();
@@ -145,8 +145,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
     {
         if (index < rowHeaders.GetItems().Count)
         {
-            HeaderItem item = null;
-            item = rowHeaders.GetItems()[index];
+            HeaderItem item = rowHeaders.GetItems()[index];
             if (item != null)
                 return item.GetItemType() == HeaderItemType.Total;
         }
@@ -176,7 +175,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
 
     #endregion
 
-    private string createMemeberDescription(Member member)
+    private string createMemberDescription(Member member)
     {
         return string.Format(StringDecoder.Decode("ᓤᒙᓦᒣᒉᓤᒚᓦ"), GetParentDimension(member), member.Caption);
     }
@@ -195,11 +194,11 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         if (tuple != null && tuple.Members.Count > 0)
         {
             Member firstMember = tuple.Members[0];
-            sb.Append(createMemeberDescription(firstMember));
+            sb.Append(createMemberDescription(firstMember));
             for (int i = 1; i < tuple.Members.Count; i++)
             {
                 firstMember = tuple.Members[i];
-                sb.AppendFormat(StringDecoder.Decode("ᓤᒚᓦᓤᒙᓦ"), createMemeberDescription(firstMember), (forToolTip ? Environment.NewLine : StringDecoder.Decode("ᒕᒉ")));
+                sb.AppendFormat(StringDecoder.Decode("ᓤᒚᓦᓤᒙᓦ"), createMemberDescription(firstMember), (forToolTip ? Environment.NewLine : StringDecoder.Decode("ᒕᒉ")));
             }
         }
         return sb.ToString();
@@ -525,10 +524,10 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
                 isNewRoot = false;
             }
             List<HeaderItem> siblings = null;
-            if (!rowHodler.TryGetValue(parentUniqueName, out siblings))
+            if (!rowHolder.TryGetValue(parentUniqueName, out siblings))
             {
                 siblings = new List<HeaderItem>();
-                rowHodler[parentUniqueName] = siblings;
+                rowHolder[parentUniqueName] = siblings;
             }
             siblings.Add(item);
             if (item != null)
@@ -538,7 +537,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
             if (lastRowUniqueName == uniqueName)
             {
                 List<HeaderItem> children = null;
-                if (rowHodler.TryGetValue(uniqueName, out children))
+                if (rowHolder.TryGetValue(uniqueName, out children))
                 {
                     HeaderItem oldParent;
                     foreach (HeaderItem child in children)
@@ -556,7 +555,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
                     {
                         child.SetParent(item);
                     }
-                    rowHodler.Remove(uniqueName);
+                    rowHolder.Remove(uniqueName);
                 }
                 if (tuple.IsTotals)
                 {
@@ -1046,7 +1045,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
 
     }
 
-    private Tuple createTuple(MemberCollection mc, int index, Member members)
+    private Tuple createTuple(MemberCollection mc, int index, Member member)
     {
         Tuple newTuple = new Tuple();
         int i;
@@ -1054,7 +1053,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         {
             newTuple.Members.Add(mc[i]);
         }
-        newTuple.Members.Add(members);
+        newTuple.Members.Add(member);
 
         Tuple parentTuple = gridData.GetTupleByUniqueName(newTuple.ToUniqueString());
         if (parentTuple == null)
@@ -1184,10 +1183,10 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         Dundas.Olap.Data.Dimension dimension = member.GetDimension(olapManager.GetDataSchema());
         DimensionDescriptor typedDim = null;
         Level typedLevel = member.ParentLevel;
-        Hierarchy dimoneHierarchy =null;
+        Hierarchy memberHierarchy =null;
         if (typedLevel != null)
         {
-            dimoneHierarchy = typedLevel.ParentHierarchy;
+            memberHierarchy = typedLevel.ParentHierarchy;
         }
         for (int i = 0; i < ad.Dimensions.Count; i++)
         {
@@ -1211,7 +1210,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
                     }
 
                 }
-                if (hierarchy!= null && (dimoneHierarchy == null || hierarchy.UniqueName == dimoneHierarchy.UniqueName))
+                if (hierarchy!= null && (memberHierarchy == null || hierarchy.UniqueName == memberHierarchy.UniqueName))
                 {
                     typedDim = ad.Dimensions[i];
                     break;
@@ -1556,7 +1555,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         {
             return;
         }
-        rowHodler.Clear();
+        rowHolder.Clear();
         rowslist.Clear();
         CountSource[] counters = new CountSource[] { new CountSource(getColumnCount), new CountSource(getRowCount) };
         GridLayoutBase[] layouts = new GridLayoutBase[] { columnHeaders, rowHeaders };
@@ -1916,10 +1915,10 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
                 rowslist.Clear();
             }
             SetOlapManager(null);
-            if (rowHodler != null)
+            if (rowHolder != null)
             {
-                rowHodler.Clear();
-                rowHodler = null;
+                rowHolder.Clear();
+                rowHolder = null;
             }
             if (lastLevelRowlist != null)
             {
