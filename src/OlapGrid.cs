@@ -1147,11 +1147,11 @@ namespace Dundas.Olap.WinUIControls
 		{
 			get
 			{
-				return ctrl.GetCaption();
+				return ctrl.GetEmptyCellValue();
 			}
 			set
 			{
-				ctrl.SetCaption(value);
+				ctrl.SetEmptyCellValue(value);
 			}
 		}
 
@@ -1473,11 +1473,11 @@ namespace Dundas.Olap.WinUIControls
 		{
 			get
 			{
-				return ctrl.GetShowEmptyCells();
+				return ctrl.GetShowSubTotals();
 			}
 			set
 			{
-				ctrl.SetShowEmptyCells(value);
+				ctrl.SetShowSubTotals(value);
 			}
 		}
 
@@ -1542,12 +1542,12 @@ namespace Dundas.Olap.WinUIControls
         {
             get
             {
-                return ctrl.GetTitle();
+                return ctrl.GetErrorTooltipText();
             }
 
             set
             {
-                ctrl.SetTitle(value);
+                ctrl.SetErrorTooltipText(value);
             }
         }
 
@@ -2312,7 +2312,7 @@ namespace Dundas.Olap.WinUIControls
 			de.cellText = text;
 			de.paintGraphics = e.Graphics;
 			de.totalsFlag = totalsRow;
-			de.errorFlag = ctrl.IsCellImage(e.ColumnIndex, e.RowIndex);
+			de.errorFlag = ctrl.IsCellError(e.ColumnIndex, e.RowIndex);
 			if (!totalsRow)
 			{
 				de.totalsFlag = ctrl.IsTotalColumn(ctrl.ExportTable().Columns[e.ColumnIndex]);
@@ -2426,7 +2426,7 @@ namespace Dundas.Olap.WinUIControls
 				(TitleColor.IsEmpty ? this.ForeColor : TitleColor) :
 				e.foreColorOverride))
 			{
-				graphics.DrawString(ctrl.GetChartTitle(), titleFont, foreBrush, new PointF(x, locationPoint.Y));
+				graphics.DrawString(ctrl.GetDisplayTitle(), titleFont, foreBrush, new PointF(x, locationPoint.Y));
 			}
         }
 
@@ -2443,7 +2443,7 @@ namespace Dundas.Olap.WinUIControls
 
 			if (ctrl.GetSummary().Style.WordWrap)
 			{
-				titleSz = g.MeasureString(ctrl.GetChartTitle(), titleFont);
+				titleSz = g.MeasureString(ctrl.GetDisplayTitle(), titleFont);
 			}
 
 			return titleSz;
@@ -3137,7 +3137,7 @@ namespace Dundas.Olap.WinUIControls
 
 			if (TitleVisible)
 			{
-                printDoc.DocumentName = ctrl.GetChartTitle();
+                printDoc.DocumentName = ctrl.GetDisplayTitle();
 			}
 			else
 			{

@@ -19,7 +19,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
     DimensionDescriptor filterDimension = null;
     private AxisDescriptor[] filterAxisDescriptor = null;
     private MemberCollection tupleMembers = null;
-    private bool showEmptyCells = false;
+    private bool showSubTotals = false;
     private event EventHandler dataChanged;
     private bool hasDimensions = false;
     private bool isReady = false;
@@ -37,11 +37,11 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
     HorizontalGridLayout rowHeaders;
     VerticalGridLayout columnHeaders;
     Dundas.Olap.Manager.OlapManager olapManager;
-    string caption;
+    string emptyCellValue;
     CountSource countSource;
 
     bool formatCells = true;
-    string title = StringDecoder.Decode("ᒿᓊᓕᓞᓎᒉᓒᓜᒉᓞᓗᓊᓟᓊᓒᓕᓊᓋᓕᓎᒗ");
+    string errorTooltipText = StringDecoder.Decode("ᒿᓊᓕᓞᓎᒉᓒᓜᒉᓞᓗᓊᓟᓊᓒᓕᓊᓋᓕᓎᒗ");
     int headerWidth = 30;
     int headerHeight = 30;
     bool showAlternateRows = true;
@@ -65,7 +65,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         cornerStyle = new OlapGridElementStyle(StringDecoder.Decode("ᒽᓘᓝᓊᓕ"));
         summary = new ElementStyleHolder();
         summary.GetElementStyle().WordWrap = true;
-        showEmptyCells = true;
+        showSubTotals = true;
         rowHeaders = new HorizontalGridLayout();
         rowHeaderStyle = new OlapGridElementStyle(StringDecoder.Decode("ᒲᓗᓝᓎᓛᓕᓊᓌᓎᓍ"));
         columnHeaderStyle = new OlapGridElementStyle(StringDecoder.Decode("ᒻᓎᓐᓞᓕᓊᓛ"));
@@ -76,7 +76,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
     {
         cornerStyle = new OlapGridElementStyle(StringDecoder.Decode("ᒽᓘᓝᓊᓕ"));
         summary = new ElementStyleHolder();
-        showEmptyCells = true;
+        showSubTotals = true;
         rowHeaders = new HorizontalGridLayout(row);
         rowHeaderStyle = new OlapGridElementStyle(StringDecoder.Decode("ᒲᓗᓝᓎᓛᓕᓊᓌᓎᓍ"));
         columnHeaderStyle = new OlapGridElementStyle(StringDecoder.Decode("ᒻᓎᓐᓞᓕᓊᓛ"));
@@ -97,7 +97,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
     #endregion
 
     #region interface
-    internal string GetChartTitle()
+    internal string GetDisplayTitle()
     {
         if (dataTable == null || dataTable.Rows.Count == 0)
         {
@@ -345,7 +345,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
             if (cell != null)
             {
                 string formattedCellValue = string.Empty;
-                CellValue cellValue = new CellValue(cell.Value == null ? GetCaption() : cell.FormattedValue, false);
+                CellValue cellValue = new CellValue(cell.Value == null ? GetEmptyCellValue() : cell.FormattedValue, false);
                 if (cell.Value != null)
                 {
                     if (formatCells)
@@ -822,7 +822,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
             currentOrdinal++;
             return;
         }
-        if (!showEmptyCells)
+        if (!showSubTotals)
         {
             buildRowHierarchy = false;
         }
@@ -858,7 +858,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
             }
             if (IsMemberItsOwnParent(members, tupleIndex, m))
             {
-                if (!cornerStyle.WordWrap || !showEmptyCells)
+                if (!cornerStyle.WordWrap || !showSubTotals)
                 {
                     showRow = false;
                     break;
@@ -1289,7 +1289,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         {
             return null;
         }
-        if (!showEmptyCells && !IsDummyTupleForMeasuresDimension(newTuple))
+        if (!showSubTotals && !IsDummyTupleForMeasuresDimension(newTuple))
             return null;
 
         int sourceAxisIndex;
@@ -1664,14 +1664,14 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         info.AddValue(StringDecoder.Decode("ᒬᓘᓕᓞᓖᓗᒱᓎᓊᓍᓎᓛᒼᓝᓢᓕᓎ"), GetColumnHeaders().GetStyle());
     }
 
-    public string GetTitle()
+    public string GetErrorTooltipText()
     {
-        return title;
+        return errorTooltipText;
     }
 
-    public void SetTitle(string value)
+    public void SetErrorTooltipText(string value)
     {
-        title = value;
+        errorTooltipText = value;
     }
 
     public bool GetFormatCells()
@@ -1699,14 +1699,14 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         return dimensionsByName;
     }
 
-    internal bool GetShowEmptyCells()
+    internal bool GetShowSubTotals()
     {
-        return showEmptyCells;
+        return showSubTotals;
     }
 
-    internal void SetShowEmptyCells(bool value)
+    internal void SetShowSubTotals(bool value)
     {
-        showEmptyCells = value;
+        showSubTotals = value;
     }
 
     internal bool HasDrillableDimensions()
@@ -1834,18 +1834,18 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         olapManager = value;
     }
 
-    public string GetCaption()
+    public string GetEmptyCellValue()
     {
-        if (caption == null)
+        if (emptyCellValue == null)
         {
             return string.Empty;
         }
-        return caption;
+        return emptyCellValue;
     }
 
-    public void SetCaption(string value)
+    public void SetEmptyCellValue(string value)
     {
-        caption = value;
+        emptyCellValue = value;
     }
 
     public bool GetAllowDrillDown()
@@ -1965,7 +1965,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         GC.SuppressFinalize(this);
     }
 
-    internal bool IsCellImage(int column, int row)
+    internal bool IsCellError(int column, int row)
     {
         string text = dataTable.Rows[row][column] as string;
         CellValue cellValue = CellValue.ParseCellValue(text);
