@@ -282,11 +282,11 @@ namespace Dundas.Olap.WinUIControls
 			drillUpTextFormat = miDrillUp.Text;
 			drillDownTextFormat = miDrillDown.Text;
 
-			ctrl.GetRowHeaderStyle().StyleName = StringDecoder.Decode("ᒲᓗᓝᓎᓛᓕᓊᓌᓎᓍ");
+			ctrl.GetInterlacedRowsStyle().StyleName = StringDecoder.Decode("ᒲᓗᓝᓎᓛᓕᓊᓌᓎᓍ");
 			ctrl.GetColumnHeaders().GetStyle().StyleName = StringDecoder.Decode("ᒬᓘᓕᓞᓖᓗᒱᓎᓊᓍᓎᓛ");
 			ctrl.GetRowHeaders().GetStyle().StyleName = StringDecoder.Decode("ᒻᓘᓠᒱᓎᓊᓍᓎᓛ");
-			ctrl.GetColumnHeaderStyle().StyleName = StringDecoder.Decode("ᒻᓎᓐᓞᓕᓊᓛ");
-			ctrl.GetCornerStyle().StyleName = StringDecoder.Decode("ᒽᓘᓝᓊᓕ");
+			ctrl.GetDataAreaStyle().StyleName = StringDecoder.Decode("ᒻᓎᓐᓞᓕᓊᓛ");
+			ctrl.GetTotalsStyle().StyleName = StringDecoder.Decode("ᒽᓘᓝᓊᓕ");
 			ctrl.GetSummary().Style.StyleName = StringDecoder.Decode("ᒽᓒᓝᓕᓎ");
 
 			this.BackColor=grid.BackgroundColor;
@@ -434,8 +434,8 @@ namespace Dundas.Olap.WinUIControls
         private void LoadAppearanceState(string state, bool serializableOnly)
         {
             OlapGridXmlSerializer.LoadGridFromXml(this, state, serializableOnly);
-            ApplyStyleToCellStyle(grid.RowsDefaultCellStyle, ctrl.GetColumnHeaderStyle());
-            ApplyStyleToCellStyle(grid.AlternatingRowsDefaultCellStyle, ctrl.GetRowHeaderStyle());
+            ApplyStyleToCellStyle(grid.RowsDefaultCellStyle, ctrl.GetDataAreaStyle());
+            ApplyStyleToCellStyle(grid.AlternatingRowsDefaultCellStyle, ctrl.GetInterlacedRowsStyle());
             grid.Invalidate();
         }
         #endregion
@@ -484,8 +484,8 @@ namespace Dundas.Olap.WinUIControls
 		protected override void OnLoad(EventArgs e)
 		{
 			if (isPrinting) return;
-			ApplyStyleToCellStyle(grid.RowsDefaultCellStyle, ctrl.GetColumnHeaderStyle());
-			ApplyStyleToCellStyle(grid.AlternatingRowsDefaultCellStyle, ctrl.GetRowHeaderStyle());
+			ApplyStyleToCellStyle(grid.RowsDefaultCellStyle, ctrl.GetDataAreaStyle());
+			ApplyStyleToCellStyle(grid.AlternatingRowsDefaultCellStyle, ctrl.GetInterlacedRowsStyle());
 			grid.RowHeaderMouseClick+=new DataGridViewCellMouseEventHandler(grid_RowHeaderMouseClick);
 			grid.ColumnHeaderMouseClick+=new DataGridViewCellMouseEventHandler(grid_ColumnHeaderMouseClick);
 			grid.MouseClick+=new MouseEventHandler(mouseDown);
@@ -589,16 +589,16 @@ namespace Dundas.Olap.WinUIControls
 			DataGridViewCellStyle cellStyle = 
 				grid.RowsDefaultCellStyle;
 
-			ApplyStyleToCellStyle(cellStyle, ctrl.GetColumnHeaderStyle());
+			ApplyStyleToCellStyle(cellStyle, ctrl.GetDataAreaStyle());
 
 			string testStr = StringDecoder.Decode("ᓡ");
 
 			this.scrollY2=0;
             this.scrollX2=0;
 
-			SizeF sz = GetTextSize(testStr, ctrl.GetColumnHeaderStyle());
-			SizeF sz1 = GetTextSize(testStr, ctrl.GetRowHeaderStyle());
-            SizeF sz2 = GetTextSize(testStr, ctrl.GetCornerStyle());
+			SizeF sz = GetTextSize(testStr, ctrl.GetDataAreaStyle());
+			SizeF sz1 = GetTextSize(testStr, ctrl.GetInterlacedRowsStyle());
+            SizeF sz2 = GetTextSize(testStr, ctrl.GetTotalsStyle());
 
             using (Graphics g = this.CreateGraphics())
             {
@@ -608,13 +608,13 @@ namespace Dundas.Olap.WinUIControls
 
 			if (sz.Width < sz1.Width)
 			{
-				ApplyStyleToCellStyle(cellStyle, ctrl.GetRowHeaderStyle());
+				ApplyStyleToCellStyle(cellStyle, ctrl.GetInterlacedRowsStyle());
 				sz=sz1;
 			}
 
 			if (sz.Width < sz2.Width)
 			{
-				ApplyStyleToCellStyle(cellStyle, ctrl.GetCornerStyle());
+				ApplyStyleToCellStyle(cellStyle, ctrl.GetTotalsStyle());
             }
 
             grid.RowTemplate.DefaultCellStyle.ApplyStyle(cellStyle);
@@ -742,14 +742,14 @@ namespace Dundas.Olap.WinUIControls
             string line1Value = DesignMode ? StringDecoder.Decode("ᒻᓘᓠᒉᒱᓎᓊᓍᓎᓛ") : defaultRowText;
             string line2Value = DesignMode ? StringDecoder.Decode("ᒬᓘᓕᓞᓖᓗᒉᒱᓎᓊᓍᓎᓛ") : defaultHeaderText;
 
-            int columnsCount = DesignMode ? (ctrl.GetCornerStyle().WordWrap ? 3 : 2) : 1;
+            int columnsCount = DesignMode ? (ctrl.GetTotalsStyle().WordWrap ? 3 : 2) : 1;
             for (int column = 0; column < columnsCount; column++)
             {
                 sourceTable.Columns.Add();
                 sourceTable.Columns[column].ExtendedProperties[StringDecoder.Decode("ᓝᓘᓝᓊᓕ")] = false;
             }
 
-            if (DesignMode && ctrl.GetCornerStyle().WordWrap)
+            if (DesignMode && ctrl.GetTotalsStyle().WordWrap)
             {
                 sourceTable.Columns[columnsCount - 1].ExtendedProperties[StringDecoder.Decode("ᓝᓘᓝᓊᓕ")] = true;
             }
@@ -778,7 +778,7 @@ namespace Dundas.Olap.WinUIControls
                 rowHeaders.Add(new HeaderItem(line1Value, HeaderState.None));
                 columnHeaders.Add(new HeaderItem(line2Value, HeaderState.None));
             }
-            if (DesignMode && ctrl.GetCornerStyle().WordWrap)
+            if (DesignMode && ctrl.GetTotalsStyle().WordWrap)
             {
                 HeaderCell lbl = new HeaderCell(StringDecoder.Decode("ᒽᓘᓝᓊᓕ"), HeaderState.None);
                 rowHeaders.Add(lbl);
@@ -1098,14 +1098,14 @@ namespace Dundas.Olap.WinUIControls
 		{
 			get
 			{
-				return ctrl.GetCornerStyle().WordWrap;
+				return ctrl.GetTotalsStyle().WordWrap;
 			}
 			set
 			{
-				if (ctrl.GetCornerStyle().WordWrap==value)
+				if (ctrl.GetTotalsStyle().WordWrap==value)
 					return;
 
-				ctrl.GetCornerStyle().WordWrap=value;
+				ctrl.GetTotalsStyle().WordWrap=value;
 
 				if (!this.DesignMode)
 				{
@@ -1217,12 +1217,12 @@ namespace Dundas.Olap.WinUIControls
 		{
 			get
 			{
-				return ctrl.GetColumnHeaderStyle();
+				return ctrl.GetDataAreaStyle();
 			}
 			set
 			{
-				ctrl.SetColumnHeaderStyle(value);
-				ctrl.GetColumnHeaderStyle().Grid = this;
+				ctrl.SetDataAreaStyle(value);
+				ctrl.GetDataAreaStyle().Grid = this;
 			}
 		}
 
@@ -1237,12 +1237,12 @@ namespace Dundas.Olap.WinUIControls
 		{
 			get
 			{
-				return ctrl.GetRowHeaderStyle();
+				return ctrl.GetInterlacedRowsStyle();
 			}
 			set
 			{
-				ctrl.SetRowHeaderStyle(value);
-				ctrl.GetRowHeaderStyle().Grid = this;
+				ctrl.SetInterlacedRowsStyle(value);
+				ctrl.GetInterlacedRowsStyle().Grid = this;
 			}
 		}
 
@@ -1257,12 +1257,12 @@ namespace Dundas.Olap.WinUIControls
 		{
 			get
 			{
-				return ctrl.GetCornerStyle();
+				return ctrl.GetTotalsStyle();
 			}
 			set
 			{
-				ctrl.SetCornerStyle(value);
-				ctrl.GetCornerStyle().Grid = this;
+				ctrl.SetTotalsStyle(value);
+				ctrl.GetTotalsStyle().Grid = this;
 			}
 		}
 
@@ -2167,7 +2167,7 @@ namespace Dundas.Olap.WinUIControls
 			ret.CopyFrom(baseStyle);
 
 			if (HeaderItemType.Total==label.GetItemType())
-				ret.Font=ctrl.GetCornerStyle().Font;
+				ret.Font=ctrl.GetTotalsStyle().Font;
 			
 			return ret;
 		}
@@ -2371,10 +2371,10 @@ namespace Dundas.Olap.WinUIControls
 		private OlapGridElementStyle CreateTotalsStyle(int rowIndex)
 		{
 			OlapGridElementStyle style = new OlapGridElementStyle();
-			style.CopyFrom(ctrl.GetCornerStyle());
+			style.CopyFrom(ctrl.GetTotalsStyle());
 			if (ctrl.IsAlternateRow(rowIndex))
 			{
-				style.BackColor = ctrl.GetRowHeaderStyle().BackColor;
+				style.BackColor = ctrl.GetInterlacedRowsStyle().BackColor;
 			}
 			return style;
 		}
@@ -3152,31 +3152,31 @@ namespace Dundas.Olap.WinUIControls
         private void calculateValues(PrintPageEventArgs ev)
         {
             DataTable workTable = ctrl.ExportTable();
-            Font dataArFont = ctrl.GetColumnHeaderStyle().Font;
+            Font dataArFont = ctrl.GetDataAreaStyle().Font;
 
             // found the maximum font size for each element
             SizeF sz = ev.Graphics.MeasureString(StringDecoder.Decode("ᓁ"), dataArFont);
             float cellHeight = sz.Width;
-            if (cellHeight < ev.Graphics.MeasureString(StringDecoder.Decode("ᓁ"), ctrl.GetRowHeaderStyle().Font).Width)
+            if (cellHeight < ev.Graphics.MeasureString(StringDecoder.Decode("ᓁ"), ctrl.GetInterlacedRowsStyle().Font).Width)
             {
-                dataArFont = ctrl.GetRowHeaderStyle().Font;
-                SizeF sz2 = ev.Graphics.MeasureString(StringDecoder.Decode("ᓁ"), ctrl.GetRowHeaderStyle().Font);
+                dataArFont = ctrl.GetInterlacedRowsStyle().Font;
+                SizeF sz2 = ev.Graphics.MeasureString(StringDecoder.Decode("ᓁ"), ctrl.GetInterlacedRowsStyle().Font);
                 cellHeight = sz2.Width;
             }
 
-            if (cellHeight < ev.Graphics.MeasureString(StringDecoder.Decode("ᓁ"), ctrl.GetCornerStyle().Font).Width)
+            if (cellHeight < ev.Graphics.MeasureString(StringDecoder.Decode("ᓁ"), ctrl.GetTotalsStyle().Font).Width)
             {
-                dataArFont = ctrl.GetCornerStyle().Font;
+                dataArFont = ctrl.GetTotalsStyle().Font;
             }
 
             // as the padding is maximal size per element
             OlapGridPadding padding = new OlapGridPadding(
-                Math.Max(Math.Max(ctrl.GetColumnHeaderStyle().Padding.Left, ctrl.GetRowHeaderStyle().Padding.Left), ctrl.GetCornerStyle().Padding.Left),
-                Math.Max(Math.Max(ctrl.GetColumnHeaderStyle().Padding.Right, ctrl.GetRowHeaderStyle().Padding.Right), ctrl.GetCornerStyle().Padding.Right),
-                Math.Max(Math.Max(ctrl.GetColumnHeaderStyle().Padding.Top, ctrl.GetRowHeaderStyle().Padding.Top), ctrl.GetCornerStyle().Padding.Top),
-                Math.Max(Math.Max(ctrl.GetColumnHeaderStyle().Padding.Bottom, ctrl.GetRowHeaderStyle().Padding.Bottom), ctrl.GetCornerStyle().Padding.Bottom));
+                Math.Max(Math.Max(ctrl.GetDataAreaStyle().Padding.Left, ctrl.GetInterlacedRowsStyle().Padding.Left), ctrl.GetTotalsStyle().Padding.Left),
+                Math.Max(Math.Max(ctrl.GetDataAreaStyle().Padding.Right, ctrl.GetInterlacedRowsStyle().Padding.Right), ctrl.GetTotalsStyle().Padding.Right),
+                Math.Max(Math.Max(ctrl.GetDataAreaStyle().Padding.Top, ctrl.GetInterlacedRowsStyle().Padding.Top), ctrl.GetTotalsStyle().Padding.Top),
+                Math.Max(Math.Max(ctrl.GetDataAreaStyle().Padding.Bottom, ctrl.GetInterlacedRowsStyle().Padding.Bottom), ctrl.GetTotalsStyle().Padding.Bottom));
 
-            int cellBorderSize = ctrl.GetColumnHeaderStyle().BorderWidth;
+            int cellBorderSize = ctrl.GetDataAreaStyle().BorderWidth;
 
             // Go over all data, remember the maximum height and width of the cells.
             for (int j = 0; j < workTable.Columns.Count; j++)
@@ -3397,21 +3397,21 @@ namespace Dundas.Olap.WinUIControls
 					{
 						if (totalsCell)
 						{
-							cellStyle.CopyFrom(ctrl.GetCornerStyle());
-							cellStyle.BackColor = ctrl.GetRowHeaderStyle().BackColor;
+							cellStyle.CopyFrom(ctrl.GetTotalsStyle());
+							cellStyle.BackColor = ctrl.GetInterlacedRowsStyle().BackColor;
 						}
 						else
 						{
-							cellStyle.CopyFrom(ctrl.GetRowHeaderStyle());
+							cellStyle.CopyFrom(ctrl.GetInterlacedRowsStyle());
 						}
 					}
 					else if (totalsCell)
 					{
-						cellStyle.CopyFrom(ctrl.GetCornerStyle());
+						cellStyle.CopyFrom(ctrl.GetTotalsStyle());
 					}
 					else
 					{
-						cellStyle.CopyFrom(ctrl.GetColumnHeaderStyle());
+						cellStyle.CopyFrom(ctrl.GetDataAreaStyle());
 					}
 
 					Size calculatedSize = new Size(

@@ -24,10 +24,10 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
     private bool hasDimensions = false;
     private bool isReady = false;
 
-    OlapGridElementStyle rowHeaderStyle;
-    OlapGridElementStyle columnHeaderStyle;
+    OlapGridElementStyle interlacedRowsStyle;
+    OlapGridElementStyle dataAreaStyle;
     ElementStyleHolder summary;
-    OlapGridElementStyle cornerStyle;
+    OlapGridElementStyle totalsStyle;
 
     List<int> indices;
     Dictionary<string, DimensionDescriptor> dimensionsByName;
@@ -62,32 +62,32 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
 
     public OlapGridModel()
     {
-        cornerStyle = new OlapGridElementStyle(StringDecoder.Decode("ᒽᓘᓝᓊᓕ"));
+        totalsStyle = new OlapGridElementStyle(StringDecoder.Decode("ᒽᓘᓝᓊᓕ"));
         summary = new ElementStyleHolder();
         summary.GetElementStyle().WordWrap = true;
         showSubTotals = true;
         rowHeaders = new HorizontalGridLayout();
-        rowHeaderStyle = new OlapGridElementStyle(StringDecoder.Decode("ᒲᓗᓝᓎᓛᓕᓊᓌᓎᓍ"));
-        columnHeaderStyle = new OlapGridElementStyle(StringDecoder.Decode("ᒻᓎᓐᓞᓕᓊᓛ"));
+        interlacedRowsStyle = new OlapGridElementStyle(StringDecoder.Decode("ᒲᓗᓝᓎᓛᓕᓊᓌᓎᓍ"));
+        dataAreaStyle = new OlapGridElementStyle(StringDecoder.Decode("ᒻᓎᓐᓞᓕᓊᓛ"));
         columnHeaders = new VerticalGridLayout();
     }
 
     public OlapGridModel(IGridLayout row, IGridLayout column)
     {
-        cornerStyle = new OlapGridElementStyle(StringDecoder.Decode("ᒽᓘᓝᓊᓕ"));
+        totalsStyle = new OlapGridElementStyle(StringDecoder.Decode("ᒽᓘᓝᓊᓕ"));
         summary = new ElementStyleHolder();
         showSubTotals = true;
         rowHeaders = new HorizontalGridLayout(row);
-        rowHeaderStyle = new OlapGridElementStyle(StringDecoder.Decode("ᒲᓗᓝᓎᓛᓕᓊᓌᓎᓍ"));
-        columnHeaderStyle = new OlapGridElementStyle(StringDecoder.Decode("ᒻᓎᓐᓞᓕᓊᓛ"));
+        interlacedRowsStyle = new OlapGridElementStyle(StringDecoder.Decode("ᒲᓗᓝᓎᓛᓕᓊᓌᓎᓍ"));
+        dataAreaStyle = new OlapGridElementStyle(StringDecoder.Decode("ᒻᓎᓐᓞᓕᓊᓛ"));
         columnHeaders = new VerticalGridLayout(column);
     }
 
     //Deserialization constructor
     private OlapGridModel(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : this()
     {
-        columnHeaderStyle = (OlapGridElementStyle)info.GetValue(StringDecoder.Decode("ᒻᓘᓠᒼᓝᓢᓕᓎ"), typeof(OlapGridElementStyle));
-        rowHeaderStyle = (OlapGridElementStyle)info.GetValue(StringDecoder.Decode("ᒲᓗᓝᓎᓛᓕᓊᓌᓎᓍᒻᓘᓠᒼᓝᓢᓕᓎ"), typeof(OlapGridElementStyle));
+        dataAreaStyle = (OlapGridElementStyle)info.GetValue(StringDecoder.Decode("ᒻᓘᓠᒼᓝᓢᓕᓎ"), typeof(OlapGridElementStyle));
+        interlacedRowsStyle = (OlapGridElementStyle)info.GetValue(StringDecoder.Decode("ᒲᓗᓝᓎᓛᓕᓊᓌᓎᓍᒻᓘᓠᒼᓝᓢᓕᓎ"), typeof(OlapGridElementStyle));
         GetSummary().SetElementStyle((OlapGridElementStyle)info.GetValue(StringDecoder.Decode("ᒽᓒᓝᓕᓎᒼᓝᓢᓕᓎ"), typeof(OlapGridElementStyle)));
         SetSwapAxes(info.GetBoolean(StringDecoder.Decode("ᒽᓛᓊᓗᓜᓙᓘᓜᓎᓍ")));
         rowHeaders.SetStyle((OlapGridElementStyle)info.GetValue(StringDecoder.Decode("ᒻᓘᓠᒱᓎᓊᓍᓎᓛᒼᓝᓢᓕᓎ"), typeof(OlapGridElementStyle)));
@@ -121,17 +121,17 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
 
     internal void ApplyStyles(OlapGrid grid)
     {
-        cornerStyle.Grid = grid;
+        totalsStyle.Grid = grid;
         summary.GetElementStyle().Grid = grid;
         rowHeaders.GetStyle().Grid = grid;
-        rowHeaderStyle.Grid = grid;
-        columnHeaderStyle.Grid = grid;
+        interlacedRowsStyle.Grid = grid;
+        dataAreaStyle.Grid = grid;
         columnHeaders.GetStyle().Grid = grid;
     }
 
     internal bool IsAlternateRow(int index)
     {
-        return (showAlternateRows && rowHeaderStyle.BackColor != System.Drawing.Color.Empty && index % 2 != 0);
+        return (showAlternateRows && interlacedRowsStyle.BackColor != System.Drawing.Color.Empty && index % 2 != 0);
     }
 
     internal bool IsTotalColumn(DataColumn column)
@@ -419,7 +419,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
     
     private HeaderCell createTotalCell(string uniqueName, HeaderItem parent, bool isTotal)
     {
-        if (!GetCornerStyle().WordWrap)
+        if (!GetTotalsStyle().WordWrap)
         {
             return null;
         }
@@ -813,7 +813,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
                     totalCell.SetTuple(tuple);
                     rowList.Add(totalCell);
                 }
-                if (cornerStyle.WordWrap)
+                if (totalsStyle.WordWrap)
                 {
                     currentOrdinal = tuple.OrdinalPosition;
                     otherTupleMethod(tuple);
@@ -858,7 +858,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
             }
             if (IsMemberItsOwnParent(members, tupleIndex, m))
             {
-                if (!cornerStyle.WordWrap || !showSubTotals)
+                if (!totalsStyle.WordWrap || !showSubTotals)
                 {
                     showRow = false;
                     break;
@@ -867,7 +867,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
             bool doExcludes = false;
             if (m.IsTopLevelMember)
             {
-                if (!cornerStyle.WordWrap || !buildRowHierarchy)
+                if (!totalsStyle.WordWrap || !buildRowHierarchy)
                 {
                     currentOrdinal++;
                     return;
@@ -941,7 +941,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
                 if (tupleIndex == members.Count - 1
                     && m.ParentMember != null
                     && IsMemberItsOwnParent(tuple.Members, tupleIndex, m.ParentMember)
-                    && cornerStyle.WordWrap
+                    && totalsStyle.WordWrap
                 )
                 {
                     if (buildRowHierarchy &&
@@ -1601,7 +1601,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         {
             currentOrdinal = 0;
             MemberSortingAndFiltering sortingAndFiltering = olapManager.CurrentOlapReport.AxisDescriptors[i].SortingAndFiltering;
-            bool buildHierarchy = GetCornerStyle().WordWrap;
+            bool buildHierarchy = GetTotalsStyle().WordWrap;
             countSource = counters[i];
             if (sortingAndFiltering.IsSortedOrFiltered() && sortingAndFiltering.IsHierarchyBroken())
             {
@@ -1656,8 +1656,8 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
 
     public void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
     {
-        info.AddValue(StringDecoder.Decode("ᒻᓘᓠᒼᓝᓢᓕᓎ"), columnHeaderStyle);
-        info.AddValue(StringDecoder.Decode("ᒲᓗᓝᓎᓛᓕᓊᓌᓎᓍᒻᓘᓠᒼᓝᓢᓕᓎ"), rowHeaderStyle);
+        info.AddValue(StringDecoder.Decode("ᒻᓘᓠᒼᓝᓢᓕᓎ"), dataAreaStyle);
+        info.AddValue(StringDecoder.Decode("ᒲᓗᓝᓎᓛᓕᓊᓌᓎᓍᒻᓘᓠᒼᓝᓢᓕᓎ"), interlacedRowsStyle);
         info.AddValue(StringDecoder.Decode("ᒽᓒᓝᓕᓎᒼᓝᓢᓕᓎ"), summary.GetElementStyle());
         info.AddValue(StringDecoder.Decode("ᒽᓛᓊᓗᓜᓙᓘᓜᓎᓍ"), swapAxes);
         info.AddValue(StringDecoder.Decode("ᒻᓘᓠᒱᓎᓊᓍᓎᓛᒼᓝᓢᓕᓎ"), GetRowHeaders().GetStyle());
@@ -1772,24 +1772,24 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         columnHeaders = value;
     }
 
-    public OlapGridElementStyle GetRowHeaderStyle()
+    public OlapGridElementStyle GetInterlacedRowsStyle()
     {
-        return rowHeaderStyle;
+        return interlacedRowsStyle;
     }
 
-    public void SetRowHeaderStyle(OlapGridElementStyle value)
+    public void SetInterlacedRowsStyle(OlapGridElementStyle value)
     {
-        rowHeaderStyle = value;
+        interlacedRowsStyle = value;
     }
 
-    public OlapGridElementStyle GetColumnHeaderStyle()
+    public OlapGridElementStyle GetDataAreaStyle()
     {
-        return columnHeaderStyle;
+        return dataAreaStyle;
     }
 
-    public void SetColumnHeaderStyle(OlapGridElementStyle value)
+    public void SetDataAreaStyle(OlapGridElementStyle value)
     {
-        columnHeaderStyle = value;
+        dataAreaStyle = value;
     }
 
     public ElementStyleHolder GetSummary()
@@ -1802,14 +1802,14 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         summary = value;
     }
 
-    public OlapGridElementStyle GetCornerStyle()
+    public OlapGridElementStyle GetTotalsStyle()
     {
-        return cornerStyle;
+        return totalsStyle;
     }
 
-    public void SetCornerStyle(OlapGridElementStyle value)
+    public void SetTotalsStyle(OlapGridElementStyle value)
     {
-        cornerStyle = value;
+        totalsStyle = value;
     }
 
     public bool GetShowAlternateRows()
@@ -1935,9 +1935,9 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
                 dataTable.Dispose();
                 dataTable = null;
             }
-            rowHeaderStyle = null;
-            columnHeaderStyle = null;
-            cornerStyle = null;
+            interlacedRowsStyle = null;
+            dataAreaStyle = null;
+            totalsStyle = null;
             if (summary != null)
             {
                 summary.Dispose();
