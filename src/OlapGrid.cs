@@ -1699,7 +1699,7 @@ namespace Dundas.Olap.WinUIControls
 		}
 
 		private void paintSingleCell(Graphics graphics, string text, Size widthSize, OlapGridElementStyle style,
-			Point point, CellContentPainter qpm, object obj)
+			Point point, CellContentPainter contentPainter, object obj)
 		{
 			Rectangle r=new Rectangle(point, widthSize);
 
@@ -1716,7 +1716,7 @@ namespace Dundas.Olap.WinUIControls
 
 				pens.Add(bordersPen);
 				subLines.Add(new List<Point>());
-				const int useSix=6;
+				const int bottomLeft=6;
 
 				// pure rectangle
 				subLines[0].Add(new Point(point.X, point.Y));
@@ -1753,7 +1753,7 @@ namespace Dundas.Olap.WinUIControls
 						subLine3.Offset(borderWidth, borderWidth);
 						subLines[1].Add(subLine3);
 
-						Point subLine4 = subLines[0][useSix];
+						Point subLine4 = subLines[0][bottomLeft];
 						subLine4.Offset(borderWidth, -borderWidth);
 						subLines[1].Add(subLine4);
 						break;
@@ -1780,7 +1780,7 @@ namespace Dundas.Olap.WinUIControls
 						subLine3.Offset(borderWidth, borderWidth);
 						subLines[1].Add(subLine3);
 
-						Point subLine4 = subLines[0][useSix];
+						Point subLine4 = subLines[0][bottomLeft];
 						subLine4.Offset(borderWidth, -borderWidth);
 						subLines[1].Add(subLine4);
 						break;
@@ -1843,9 +1843,9 @@ namespace Dundas.Olap.WinUIControls
 					break;
 			}
 
-            if (qpm != null)
+            if (contentPainter != null)
             {
-                qpm(graphics, obj, style, ref xPos, ref yPos);
+                contentPainter(graphics, obj, style, ref xPos, ref yPos);
             }
 
             graphics.DrawString(text,defaultFont, textBrush, 
@@ -1857,7 +1857,7 @@ namespace Dundas.Olap.WinUIControls
 		}
 
         private void paintSingleCell(Graphics graphics, Bitmap image, Size widthSize, OlapGridElementStyle style,
-                            Point point, CellContentPainter qpm, object obj)
+                            Point point, CellContentPainter contentPainter, object obj)
         {
             Rectangle r = new Rectangle(point, widthSize);
 
@@ -1874,7 +1874,7 @@ namespace Dundas.Olap.WinUIControls
 
                 pens.Add(bordersPen);
                 subLines.Add(new List<Point>());
-                const int useSix = 6;
+                const int bottomLeft = 6;
 
                 // pure rectangle
                 subLines[0].Add(new Point(point.X, point.Y));
@@ -1909,7 +1909,7 @@ namespace Dundas.Olap.WinUIControls
                             subLine3.Offset(borderWidth, borderWidth);
                             subLines[1].Add(subLine3);
 
-                            Point subLine4 = subLines[0][useSix];
+                            Point subLine4 = subLines[0][bottomLeft];
                             subLine4.Offset(borderWidth, -borderWidth);
                             subLines[1].Add(subLine4);
                             break;
@@ -1934,7 +1934,7 @@ namespace Dundas.Olap.WinUIControls
                             subLine3.Offset(borderWidth, borderWidth);
                             subLines[1].Add(subLine3);
 
-                            Point subLine4 = subLines[0][useSix];
+                            Point subLine4 = subLines[0][bottomLeft];
                             subLine4.Offset(borderWidth, -borderWidth);
                             subLines[1].Add(subLine4);
                             break;
@@ -1996,9 +1996,9 @@ namespace Dundas.Olap.WinUIControls
                     break;
             }
 
-            if (qpm != null)
+            if (contentPainter != null)
             {
-                qpm(graphics, obj, style, ref xPos, ref yPos);
+                contentPainter(graphics, obj, style, ref xPos, ref yPos);
             }
 
             graphics.DrawImage(image, new Point(xPos,yPos));
@@ -2068,10 +2068,9 @@ namespace Dundas.Olap.WinUIControls
 
 			ApplyCellPaintOverrides(e);
 
-			string stubLabel = label.ToString();
 			this.paintSingleCell(
                 graphics, 
-                stubLabel, 
+                label.ToString(), 
 				locationSize,
                 cellStyle, 
 				locationPointWithOffset,
@@ -2479,12 +2478,12 @@ namespace Dundas.Olap.WinUIControls
 
 		private void grid_ColumnHeaderMouseClick(object sender, DataGridViewCellMouseEventArgs e)
 		{
-			getSortButtonClick(ctrl.GetColumnHeaders(), e.Button,e.ColumnIndex);
+			headerClick(ctrl.GetColumnHeaders(), e.Button,e.ColumnIndex);
 		}
 
 		private void grid_RowHeaderMouseClick(object sender, DataGridViewCellMouseEventArgs e)
 		{
-			getSortButtonClick(ctrl.GetRowHeaders(), e.Button,e.RowIndex);
+			headerClick(ctrl.GetRowHeaders(), e.Button,e.RowIndex);
 		}
 
 		private HeaderItem locateNodeHeader(Point p, HeaderItem myHeader)
@@ -2523,9 +2522,9 @@ namespace Dundas.Olap.WinUIControls
 			return null;
 		}
 
-		private void getSortButtonClick(GridLayoutBase table, MouseButtons button, int clickedIndex)
+		private void headerClick(GridLayoutBase table, MouseButtons button, int clickedIndex)
 		{
-			gridPaintMode=(GridPaintMode)(GridPaintMode.ColumnHeader | GridPaintMode.RowHeader);
+			gridPaintMode=GridPaintMode.ColumnHeader | GridPaintMode.RowHeader;
 
 			this.Refresh();
 
@@ -2663,13 +2662,13 @@ namespace Dundas.Olap.WinUIControls
 		{
 			if (OlapManager!=null && currentHeader!=null)
 			{
-				DimensionDescriptor desc2 = getDescriptor(currentHeader);
-				if (null==desc2)
+				DimensionDescriptor descriptor = getDescriptor(currentHeader);
+				if (null==descriptor)
 					return;
 
-				if (desc2.DrillUpLevel(OlapManager.GetDataSchema()))
+				if (descriptor.DrillUpLevel(OlapManager.GetDataSchema()))
 				{
-					ctrl.GetOlapManager().SetAxisDimensionDescriptor(this.dropAxis, desc2);
+					ctrl.GetOlapManager().SetAxisDimensionDescriptor(this.dropAxis, descriptor);
 				}
 			}
 		}
@@ -2678,13 +2677,13 @@ namespace Dundas.Olap.WinUIControls
 		{
 			if (OlapManager!=null && currentHeader!=null)
 			{
-				DimensionDescriptor desc2 = getDescriptor(currentHeader);
-				if (null==desc2)
+				DimensionDescriptor descriptor = getDescriptor(currentHeader);
+				if (null==descriptor)
 					return;
 
-				if (desc2.DrillDownLevel(OlapManager.GetDataSchema()))
+				if (descriptor.DrillDownLevel(OlapManager.GetDataSchema()))
 				{
-					ctrl.GetOlapManager().SetAxisDimensionDescriptor(this.dropAxis, desc2);
+					ctrl.GetOlapManager().SetAxisDimensionDescriptor(this.dropAxis, descriptor);
 				}
 			}
 		}
@@ -2698,11 +2697,11 @@ namespace Dundas.Olap.WinUIControls
 		{
 			if (ctrl.GetOlapManager()!=null && currentHeader!=null)
 			{
-				DimensionDescriptor desc2 = getDescriptor(currentHeader);
+				DimensionDescriptor descriptor = getDescriptor(currentHeader);
 
-				if (desc2 != null)
+				if (descriptor != null)
 				{
-					ctrl.GetOlapManager().RemoveAxisDimensionDescriptor(desc2);
+					ctrl.GetOlapManager().RemoveAxisDimensionDescriptor(descriptor);
 				}
 			}
 		}
@@ -2711,11 +2710,11 @@ namespace Dundas.Olap.WinUIControls
 		{	
 			if (ctrl.GetOlapManager()!=null && currentHeader!=null)
 			{
-				DimensionDescriptor desc2 = getDescriptor(currentHeader);
+				DimensionDescriptor descriptor = getDescriptor(currentHeader);
 
-				if (desc2 != null)
+				if (descriptor != null)
 				{
-					desc2.ShowAllParentLevels=!desc2.ShowAllParentLevels;
+					descriptor.ShowAllParentLevels=!descriptor.ShowAllParentLevels;
 					ctrl.GetOlapManager().LoadData();
 				}
 			}
@@ -2783,18 +2782,18 @@ namespace Dundas.Olap.WinUIControls
 					drillDownLevel = v.ToString();
 				if (h != null)
 					drillUpLevel = h.ToString();
-				string currLvl = drillUpLevel;
-				if (currLvl.Length > 0)
+				string drillUpText = drillUpLevel;
+				if (drillUpText.Length > 0)
 				{
-					currLvl = string.Concat(StringDecoder.Decode("ᒐ"), currLvl, StringDecoder.Decode("ᒐ"));
+					drillUpText = string.Concat(StringDecoder.Decode("ᒐ"), drillUpText, StringDecoder.Decode("ᒐ"));
 				}
-				string sortLvl = drillDownLevel;
-				if (sortLvl.Length > 0)
+				string drillDownText = drillDownLevel;
+				if (drillDownText.Length > 0)
 				{
-					sortLvl = string.Concat(StringDecoder.Decode("ᒐ"), sortLvl, StringDecoder.Decode("ᒐ"));
+					drillDownText = string.Concat(StringDecoder.Decode("ᒐ"), drillDownText, StringDecoder.Decode("ᒐ"));
 				}
-				miDrillUp.Text = string.Format(drillUpTextFormat, currLvl);
-				miDrillDown.Text = string.Format(drillDownTextFormat, sortLvl);
+				miDrillUp.Text = string.Format(drillUpTextFormat, drillUpText);
+				miDrillDown.Text = string.Format(drillDownTextFormat, drillDownText);
 
                 miShowAllParentLevels.Checked = dim.ShowAllParentLevels;
 			}
@@ -3006,9 +3005,8 @@ namespace Dundas.Olap.WinUIControls
 		/// </summary>
         private void DefineDropArea()
         {
-            DropArea tmpDropArea;
-            dropArea = tmpDropArea = GetActualDropArea();
-            switch (tmpDropArea)
+            dropArea = GetActualDropArea();
+            switch (dropArea)
             {
                 case DropArea.ColumnHeader:
 					// vertical swapping exchanges the 
