@@ -33,7 +33,7 @@ namespace Dundas.Olap.WinUIControls
 		/// <summary>
 		/// Gets the band extent (same as GetSize).
 		/// </summary>
-		public Size Style
+		public Size Extent
 		{
 			get { return size; }
 		}

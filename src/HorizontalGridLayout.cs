@@ -13,14 +13,14 @@ namespace Dundas.Olap.WinUIControls {
 
         //Constructor
         //**************************************************************************
-        public HorizontalGridLayout(IGridLayout aWrapper) : base (aWrapper, Direction.Horisontal) {
+        public HorizontalGridLayout(IGridLayout aWrapper) : base (aWrapper, Direction.Horizontal) {
             headerStyle = new OlapGridElementStyle("OlapGridHorizontalRow.headerStyle");
             cssClass = "OlapGridHorizontalRow";
         }
 
         //Constructor
         //**************************************************************************
-        public HorizontalGridLayout() : base (Direction.Horisontal) {
+        public HorizontalGridLayout() : base (Direction.Horizontal) {
             cssClass = "OlapGridHorizontalRow";
             headerStyle = new OlapGridElementStyle("OlapGridHorizontalRow.headerStyle");
         }
@@ -57,8 +57,8 @@ namespace Dundas.Olap.WinUIControls {
         protected override void CalcHeaderHeight() {
 
             headerHeight = 0;
-            foreach (HeaderItem colWraper in cells) 
-                headerHeight += colWraper.OuterMinSize.Height;
+            foreach (HeaderItem cell in cells) 
+                headerHeight += cell.OuterMinSize.Height;
             
         }
 
@@ -67,8 +67,8 @@ namespace Dundas.Olap.WinUIControls {
         protected override void CalcHeaderWidth() {
             headerWidth = 0;
 
-            foreach (HeaderGroup colWraper in GetHeaderColumns())
-                headerWidth += colWraper.Style.Width ;
+            foreach (HeaderGroup group in GetHeaderColumns())
+                headerWidth += group.Extent.Width ;
 
         }
 
@@ -99,8 +99,7 @@ namespace Dundas.Olap.WinUIControls {
         //*************************************************************************
         protected override void RecalcSize(HeaderItem item,Size s){
  
-          Size size = new Size();
-          size = item.OuterMinSize;
+          Size size = item.OuterMinSize;
           //if current height is less then wanted
           //just set to wanted direction size 
 	      if(item.OuterMinSize.Height < s.Height) {
@@ -132,7 +131,7 @@ namespace Dundas.Olap.WinUIControls {
         //
         //*************************************************************************
         public override PointF GotoNextRow(PointF p, HeaderGroup curRow) {
-            p.X = p.X + curRow.Style.Width;
+            p.X = p.X + curRow.Extent.Width;
             p.Y = 0;
             return p;
         }

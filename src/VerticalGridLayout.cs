@@ -57,8 +57,8 @@ namespace Dundas.Olap.WinUIControls {
 
             headerHeight = 0;
 
-            foreach (HeaderGroup colWraper in GetHeaderColumns())
-                headerHeight += colWraper.Style.Height ;
+            foreach (HeaderGroup group in GetHeaderColumns())
+                headerHeight += group.Extent.Height ;
         }
 
         //
@@ -77,7 +77,7 @@ namespace Dundas.Olap.WinUIControls {
         //*************************************************************************
         public override PointF GotoNextRow(PointF p,HeaderGroup curRow) {
 
-            p.Y = p.Y + curRow.Style.Height;
+            p.Y = p.Y + curRow.Extent.Height;
             p.X = 0;
 
             return p;
@@ -119,8 +119,7 @@ namespace Dundas.Olap.WinUIControls {
         //*************************************************************************
         protected override void RecalcSize(HeaderItem item,Size s){
 
-          	Size size = new Size();
-          	size = item.OuterMinSize;
+          	Size size = item.OuterMinSize;
           	//if current width is less then wanted
           	//just set to wanted direction size 
 	        if(item.OuterMinSize.Width < s.Width) {
@@ -159,8 +158,7 @@ namespace Dundas.Olap.WinUIControls {
                 return;
 
             if (!((OlapGrid)AbstractAxis).isPrinting) {
-                DataGridViewColumn grid_Col = AbstractAxis.GetGridView().Columns[oldPosition];
-                grid_Col.DisplayIndex = newPosition;
+                AbstractAxis.GetGridView().Columns[oldPosition].DisplayIndex = newPosition;
             }
 
             DataColumn dataCol = Data.Columns[oldPosition];
