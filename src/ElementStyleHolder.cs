@@ -22,7 +22,7 @@ namespace Dundas.Olap.WinUIControls
         private OlapGridElementStyle columnStyle;
 
         string
-            cssClass = "";
+            label = "";
 
         public Color HighlightColor = Color.Red;
 
@@ -60,7 +60,7 @@ namespace Dundas.Olap.WinUIControls
 			if (disposing)
 			{ 
 				columnStyle=null;
-				cssClass=null;
+				label=null;
 			}
 		}
 		#region Class setters and getters
@@ -71,7 +71,7 @@ namespace Dundas.Olap.WinUIControls
 		/// </summary>
 		public string GetLabel()
 		{
-			return cssClass;
+			return label;
 		}
 
 		/// <summary>
@@ -79,7 +79,7 @@ namespace Dundas.Olap.WinUIControls
 		/// </summary>
 		public void SetLabel(string value)
 		{
-			cssClass = value;
+			label = value;
 		}
 		#endregion
 

@@ -541,10 +541,10 @@ namespace Dundas.Olap.WinUIControls
                 DataGridViewRow thisRow = this.grid.Rows[e.RowIndex];
                 object descrValue = thisRow.Cells[e.ColumnIndex].Value;
                 Bitmap image;
-                object imgMgr = descrValue is String && cellImages.TryGetValue((string)descrValue, out image) ? image : GetFormattedValue(descrValue as String);
-                if (imgMgr is Bitmap)
-                    cellImages[(string)descrValue] = (Bitmap)imgMgr;
-                e.Value = imgMgr;
+                object formattedValue = descrValue is String && cellImages.TryGetValue((string)descrValue, out image) ? image : GetFormattedValue(descrValue as String);
+                if (formattedValue is Bitmap)
+                    cellImages[(string)descrValue] = (Bitmap)formattedValue;
+                e.Value = formattedValue;
                 e.FormattingApplied = true;
             }
         }
@@ -642,8 +642,8 @@ namespace Dundas.Olap.WinUIControls
 				for (int cellIndex = 0; cellIndex < row.Cells.Count; cellIndex++)
 				{
 					object descrValue = row.Cells[cellIndex].Value;
-					object imgMgr = GetFormattedValue(descrValue as String);
-					if (imgMgr != null && imgMgr is Bitmap)
+					object formattedValue = GetFormattedValue(descrValue as String);
+					if (formattedValue != null && formattedValue is Bitmap)
 					{
 						DataGridViewImageCell imageCell = new DataGridViewImageCell(true);
 						// Put the image into that cell.
@@ -651,7 +651,7 @@ namespace Dundas.Olap.WinUIControls
 							DataGridViewImageCellLayout.Zoom;
 						imageCell.ValueType = typeof(Bitmap);
 						row.Cells[cellIndex] = imageCell;
-						((Bitmap)imgMgr).Dispose();
+						((Bitmap)formattedValue).Dispose();
 					}
 				}
 			}
