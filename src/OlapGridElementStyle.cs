@@ -322,11 +322,11 @@ namespace Dundas.Olap.WinUIControls
 				return;
 			}
 			m_padding.Merge(s1.m_padding);
-			if (m_alignment == 0)
+			if (m_alignment == OlapGridAlignment.Auto)
 			{
 				m_alignment = s1.m_alignment;
 			}
-			if (m_alignmentVertical == 0)
+			if (m_alignmentVertical == OlapGridAlignment.Auto)
 			{
 				m_alignmentVertical = s1.m_alignmentVertical;
 			}

@@ -415,9 +415,7 @@ internal class OlapGridXmlSerializer
             fontStyle |= FontStyle.Underline;
         }
 
-        Font f = new Font(parts[FONTNAME], float.Parse(parts[FONTSIZE]), fontStyle);
-
-        style.Font = f;
+        style.Font = new Font(parts[FONTNAME], float.Parse(parts[FONTSIZE]), fontStyle);
     }
 
     internal static string FontToString(OlapGridElementStyle style)
