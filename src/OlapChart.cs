@@ -31,8 +31,8 @@ namespace Dundas.Olap.WinUIControls
 
 		OlapChartCore, IToolbarClient, ILocalizableControl
 	{
-		private bool							selectingModeOn = false;
-		private bool							zoomingModeOn = false;
+		private bool							zoomInModeOn = false;
+		private bool							zoomOutModeOn = false;
 		private Point							startMousePosition = Point.Empty;
 		private Color							previousPageColor = Color.Empty;
 
@@ -905,7 +905,7 @@ namespace Dundas.Olap.WinUIControls
 		{
 			if(e.Button == MouseButtons.Left && !this.startMousePosition.IsEmpty && this.startMousePosition.X == e.X && this.startMousePosition.Y == e.Y)
 			{
-				if(this.selectingModeOn)
+				if(this.zoomInModeOn)
 				{
 					double viewX = 0;
 					if(!double.IsNaN(this.ChartAreas[0].AxisX.View.Size))
@@ -930,7 +930,7 @@ namespace Dundas.Olap.WinUIControls
 					if(viewX > 4)
 						this.ChartAreas[0].AxisX.View.Zoom( viewPosition, viewX / 2, DateTimeIntervalType.Auto, true ); 
 				}
-				else if(this.zoomingModeOn)
+				else if(this.zoomOutModeOn)
 				{
 					this.ChartAreas[0].AxisX.View.ZoomReset();
 				}
@@ -960,8 +960,8 @@ namespace Dundas.Olap.WinUIControls
 					this.UI.Commands.FindCommand(108).Toggled = false;
 					toolbarCommand.Toggled = false;
 					this.Cursor = Cursors.Default;
-					this.selectingModeOn = false;
-					this.zoomingModeOn = false;
+					this.zoomInModeOn = false;
+					this.zoomOutModeOn = false;
 				}
 
 				Command freeDrawCommand = this.UI.Commands.FindCommand(106);
@@ -1038,8 +1038,8 @@ namespace Dundas.Olap.WinUIControls
 					command.Toggled = false;
 					this.ResetFreeSelection();
 				}
-				this.selectingModeOn = false;
-				this.zoomingModeOn = false;
+				this.zoomInModeOn = false;
+				this.zoomOutModeOn = false;
 				this.Cursor = Cursors.Default;
 
 
@@ -1341,8 +1341,8 @@ namespace Dundas.Olap.WinUIControls
 						this.zoomInCursor = new System.Windows.Forms.Cursor(typeof(OlapChart), StringDecoder.Decode("ᓃᓘᓘᓖᒲᓗᒗᓌᓞᓛ"));
 					}
 					this.Cursor = this.zoomInCursor;
-					this.selectingModeOn = true;
-					this.zoomingModeOn = false;
+					this.zoomInModeOn = true;
+					this.zoomOutModeOn = false;
 					this.ChartAreas[0].CursorX.UserSelection = true;
 				}
 				else
@@ -1350,8 +1350,8 @@ namespace Dundas.Olap.WinUIControls
 					this.ChartAreas[0].CursorX.UserSelection = false;
 					toolbarCommand.Toggled = false;
 					this.Cursor = Cursors.Default;
-					this.selectingModeOn = false;
-					this.zoomingModeOn = false;
+					this.zoomInModeOn = false;
+					this.zoomOutModeOn = false;
 				}
 			}
 			else if(e.Command.CommandID == 109)
@@ -1368,16 +1368,16 @@ namespace Dundas.Olap.WinUIControls
 						this.zoomOutCursor = new System.Windows.Forms.Cursor(typeof(OlapChart), StringDecoder.Decode("ᓃᓘᓘᓖᒸᓞᓝᒗᓌᓞᓛ"));
 					}
 					this.Cursor = this.zoomOutCursor;
-					this.selectingModeOn = false;
-					this.zoomingModeOn = true;
+					this.zoomInModeOn = false;
+					this.zoomOutModeOn = true;
 					this.ChartAreas[0].CursorX.UserSelection = false;
 				}
 				else
 				{
 					toolbarCommand.Toggled = false;
 					this.Cursor = Cursors.Default;
-					this.selectingModeOn = false;
-					this.zoomingModeOn = false;
+					this.zoomInModeOn = false;
+					this.zoomOutModeOn = false;
 				}
 			}
 
