@@ -422,33 +422,33 @@ namespace Dundas.Olap.WinUIControls
 				}
 
 				// Zoom In
-				Command zoomToolbarCmd = new Command();
-				zoomToolbarCmd.CommandID = 108;
-				zoomToolbarCmd.Text = StringDecoder.Decode("ᓃᓘᓘᓖᒉᒲᓗ");
-				zoomToolbarCmd.Description = StringDecoder.Decode("ᓃᓘᓘᓖᒉᒲᓗ");
-				zoomToolbarCmd.ToggleStyle = ToggleStyle.RadioButton;
+				Command zoomInCommand = new Command();
+				zoomInCommand.CommandID = 108;
+				zoomInCommand.Text = StringDecoder.Decode("ᓃᓘᓘᓖᒉᒲᓗ");
+				zoomInCommand.Description = StringDecoder.Decode("ᓃᓘᓘᓖᒉᒲᓗ");
+				zoomInCommand.ToggleStyle = ToggleStyle.RadioButton;
 				if(this.Images.GetIndex(StringDecoder.Decode("ᓃᓘᓘᓖᒲᓗ")) == -1)
 				{
 					this.Images.Add(StringDecoder.Decode("ᓃᓘᓘᓖᒲᓗ"), commandImages.Images[4]);
 				}
-				zoomToolbarCmd.Image = StringDecoder.Decode("ᓃᓘᓘᓖᒲᓗ");
-				zoomToolbarCmd.ImageTranspColor = commandImages.TransparentColor;
-				zoomCommand.SubCommands.Add(zoomToolbarCmd);
-				zoomCommand.SetDefaultSubCommand(zoomToolbarCmd);
+				zoomInCommand.Image = StringDecoder.Decode("ᓃᓘᓘᓖᒲᓗ");
+				zoomInCommand.ImageTranspColor = commandImages.TransparentColor;
+				zoomCommand.SubCommands.Add(zoomInCommand);
+				zoomCommand.SetDefaultSubCommand(zoomInCommand);
 
 				// Zoom Out
-				Command zoomToolbarCmd1 = new Command();
-				zoomToolbarCmd1.CommandID = 109;
-				zoomToolbarCmd1.Text = StringDecoder.Decode("ᓃᓘᓘᓖᒉᒸᓞᓝ");
-				zoomToolbarCmd1.Description = StringDecoder.Decode("ᓃᓘᓘᓖᒉᒸᓞᓝ");
-				zoomToolbarCmd1.ToggleStyle = ToggleStyle.RadioButton;
+				Command zoomOutCommand = new Command();
+				zoomOutCommand.CommandID = 109;
+				zoomOutCommand.Text = StringDecoder.Decode("ᓃᓘᓘᓖᒉᒸᓞᓝ");
+				zoomOutCommand.Description = StringDecoder.Decode("ᓃᓘᓘᓖᒉᒸᓞᓝ");
+				zoomOutCommand.ToggleStyle = ToggleStyle.RadioButton;
 				if(this.Images.GetIndex(StringDecoder.Decode("ᓃᓘᓘᓖᒸᓞᓝ")) == -1)
 				{
 					this.Images.Add(StringDecoder.Decode("ᓃᓘᓘᓖᒸᓞᓝ"), commandImages.Images[5]);
 				}
-				zoomToolbarCmd1.Image = StringDecoder.Decode("ᓃᓘᓘᓖᒸᓞᓝ");
-				zoomToolbarCmd1.ImageTranspColor = commandImages.TransparentColor;
-				zoomCommand.SubCommands.Add(zoomToolbarCmd1);
+				zoomOutCommand.Image = StringDecoder.Decode("ᓃᓘᓘᓖᒸᓞᓝ");
+				zoomOutCommand.ImageTranspColor = commandImages.TransparentColor;
+				zoomCommand.SubCommands.Add(zoomOutCommand);
 			}
 
 			// Drill up and drill down level commands
