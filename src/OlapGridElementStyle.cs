@@ -14,7 +14,7 @@ namespace Dundas.Olap.WinUIControls
 	{
 
 		private OlapGrid m_grid = null;
-		private string m_dynamicId;
+		private string m_styleName;
 		private OlapGridAlignment m_alignment;
 		private OlapGridAlignment m_alignmentVertical;
 		private bool m_wordWrap = false;
@@ -40,11 +40,11 @@ namespace Dundas.Olap.WinUIControls
 		/// <summary>
 		/// Creates new element style based on style provided.
 		/// </summary>
-		/// <param name="aId">Style element.</param>
-		public OlapGridElementStyle(string aId)
+		/// <param name="styleName">Style element.</param>
+		public OlapGridElementStyle(string styleName)
 			: this()
 		{
-			m_dynamicId = aId;
+			m_styleName = styleName;
 		}
 
 		#region Internal Properties
@@ -77,11 +77,11 @@ namespace Dundas.Olap.WinUIControls
 		{
 			get
 			{
-				return m_dynamicId;
+				return m_styleName;
 			}
 			set
 			{
-				m_dynamicId = value;
+				m_styleName = value;
 				m_isUpdating = true;
 				// Applies changed attributes to current instance of Element Style
 				OlapGridStyleRegistry.GetInstance().InheritFrom(this);
@@ -254,52 +254,52 @@ namespace Dundas.Olap.WinUIControls
 		//	Methods are used to reset properties (needed for design mode)
 		internal bool ShouldSerializeWordWrap()
 		{
-			return !OlapGridStyleRegistry.GetInstance().MatchesProperty(m_dynamicId, @"CellWordWrap", m_wordWrap);
+			return !OlapGridStyleRegistry.GetInstance().MatchesProperty(m_styleName, @"CellWordWrap", m_wordWrap);
 		}
 
 		internal bool ShouldSerializeAlignment()
 		{
-			return !OlapGridStyleRegistry.GetInstance().MatchesProperty(m_dynamicId, @"CellAlignment", m_alignment);
+			return !OlapGridStyleRegistry.GetInstance().MatchesProperty(m_styleName, @"CellAlignment", m_alignment);
 		}
 
 		internal bool ShouldSerializeAlignmentVertical()
 		{
-			return !OlapGridStyleRegistry.GetInstance().MatchesProperty(m_dynamicId, @"CellAlignmentVertical", m_alignmentVertical);
+			return !OlapGridStyleRegistry.GetInstance().MatchesProperty(m_styleName, @"CellAlignmentVertical", m_alignmentVertical);
 		}
 
 		internal bool ShouldSerializePadding()
 		{
-			return !OlapGridStyleRegistry.GetInstance().MatchesProperty(m_dynamicId, @"CellPadding", this.Padding);
+			return !OlapGridStyleRegistry.GetInstance().MatchesProperty(m_styleName, @"CellPadding", this.Padding);
 		}
 
 		internal bool ShouldSerializeFont()
 		{
-			return !OlapGridStyleRegistry.GetInstance().MatchesProperty(m_dynamicId, @"CellFont", this.Font);
+			return !OlapGridStyleRegistry.GetInstance().MatchesProperty(m_styleName, @"CellFont", this.Font);
 		}
 
 		internal bool ShouldSerializeBackColor()
 		{
-			return !OlapGridStyleRegistry.GetInstance().MatchesProperty(m_dynamicId, @"CellBackColor", this.BackColor);
+			return !OlapGridStyleRegistry.GetInstance().MatchesProperty(m_styleName, @"CellBackColor", this.BackColor);
 		}
 
 		internal bool ShouldSerializeBorderColor()
 		{
-			return !OlapGridStyleRegistry.GetInstance().MatchesProperty(m_dynamicId, @"CellBorderColor", this.BorderColor);
+			return !OlapGridStyleRegistry.GetInstance().MatchesProperty(m_styleName, @"CellBorderColor", this.BorderColor);
 		}
 
 		internal bool ShouldSerializeBorderStyle()
 		{
-			return !OlapGridStyleRegistry.GetInstance().MatchesProperty(m_dynamicId, @"CellBorderStyle", this.BorderStyle);
+			return !OlapGridStyleRegistry.GetInstance().MatchesProperty(m_styleName, @"CellBorderStyle", this.BorderStyle);
 		}
 
 		internal bool ShouldSerializeBorderWidth()
 		{
-			return !OlapGridStyleRegistry.GetInstance().MatchesProperty(m_dynamicId, @"CellBorderWidth", this.BorderWidth);
+			return !OlapGridStyleRegistry.GetInstance().MatchesProperty(m_styleName, @"CellBorderWidth", this.BorderWidth);
 		}
 
 		internal bool ShouldSerializeForeColor()
 		{
-			return !OlapGridStyleRegistry.GetInstance().MatchesProperty(m_dynamicId, @"CellForeColor", this.m_foreColor);
+			return !OlapGridStyleRegistry.GetInstance().MatchesProperty(m_styleName, @"CellForeColor", this.m_foreColor);
 		}
 		#endregion
 
