@@ -287,7 +287,7 @@ namespace Dundas.Olap.WinUIControls
 			ctrl.GetRowHeaders().GetStyle().StyleName = StringDecoder.Decode("ᒻᓘᓠᒱᓎᓊᓍᓎᓛ");
 			ctrl.GetDataAreaStyle().StyleName = StringDecoder.Decode("ᒻᓎᓐᓞᓕᓊᓛ");
 			ctrl.GetTotalsStyle().StyleName = StringDecoder.Decode("ᒽᓘᓝᓊᓕ");
-			ctrl.GetSummary().Style.StyleName = StringDecoder.Decode("ᒽᓒᓝᓕᓎ");
+			ctrl.GetTitleHolder().Style.StyleName = StringDecoder.Decode("ᒽᓒᓝᓕᓎ");
 
 			this.BackColor=grid.BackgroundColor;
 
@@ -1061,12 +1061,12 @@ namespace Dundas.Olap.WinUIControls
 
 		internal string GetTitleText()
 		{
-			return ctrl.GetSummary().Text;
+			return ctrl.GetTitleHolder().Text;
 		}
 
 		internal void SetTitleText(string value)
 		{
-			ctrl.GetSummary().Text = value;
+			ctrl.GetTitleHolder().Text = value;
 		}
 
 		/// <include file='Doc.xml' path='Docs/OlapGrid/BackColor/*'/>
@@ -1157,13 +1157,13 @@ namespace Dundas.Olap.WinUIControls
 
 		internal OlapGridElementStyle GetTitleStyle()
 		{
-			return ctrl.GetSummary().Style;
+			return ctrl.GetTitleHolder().Style;
 		}
 
 		internal void SetTitleStyle(OlapGridElementStyle style)
 		{
-			ctrl.GetSummary().Style = style;
-			ctrl.GetSummary().Style.Grid = this;
+			ctrl.GetTitleHolder().Style = style;
+			ctrl.GetTitleHolder().Style.Grid = this;
 		}
 
 		/// <summary>
@@ -1274,11 +1274,11 @@ namespace Dundas.Olap.WinUIControls
 		{
 			get
 			{
-				return ctrl.GetSummary().Text;
+				return ctrl.GetTitleHolder().Text;
 			}
 			set
 			{
-				ctrl.GetSummary().Text=value;
+				ctrl.GetTitleHolder().Text=value;
 				this.Invalidate();
 			}
 		}
@@ -1292,11 +1292,11 @@ namespace Dundas.Olap.WinUIControls
 		{
 			get
 			{
-				return ctrl.GetSummary().Style.ForeColor;
+				return ctrl.GetTitleHolder().Style.ForeColor;
 			}
 			set
 			{
-				ctrl.GetSummary().Style.ForeColor=value;
+				ctrl.GetTitleHolder().Style.ForeColor=value;
 			}
 		}
 
@@ -1308,11 +1308,11 @@ namespace Dundas.Olap.WinUIControls
 		{
 			get
 			{
-				return ctrl.GetSummary().Style.BackColor;
+				return ctrl.GetTitleHolder().Style.BackColor;
 			}
 			set
 			{
-				ctrl.GetSummary().Style.BackColor=value;
+				ctrl.GetTitleHolder().Style.BackColor=value;
 			}
 		}
 
@@ -1325,11 +1325,11 @@ namespace Dundas.Olap.WinUIControls
 		{
 			get
 			{                
-				return ctrl.GetSummary().Style.Alignment;
+				return ctrl.GetTitleHolder().Style.Alignment;
 			}
 			set
 			{
-                ctrl.GetSummary().Style.Alignment = value;
+                ctrl.GetTitleHolder().Style.Alignment = value;
 			}
 		}
 
@@ -1341,11 +1341,11 @@ namespace Dundas.Olap.WinUIControls
 		{
 			get
 			{
-				return ctrl.GetSummary().Style.Font;
+				return ctrl.GetTitleHolder().Style.Font;
 			}
 			set
 			{
-				ctrl.GetSummary().Style.Font=value;
+				ctrl.GetTitleHolder().Style.Font=value;
 			}
 		}
 
@@ -1359,11 +1359,11 @@ namespace Dundas.Olap.WinUIControls
 		{
 			get
 			{
-				return ctrl.GetSummary().Style.WordWrap;
+				return ctrl.GetTitleHolder().Style.WordWrap;
 			}
 			set
 			{
-				ctrl.GetSummary().Style.WordWrap=value;
+				ctrl.GetTitleHolder().Style.WordWrap=value;
 				this.Invalidate();
 			}
 		}
@@ -2389,7 +2389,7 @@ namespace Dundas.Olap.WinUIControls
 
         private void DrawTitle(Graphics graphics, SizeF titleSize, Point locationPoint, int width)
         {
-			if (!ctrl.GetSummary().Style.WordWrap)
+			if (!ctrl.GetTitleHolder().Style.WordWrap)
 			{
 				return;
 			}
@@ -2399,7 +2399,7 @@ namespace Dundas.Olap.WinUIControls
 			e.clipRectangle = new Rectangle(new Point(0, 0), titleSize.ToSize());
 			this.CellPaintInvoke(e);
 
-			OlapGridElementStyle titleStyle = ctrl.GetSummary().Style;
+			OlapGridElementStyle titleStyle = ctrl.GetTitleHolder().Style;
 			Font titleFont = e.fontOverride == null ?
 				(titleStyle.Font == null ? this.Font : titleStyle.Font) :
 				e.fontOverride;
@@ -2437,10 +2437,10 @@ namespace Dundas.Olap.WinUIControls
 		private SizeF getTitleSize(Graphics g)
 		{
 			SizeF titleSz = default(SizeF);
-			Font titleFont = ctrl.GetSummary().Style.Font == null ?
-				this.Font : ctrl.GetSummary().Style.Font;
+			Font titleFont = ctrl.GetTitleHolder().Style.Font == null ?
+				this.Font : ctrl.GetTitleHolder().Style.Font;
 
-			if (ctrl.GetSummary().Style.WordWrap)
+			if (ctrl.GetTitleHolder().Style.WordWrap)
 			{
 				titleSz = g.MeasureString(ctrl.GetDisplayTitle(), titleFont);
 			}
@@ -2452,7 +2452,7 @@ namespace Dundas.Olap.WinUIControls
 		{
 			SizeF titleSz = getTitleSize(e.Graphics);
 			titleHeight = (int)Math.Ceiling(titleSz.Height);
-			if (!ctrl.GetSummary().Style.WordWrap)
+			if (!ctrl.GetTitleHolder().Style.WordWrap)
 			{
 				return;
 			}

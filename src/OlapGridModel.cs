@@ -26,7 +26,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
 
     OlapGridElementStyle interlacedRowsStyle;
     OlapGridElementStyle dataAreaStyle;
-    ElementStyleHolder summary;
+    ElementStyleHolder titleHolder;
     OlapGridElementStyle totalsStyle;
 
     List<int> indices;
@@ -63,8 +63,8 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
     public OlapGridModel()
     {
         totalsStyle = new OlapGridElementStyle(StringDecoder.Decode("ᒽᓘᓝᓊᓕ"));
-        summary = new ElementStyleHolder();
-        summary.GetElementStyle().WordWrap = true;
+        titleHolder = new ElementStyleHolder();
+        titleHolder.GetElementStyle().WordWrap = true;
         showSubTotals = true;
         rowHeaders = new HorizontalGridLayout();
         interlacedRowsStyle = new OlapGridElementStyle(StringDecoder.Decode("ᒲᓗᓝᓎᓛᓕᓊᓌᓎᓍ"));
@@ -75,7 +75,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
     public OlapGridModel(IGridLayout row, IGridLayout column)
     {
         totalsStyle = new OlapGridElementStyle(StringDecoder.Decode("ᒽᓘᓝᓊᓕ"));
-        summary = new ElementStyleHolder();
+        titleHolder = new ElementStyleHolder();
         showSubTotals = true;
         rowHeaders = new HorizontalGridLayout(row);
         interlacedRowsStyle = new OlapGridElementStyle(StringDecoder.Decode("ᒲᓗᓝᓎᓛᓕᓊᓌᓎᓍ"));
@@ -88,7 +88,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
     {
         dataAreaStyle = (OlapGridElementStyle)info.GetValue(StringDecoder.Decode("ᒻᓘᓠᒼᓝᓢᓕᓎ"), typeof(OlapGridElementStyle));
         interlacedRowsStyle = (OlapGridElementStyle)info.GetValue(StringDecoder.Decode("ᒲᓗᓝᓎᓛᓕᓊᓌᓎᓍᒻᓘᓠᒼᓝᓢᓕᓎ"), typeof(OlapGridElementStyle));
-        GetSummary().SetElementStyle((OlapGridElementStyle)info.GetValue(StringDecoder.Decode("ᒽᓒᓝᓕᓎᒼᓝᓢᓕᓎ"), typeof(OlapGridElementStyle)));
+        GetTitleHolder().SetElementStyle((OlapGridElementStyle)info.GetValue(StringDecoder.Decode("ᒽᓒᓝᓕᓎᒼᓝᓢᓕᓎ"), typeof(OlapGridElementStyle)));
         SetSwapAxes(info.GetBoolean(StringDecoder.Decode("ᒽᓛᓊᓗᓜᓙᓘᓜᓎᓍ")));
         rowHeaders.SetStyle((OlapGridElementStyle)info.GetValue(StringDecoder.Decode("ᒻᓘᓠᒱᓎᓊᓍᓎᓛᒼᓝᓢᓕᓎ"), typeof(OlapGridElementStyle)));
         columnHeaders.SetStyle((OlapGridElementStyle)info.GetValue(StringDecoder.Decode("ᒬᓘᓕᓞᓖᓗᒱᓎᓊᓍᓎᓛᒼᓝᓢᓕᓎ"), typeof(OlapGridElementStyle)));
@@ -109,20 +109,20 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         }
         if (olapManager != null)
         {
-            if (String.Empty == GetSummary().GetLabel())
+            if (String.Empty == GetTitleHolder().GetLabel())
             {
                 return olapManager.GetDataTitle();
             }
-            return olapManager.GetDataTitle(GetSummary().GetLabel());
+            return olapManager.GetDataTitle(GetTitleHolder().GetLabel());
         }
 
-        return GetSummary().GetLabel();
+        return GetTitleHolder().GetLabel();
     }
 
     internal void ApplyStyles(OlapGrid grid)
     {
         totalsStyle.Grid = grid;
-        summary.GetElementStyle().Grid = grid;
+        titleHolder.GetElementStyle().Grid = grid;
         rowHeaders.GetStyle().Grid = grid;
         interlacedRowsStyle.Grid = grid;
         dataAreaStyle.Grid = grid;
@@ -1658,7 +1658,7 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
     {
         info.AddValue(StringDecoder.Decode("ᒻᓘᓠᒼᓝᓢᓕᓎ"), dataAreaStyle);
         info.AddValue(StringDecoder.Decode("ᒲᓗᓝᓎᓛᓕᓊᓌᓎᓍᒻᓘᓠᒼᓝᓢᓕᓎ"), interlacedRowsStyle);
-        info.AddValue(StringDecoder.Decode("ᒽᓒᓝᓕᓎᒼᓝᓢᓕᓎ"), summary.GetElementStyle());
+        info.AddValue(StringDecoder.Decode("ᒽᓒᓝᓕᓎᒼᓝᓢᓕᓎ"), titleHolder.GetElementStyle());
         info.AddValue(StringDecoder.Decode("ᒽᓛᓊᓗᓜᓙᓘᓜᓎᓍ"), swapAxes);
         info.AddValue(StringDecoder.Decode("ᒻᓘᓠᒱᓎᓊᓍᓎᓛᒼᓝᓢᓕᓎ"), GetRowHeaders().GetStyle());
         info.AddValue(StringDecoder.Decode("ᒬᓘᓕᓞᓖᓗᒱᓎᓊᓍᓎᓛᒼᓝᓢᓕᓎ"), GetColumnHeaders().GetStyle());
@@ -1792,14 +1792,14 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
         dataAreaStyle = value;
     }
 
-    public ElementStyleHolder GetSummary()
+    public ElementStyleHolder GetTitleHolder()
     {
-        return summary;
+        return titleHolder;
     }
 
-    public void SetSummary(ElementStyleHolder value)
+    public void SetTitleHolder(ElementStyleHolder value)
     {
-        summary = value;
+        titleHolder = value;
     }
 
     public OlapGridElementStyle GetTotalsStyle()
@@ -1938,11 +1938,11 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
             interlacedRowsStyle = null;
             dataAreaStyle = null;
             totalsStyle = null;
-            if (summary != null)
+            if (titleHolder != null)
             {
-                summary.Dispose();
+                titleHolder.Dispose();
             }
-            summary = null;
+            titleHolder = null;
             countSource = null;
             if (indices != null)
             {
