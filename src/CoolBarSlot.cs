@@ -97,9 +97,9 @@ internal class CoolBarSlot : System.Windows.Forms.Control
 	// Methods
 	//
 
-	public void MoveBarToEnd(CoolBar itemSizer)
+	public void MoveBarToEnd(CoolBar bar)
 	{
-		int index = this.DrawingOrder.IndexOf(itemSizer);
+		int index = this.DrawingOrder.IndexOf(bar);
 
 		if (index == -1) {
 			throw new InvalidOperationException(StringDecoder.Decode("ᒬᓘᓘᓕᒉᓋᓊᓛᒉᓗᓘᓝᒉᓏᓘᓞᓗᓍᒉᓒᓗᒉᓍᓛᓊᓠᓒᓗᓐᒉᓘᓛᓍᓎᓛ"));
@@ -109,7 +109,7 @@ internal class CoolBarSlot : System.Windows.Forms.Control
 			return;
 
 		this.DrawingOrder.RemoveAt(index);
-		this.DrawingOrder.Add(itemSizer);
+		this.DrawingOrder.Add(bar);
 	}
 
 	[Description("Recalculate the size of the contents"),
@@ -119,9 +119,9 @@ internal class CoolBarSlot : System.Windows.Forms.Control
 		// So we know the size of the bar so set that
 		int height = 0;
 
-		foreach (CoolBar itemSizer in this.Bars) {
-			itemSizer.RecalcSize();
-			height = (height > itemSizer.Size.Height) ? height : itemSizer.Size.Height;
+		foreach (CoolBar bar in this.Bars) {
+			bar.RecalcSize();
+			height = (height > bar.Size.Height) ? height : bar.Size.Height;
 		}
 
 		// Our size is up to the items parent control
@@ -152,9 +152,9 @@ internal class CoolBarSlot : System.Windows.Forms.Control
 		// Position the item sizers
 		CoolBarRectangleCollection altItems = new CoolBarRectangleCollection();
 
-		foreach (CoolBar itemSizer in this.DrawingOrder) {
-			Rectangle r = new Rectangle(itemSizer.Location, itemSizer.Size);
-			this.LayoutItem(itemSizer, r, ref altItems);
+		foreach (CoolBar bar in this.DrawingOrder) {
+			Rectangle r = new Rectangle(bar.Location, bar.Size);
+			this.LayoutItem(bar, r, ref altItems);
 		}
 
 		// Resize all the item sizers now
@@ -163,7 +163,7 @@ internal class CoolBarSlot : System.Windows.Forms.Control
 		}
 	}
 
-	private void LayoutItem(CoolBar itemSizer, Rectangle rectItem, ref CoolBarRectangleCollection altItems)
+	private void LayoutItem(CoolBar bar, Rectangle rectItem, ref CoolBarRectangleCollection altItems)
 	{
 		// Find correct spot to insert sorted on left to right
 		int index = -1;
@@ -182,7 +182,7 @@ internal class CoolBarSlot : System.Windows.Forms.Control
 		}
 
 		// Insert the new item
-		altItems.Insert(index, new CoolBarRectangle(itemSizer, rectItem));
+		altItems.Insert(index, new CoolBarRectangle(bar, rectItem));
 
 		// Now check all items for overlaps
 		Rectangle r;
@@ -354,12 +354,12 @@ internal sealed class CoolBarCollection : CollectionBase
 	]
 	protected override void OnInsert(int index, object item)
 	{
-		CoolBar itemSizer = item as CoolBar;
+		CoolBar bar = item as CoolBar;
 
-		if (itemSizer != null) {
-			itemSizer.SetOwner(this.Owner);
-			this.Owner.Controls.Add(itemSizer);
-			this.Owner.DrawingOrder.Add(itemSizer);
+		if (bar != null) {
+			bar.SetOwner(this.Owner);
+			this.Owner.Controls.Add(bar);
+			this.Owner.DrawingOrder.Add(bar);
 		}
 
 		base.OnInsert(index, item);
@@ -378,20 +378,20 @@ internal sealed class CoolBarCollection : CollectionBase
 	]
 	protected override void OnSet(int index, object oldItem, object newItem)
 	{
-		CoolBar itemSizer = oldItem as CoolBar;
+		CoolBar bar = oldItem as CoolBar;
 
-		if (itemSizer != null) {
-			itemSizer.SetOwner(null);
-			this.Owner.Controls.Remove(itemSizer);
-			this.Owner.DrawingOrder.Remove(itemSizer);
+		if (bar != null) {
+			bar.SetOwner(null);
+			this.Owner.Controls.Remove(bar);
+			this.Owner.DrawingOrder.Remove(bar);
 		}
 
-		itemSizer = newItem as CoolBar;
+		bar = newItem as CoolBar;
 
-		if (itemSizer != null) {
-			itemSizer.SetOwner(this.Owner);
-			this.Owner.Controls.Add(itemSizer);
-			this.Owner.DrawingOrder.Add(itemSizer);
+		if (bar != null) {
+			bar.SetOwner(this.Owner);
+			this.Owner.Controls.Add(bar);
+			this.Owner.DrawingOrder.Add(bar);
 		}
 
 		base.OnSet(index, oldItem, newItem);
@@ -409,12 +409,12 @@ internal sealed class CoolBarCollection : CollectionBase
 	]
 	protected override void OnRemove(int index, object item)
 	{
-		CoolBar itemSizer = item as CoolBar;
+		CoolBar bar = item as CoolBar;
 
-		if (itemSizer != null) {
-			itemSizer.SetOwner(null);
-			this.Owner.Controls.Remove(itemSizer);
-			this.Owner.DrawingOrder.Remove(itemSizer);
+		if (bar != null) {
+			bar.SetOwner(null);
+			this.Owner.Controls.Remove(bar);
+			this.Owner.DrawingOrder.Remove(bar);
 		}
 
 		base.OnRemove(index, item);
@@ -432,10 +432,10 @@ internal sealed class CoolBarCollection : CollectionBase
 	]
 	protected override void OnClear()
 	{
-		foreach (CoolBar itemSizer in this.List) {
-			itemSizer.SetOwner(null);
-			this.Owner.Controls.Remove(itemSizer);
-			this.Owner.DrawingOrder.Remove(itemSizer);
+		foreach (CoolBar bar in this.List) {
+			bar.SetOwner(null);
+			this.Owner.Controls.Remove(bar);
+			this.Owner.DrawingOrder.Remove(bar);
 		}
 
 		base.OnClear();
