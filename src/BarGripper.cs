@@ -257,8 +257,8 @@ internal class BarGripper : Control
 			}
 		}
 
-		Rectangle k = ClientRectangle;
-		k.Inflate(-2, -2);
+		Rectangle gripRect = ClientRectangle;
+		gripRect.Inflate(-2, -2);
 
 		using (Bitmap bmp = new Bitmap(2, 4, e.Graphics))
 		{
@@ -279,7 +279,7 @@ internal class BarGripper : Control
 
 			using (TextureBrush textureBrush = new TextureBrush(bmp, WrapMode.Tile))
 			{
-				e.Graphics.FillRectangle(textureBrush, k);
+				e.Graphics.FillRectangle(textureBrush, gripRect);
 			}
 		}
 	}

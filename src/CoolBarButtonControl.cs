@@ -378,13 +378,13 @@ internal class CoolBarButtonControl : Control
 				Size textStringSize = graphics.MeasureString(StringDecoder.Decode("ᒱᓀᓓᓐᓢ"), GetParentBar().Font, new PointF(0,0), format).ToSize();
 				
 				// get the largest size
-				Size textSizeDummy = new Size( textSize.Width, textStringSize.Height );
+				Size textAreaSize = new Size( textSize.Width, textStringSize.Height );
 				
 				// calculate the max height
-				height = (( imageSize.Height > textSizeDummy.Height ) ? imageSize.Height : textSizeDummy.Height );
+				height = (( imageSize.Height > textAreaSize.Height ) ? imageSize.Height : textAreaSize.Height );
 				
 				// calculate the width
-				width = imageSize.Width + 1 + textSizeDummy.Width;
+				width = imageSize.Width + 1 + textAreaSize.Width;
 			}
 			// otherwise if we show the image ONLY
 			else if ( GetShowImage() )
@@ -396,10 +396,10 @@ internal class CoolBarButtonControl : Control
 				Size textStringSize = graphics.MeasureString(StringDecoder.Decode("ᒱᓀᓓᓐᓢ"), GetParentBar().Font, new PointF(0,0), format).ToSize();
 
 				// Set the size for the text
-				Size textSizeDummy = new Size( 0, textStringSize.Height );
+				Size textAreaSize = new Size( 0, textStringSize.Height );
 				
 				// calculate the max height
-				height = (( imageSize.Height > textSizeDummy.Height ) ? imageSize.Height : textSizeDummy.Height );
+				height = (( imageSize.Height > textAreaSize.Height ) ? imageSize.Height : textAreaSize.Height );
 				
 				// calculate the width
 				width = imageSize.Width;
@@ -416,13 +416,13 @@ internal class CoolBarButtonControl : Control
 				Size textStringSize = graphics.MeasureString(StringDecoder.Decode("ᒱᓀᓓᓐᓢ"), GetParentBar().Font, new PointF(0,0), format).ToSize();
 
 				// Set the size for the text
-				Size textSizeDummy = new Size( textSize.Width, textStringSize.Height );
+				Size textAreaSize = new Size( textSize.Width, textStringSize.Height );
 
 				// calculate the max height
-				height = (( imageSize.Height > textSizeDummy.Height ) ? imageSize.Height : textSizeDummy.Height );
+				height = (( imageSize.Height > textAreaSize.Height ) ? imageSize.Height : textAreaSize.Height );
 				
 				// calculate the width
-				width = textSizeDummy.Width;
+				width = textAreaSize.Width;
 			}
 
 			// release the graphics reference and the format
