@@ -192,10 +192,10 @@ namespace Dundas.Olap.WinUIControls {
 														fieldNode.Tag = l;
 
 
-														int indexWithAnyFactored = 4 + l.LevelDepth - (hitAllDims ? 1 : 0);
-														if(indexWithAnyFactored > 12)indexWithAnyFactored = 12;
-														if(h.IsAttributeHierarchy)indexWithAnyFactored = 2;
-														fieldNode.ImageIndex = indexWithAnyFactored;
+														int levelImageIndex = 4 + l.LevelDepth - (hitAllDims ? 1 : 0);
+														if(levelImageIndex > 12)levelImageIndex = 12;
+														if(h.IsAttributeHierarchy)levelImageIndex = 2;
+														fieldNode.ImageIndex = levelImageIndex;
 														fieldNode.SelectedImageIndex = fieldNode.ImageIndex;
 													}
 												}
@@ -767,11 +767,11 @@ namespace Dundas.Olap.WinUIControls {
 		protected override void OnDoubleClick(System.EventArgs e)
 		{
 			Point mouse = Control.MousePosition;
-			Point treeBuddyMouse = new Point(mouse.X, Control.MousePosition.Y);
+			Point clientMouse = new Point(mouse.X, Control.MousePosition.Y);
             
-			treeBuddyMouse = this.PointToClient(treeBuddyMouse);
+			clientMouse = this.PointToClient(clientMouse);
 
-			TreeNode node = this.GetNodeAt(treeBuddyMouse);
+			TreeNode node = this.GetNodeAt(clientMouse);
 
 			if(node == this.SelectedNode && this.OlapManager != null && this.axisType != DataAxisType.SlicerAxis && this.SelectedNode != null)
 			{
