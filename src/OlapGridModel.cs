@@ -400,20 +400,20 @@ internal class OlapGridModel : System.Runtime.Serialization.ISerializable, IDisp
     /// <summary>
     /// Adds the known column.
     /// </summary>
-    /// <param name="everyTuple">The every tuple.</param>
-    void AddKnownColumn(Tuple everyTuple)
+    /// <param name="tuple">The tuple.</param>
+    void AddKnownColumn(Tuple tuple)
     {
         System.Data.DataColumn column = new System.Data.DataColumn();
-        column.ExtendedProperties.Add(StringDecoder.Decode("ᓝᓘᓝᓊᓕ"), everyTuple.IsTotals || IsDummyTupleForMeasuresDimension(everyTuple));
+        column.ExtendedProperties.Add(StringDecoder.Decode("ᓝᓘᓝᓊᓕ"), tuple.IsTotals || IsDummyTupleForMeasuresDimension(tuple));
         dataTable.Columns.Add(column);
-        column.ExtendedProperties.Add(StringDecoder.Decode("ᒽᓞᓙᓕᓎ"), everyTuple);
-        if (everyTuple.IsTotals)
+        column.ExtendedProperties.Add(StringDecoder.Decode("ᒽᓞᓙᓕᓎ"), tuple);
+        if (tuple.IsTotals)
         {
-            offsets.Add(everyTuple.OrdinalPosition);
+            offsets.Add(tuple.OrdinalPosition);
         }
         else
         {
-            offsets.Add(everyTuple.OrdinalPosition);
+            offsets.Add(tuple.OrdinalPosition);
         }
     }
     
