@@ -2990,12 +2990,12 @@ namespace Dundas.Olap.WinUIControls
 			}
 		}
 
-		private void Functional_DragDrop(object sender, DragEventArgs e)
+		private void grid_DragDrop(object sender, DragEventArgs e)
 		{
 			OnDragDrop(e);
 		}
 
-        private void Functional_DragEnter(object sender, DragEventArgs e)
+        private void grid_DragEnter(object sender, DragEventArgs e)
 		{
 			OnDragEnter(e);
 		}
@@ -3882,14 +3882,14 @@ namespace Dundas.Olap.WinUIControls
 				miSortAndFilter2.Click -= new EventHandler(miSortAndFilter2_Click);
 				grid.CellFormatting -= new DataGridViewCellFormattingEventHandler(grid_CellFormatting);
 				grid.CellPainting -= new DataGridViewCellPaintingEventHandler(grid_CellPainting);
-				grid.DragEnter -= new DragEventHandler(Functional_DragEnter);
+				grid.DragEnter -= new DragEventHandler(grid_DragEnter);
 				grid.DataError -= new DataGridViewDataErrorEventHandler(grid_DataError);
 				grid.Paint -= new PaintEventHandler(grid_Paint);
-				grid.DragDrop -= new DragEventHandler(Functional_DragDrop);
+				grid.DragDrop -= new DragEventHandler(grid_DragDrop);
 				this.Paint -= new PaintEventHandler(OlapGrid_Paint);
-				this.DragDrop -= new DragEventHandler(Functional_DragDrop);
+				this.DragDrop -= new DragEventHandler(grid_DragDrop);
 				this.Resize -= new EventHandler(OlapGrid_Resize);
-				this.DragEnter -= new DragEventHandler(Functional_DragEnter);
+				this.DragEnter -= new DragEventHandler(grid_DragEnter);
 				components.Dispose();
 			}
 			if (disposing)
@@ -4160,10 +4160,10 @@ namespace Dundas.Olap.WinUIControls
 			this.grid.TabIndex = 3;
 			this.grid.CellFormatting += new DataGridViewCellFormattingEventHandler(this.grid_CellFormatting);
 			this.grid.CellPainting += new DataGridViewCellPaintingEventHandler(this.grid_CellPainting);
-			this.grid.DragEnter += new DragEventHandler(this.Functional_DragEnter);
+			this.grid.DragEnter += new DragEventHandler(this.grid_DragEnter);
 			this.grid.DataError += new DataGridViewDataErrorEventHandler(this.grid_DataError);
 			this.grid.Paint += new PaintEventHandler(this.grid_Paint);
-			this.grid.DragDrop += new DragEventHandler(this.Functional_DragDrop);
+			this.grid.DragDrop += new DragEventHandler(this.grid_DragDrop);
 			// 
 			// toolTip
 			// 
@@ -4183,9 +4183,9 @@ namespace Dundas.Olap.WinUIControls
 			this.Name = StringDecoder.Decode("ᒸᓕᓊᓙᒰᓛᓒᓍ");
 			this.Size = new System.Drawing.Size(350, 262);
 			this.Paint += new PaintEventHandler(this.OlapGrid_Paint);
-			this.DragDrop += new DragEventHandler(this.Functional_DragDrop);
+			this.DragDrop += new DragEventHandler(this.grid_DragDrop);
 			this.Resize += new EventHandler(this.OlapGrid_Resize);
-			this.DragEnter += new DragEventHandler(this.Functional_DragEnter);
+			this.DragEnter += new DragEventHandler(this.grid_DragEnter);
 			((ISupportInitialize)(this.grid)).EndInit();
 			this.ResumeLayout(false);
 		}
